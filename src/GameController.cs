@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using BestHTTP;
 using Newtonsoft.Json;
-using Stores;
 using simple;
 
 /// <summary>

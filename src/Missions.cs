@@ -3,7 +3,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using load_interface;
 using UnityEngine.UI;
 using BestHTTP;
 using simple;

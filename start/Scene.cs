@@ -1,0 +1,93 @@
+// The start: Unity's part of the game (the scene files are not here). Builds the main scene as its
+// scene file would: the controllers, the objects the code finds by name, the IO components and the
+// prefabs; the engine stand-in wires every other field. The game then starts itself in load_interface.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using simple;
+
+public static class MainScene
+{
+    static readonly Type[] Controllers = { typeof(GameController), typeof(InfoPanelController), typeof(Player), typeof(Robot), typeof(Missions), typeof(Battle), typeof(Family), typeof(cityController), typeof(Tutorial), typeof(MapUtils), typeof(DIC), typeof(load_interface), typeof(ChatSocketIO) };
+
+    // Each prefab field and the component its instantiator asks for.
+    static readonly Dictionary<string, Type> Prefabs = new Dictionary<string, Type> {
+        ["msg_prefab"] = typeof(msg_controller), ["family_prefab"] = typeof(Family_Controller), ["emblem_prefab"] = typeof(Emblem_Controller),
+        ["eventPrefab"] = typeof(Event_Control), ["Investiment_Prefab"] = typeof(Investment_Controller), ["attackPrefab"] = typeof(Force_Attack_Controller),
+        ["mission_prefab"] = typeof(Mission_Controller), ["route_prefab"] = typeof(Route_Controller), ["inventory_item_prefab"] = typeof(Inventory_Item_Controller),
+        ["auction_prefab"] = typeof(Auction_Item_Controller), ["message_prefab"] = typeof(Message_Controller), ["acquired_prefab"] = typeof(Acquired_Proprerty_Controller),
+        ["ransom_prefab"] = typeof(Ransom_Controller), ["medals_prefab"] = typeof(medals_controller), ["meaple_prefab"] = typeof(meaple_controller),
+        ["moviment_prefab"] = typeof(Moviment_controller), ["point_prefab"] = typeof(RectTransform), ["battle_list_prefab"] = typeof(Battle_Controller_General),
+        ["store_prefab"] = typeof(Store_Controller), ["store_item_prefab"] = typeof(Store_Item_Controller),
+    };
+
+    // Containers and labels that the code finds by name and that are no field of a controller.
+    static readonly string[] Named = { "p_background_liststore", "p_background_messages", "p_list", "p_list_ransom", "p_list_investment", "p_missions_content",
+        "p_contents_details", "p_content_armedforce", "p_balance_entrate", "p_balance_uscite", "p_emblem_family", "p_openroad", "s_route", "grp_medal_profile" };
+    static readonly string[] NamedTexts = { "t_description_industry", "t_investiment", "t_earn", "t_sum", "t_personal", "t_family", "t_base" };
+    static readonly string[] Industries = { "59", "874", "875", "876", "877", "878", "1200", "1201" };
+    public const int CityButtons = 12;
+
+    static Dictionary<string, object> shared;
+
+    static GameObject Make(string name, Transform parent, params Type[] components)
+    {
+        var g = new GameObject(name, components);
+        if (parent != null) g.transform.SetParent(parent);
+        return g;
+    }
+
+    public static void Build()
+    {
+        shared = new Dictionary<string, object>();
+        var controllers = Controllers.Select(t => Make(t.Name, null, t)).ToList();
+        var components = controllers.Select((g, i) => g.GetComponent(Controllers[i])).Append(controllers[1].AddComponent<Fortess_controller>()).ToList();
+        foreach (var io in new[] { "savedData.p4", "missionData.p4", "moviments.p4", "battleData.p4" }) Make(io, null, typeof(IOComponent));
+
+        var ui = Make("ui", null).transform;
+        var s_map = Make("s_map", Make("ui_map", ui).transform, typeof(ScrollRect));
+        var map = Make("map", s_map.transform);
+        s_map.GetComponent<ScrollRect>().content = map.GetComponent<RectTransform>();
+        for (int i = 1; i <= CityButtons; i++) Make("obj_" + GameController.Right("0000" + i, 4), map.transform, typeof(CityMap_Controller), typeof(Button));
+        shared["s_map"] = s_map; shared["map"] = map;
+
+        foreach (var n in Named) shared[n] = Make(n, ui);
+        foreach (var n in NamedTexts) Make(n, ui, typeof(Text));
+        Make("i_personal", ui, typeof(Image)); Make("i_family", ui, typeof(Image));
+        shared["p_background_details"] = Make("p_background_details", ui);
+        shared["p_background_auction"] = Make("p_background_auction", ui);
+        var grp_city = Make("grp_city", ui);
+        var grp_farm = Make("grp_farm", Make("p_farm", grp_city.transform).transform);
+        foreach (var id in Industries) Make("t_" + id, Make("i_" + id, grp_farm.transform, typeof(Image)).transform, typeof(Text));
+        shared["grp_city"] = grp_city;
+
+        var battle = controllers[5].GetComponent<Battle>();
+        foreach (var p in new[] { 14, 15, 16, 22, 23, 24, 25, 27 })
+            typeof(Battle).GetField("p" + p).SetValue(battle, Make("npc_" + p, battle.transform, typeof(Battle_Controller)).GetComponent<Battle_Controller>());
+        controllers[0].GetComponent<GameController>().infoPanelController = controllers[1].GetComponent<InfoPanelController>();
+
+        foreach (var c in components)
+            foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (f.GetValue(c) != null) continue;
+                if (Prefabs.TryGetValue(f.Name, out var t))
+                {
+                    var prefab = Engine.Prefab(f.Name);
+                    if (t != typeof(RectTransform)) prefab.AddComponent(t);
+                    f.SetValue(c, prefab);
+                }
+                else if (shared.TryGetValue(f.Name, out var o))
+                    f.SetValue(c, f.FieldType == typeof(GameObject) ? o : ((GameObject)o).GetComponent(f.FieldType) ?? ((GameObject)o).AddComponent(f.FieldType));
+            }
+    }
+
+    /// <summary>The save library's samples scene: its three sample scripts and the IO component file_01.</summary>
+    public static void BuildSamples()
+    {
+        Make("file_01", null, typeof(IOComponent));
+        foreach (var t in new[] { typeof(IOSample), typeof(GameData), typeof(UserInfo) }) Make(t.Name, null, t);
+    }
+}
