@@ -689,16 +689,16 @@ public class InfoPanelController : MonoBehaviour {
 		}
 	}
 	private void hidden_element(string element, string text) {
-		GameObject ui_industry = GameObject.Find("grp_city/p_farm/grp_farm/i_" + element);
-		Image industry = GameObject.Find("grp_city/p_farm/grp_farm/i_" + element).GetComponent<Image>();
+		GameObject ui_industry = GameObject.Find("grp_city/p_farm/grp_farm").transform.Find("i_" + element).gameObject;
+		Image industry = ui_industry.GetComponent<Image>();
 		industry.color = Color.black;
 		Text t_industry = industry.transform.Find("t_" + element).GetComponent<Text>();
 		t_industry.text = text;
 		ui_industry.gameObject.SetActive(false);
 	}
 	private void show_element(string element, int number) {
-		GameObject ui_industry = GameObject.Find("grp_city/p_farm/grp_farm/i_" + element);
-		Image industry = GameObject.Find("grp_city/p_farm/grp_farm/i_" + element).GetComponent<Image>();
+		GameObject ui_industry = GameObject.Find("grp_city/p_farm/grp_farm").transform.Find("i_" + element).gameObject;
+		Image industry = ui_industry.GetComponent<Image>();
 		industry.color = Color.white;
 		Text t_industry = industry.transform.Find("t_" + element).GetComponent<Text>();
 		t_industry.text = t_industry.text + ": " + number.ToString();

@@ -55,7 +55,7 @@ public static class Start
     }
 
     static GameObject Find(string name) =>
-        Engine.SceneObjects.Where(g => g.name == name).OrderBy(g => g.activeInHierarchy ? 0 : 1).FirstOrDefault()
+        Engine.SceneObjects.Where(g => g.name == name || g.transform.parent && g.transform.parent.name + "/" + g.name == name).OrderBy(g => g.activeInHierarchy ? 0 : 1).FirstOrDefault()
         ?? throw new ArgumentException("no object named " + name);
 
     /// <summary>Runs one player command (see README).</summary>
@@ -77,10 +77,13 @@ public static class Start
                     for (float t = float.Parse(w[1]); t > 0; t -= 0.1f) Engine.Frame(Math.Min(0.1f, t));
                     break;
                 default:
+                    // One argument takes the rest of the line; a method of several parameters takes one word each.
+                    var a = w.Length > 2 ? w[2].Split(' ') : new string[0];
                     var target = Find(w[0]).GetComponents<MonoBehaviour>()
-                        .Select(b => (b, m: b.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.Name == w[1] && m.GetParameters().Length == (w.Length > 2 ? 1 : 0))))
+                        .Select(b => (b, m: b.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.Name == w[1] && m.GetParameters().Length is var n && (n == Math.Min(a.Length, 1) || n == a.Length))))
                         .First(x => x.m != null);
-                    target.m.Invoke(target.b, w.Length > 2 ? new[] { Argument(w[2], target.m.GetParameters()[0].ParameterType) } : null);
+                    var ps = target.m.GetParameters();
+                    target.m.Invoke(target.b, ps.Length == 1 ? new[] { Argument(w[2], ps[0].ParameterType) } : ps.Select((p, i) => Argument(a[i], p.ParameterType)).ToArray());
                     break;
             }
         }

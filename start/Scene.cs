@@ -62,12 +62,52 @@ public static class MainScene
         var grp_city = Make("grp_city", ui);
         var grp_farm = Make("grp_farm", Make("p_farm", grp_city.transform).transform);
         foreach (var id in Industries) Make("t_" + id, Make("i_" + id, grp_farm.transform, typeof(Image)).transform, typeof(Text));
-        shared["grp_city"] = grp_city;
+        shared["grp_city"] = grp_city; shared["grp_fortress"] = Make("grp_fortress", controllers[1].transform);
+        foreach (var n in new[] { "farm", "forge", "tailors", "carpentry", "taverns", "ceramics", "alchemist", "armory" })
+        {   // the auction house's industry buttons: label, selection mark, count badge
+            var b = Make("b_" + n, controllers[2].transform, typeof(Button), typeof(Image));
+            Make("t_" + n, b.transform, typeof(Text)); Make("p_selected", b.transform, typeof(Image));
+            Make("t_n_" + n, Make("p_" + n, b.transform, typeof(Image)).transform, typeof(Text));
+            shared["b_" + n] = b;
+        }
 
         var battle = controllers[5].GetComponent<Battle>();
         foreach (var p in new[] { 14, 15, 16, 22, 23, 24, 25, 27 })
             typeof(Battle).GetField("p" + p).SetValue(battle, Make("npc_" + p, battle.transform, typeof(Battle_Controller)).GetComponent<Battle_Controller>());
+        battle.p_battle = battle.gameObject; // the battle panel is the object the Battle script sits on
         controllers[0].GetComponent<GameController>().infoPanelController = controllers[1].GetComponent<InfoPanelController>();
+        // Panels the scene keeps hidden until code shows them.
+        foreach (var (c, f) in new[] { (0, "p_confirm_quit"), (0, "p_loader"), (3, "p_battle_result"), (3, "ui_tips") })
+        {
+            var g = Make(f, controllers[c].transform);
+            components[c].GetType().GetField(f).SetValue(components[c], g);
+            g.SetActive(false);
+        }
+        // The map's zoom buttons; the tutorial's sections (hidden) with their texts, in its scroll view.
+        var zoom = Make("ZoomClass", s_map.transform.parent, typeof(ZoomClass)).GetComponent<ZoomClass>();
+        zoom.minScale = 0.5f; zoom.maxScale = 1.5f; zoom.map = map.AddComponent<Image>();
+        var tutorial = (Tutorial)components[8];
+        tutorial.p_tutorial = Make("p_tutorial", tutorial.transform);
+        tutorial.scrollview = Make("scrollview", tutorial.p_tutorial.transform, typeof(ScrollRect)).GetComponent<ScrollRect>();
+        foreach (var (n, f) in new[] { ("mappa", "maps"), ("famiglia", "family"), ("economia", "economy"), ("proprietà", "propriety"), ("battaglie", "war"), ("defence", "defence"), ("rank", "classified") })
+        {
+            var s = Make("content_" + n, tutorial.scrollview.transform);
+            foreach (var t in new[] { "title_" + f, "t_" + f }) typeof(Tutorial).GetField(t).SetValue(tutorial, Make(t, s.transform, typeof(Text)).GetComponent<Text>());
+            s.SetActive(false);
+            tutorial.old_content ??= (RectTransform)s.transform;
+        }
+        // The city description and photo panels stay on screen when the city panel hides itself: outside it, hidden, with their parts.
+        foreach (var (panel, parts) in new[] { ("p_info", "t_name t_description t_info_link p_image_1 i_photo_1 p_image_2 i_photo_2 b_www i_image_1 i_image_2 b_close_info"), ("ui_show_image", "i_igame_max") })
+        {
+            var p = Make(panel, ui);
+            typeof(InfoPanelController).GetField(panel).SetValue(components[1], p);
+            foreach (var n in parts.Split(' '))
+            {
+                var f = typeof(InfoPanelController).GetField(n); var g = Make(n, p.transform);
+                f.SetValue(components[1], f.FieldType == typeof(GameObject) ? g : g.AddComponent(f.FieldType));
+            }
+            p.SetActive(false);
+        }
 
         foreach (var c in components)
             foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
@@ -82,6 +122,21 @@ public static class MainScene
                 else if (shared.TryGetValue(f.Name, out var o))
                     f.SetValue(c, f.FieldType == typeof(GameObject) ? o : ((GameObject)o).GetComponent(f.FieldType) ?? ((GameObject)o).AddComponent(f.FieldType));
             }
+        foreach (var f in typeof(Player).GetFields().Where(f => f.FieldType == typeof(LevelObject)))
+        {   // the fortress panel's resource rows fo_<object id>
+            var row = Make(f.Name, controllers[2].transform, typeof(LevelObject)).GetComponent<LevelObject>();
+            row.object_id = int.Parse(f.Name.Substring(3));
+            f.SetValue(controllers[2].GetComponent<Player>(), row);
+        }
+        var auction = controllers[2].GetComponent<Player>().auction_prefab;
+        auction.GetComponent<Auction_Item_Controller>().b_sfondo = Make("b_sfondo", auction.transform, typeof(Image));
+        var mission = components.OfType<Missions>().First().mission_prefab.GetComponent<Mission_Controller>();
+        foreach (var n in new[] { "p_accepted", "panel_type02", "panel_type3" })
+        {   // a quest row's parts hidden until Init shows them; its accept button disabled until a check passes
+            var g = Make(n, mission.transform); g.SetActive(false); typeof(Mission_Controller).GetField(n).SetValue(mission, g);
+        }
+        mission.b_accept = Make("b_accept", mission.transform, typeof(Button), typeof(Image)).GetComponent<Button>();
+        mission.b_accept.interactable = false;
     }
 
     /// <summary>The save library's samples scene: its three sample scripts and the IO component file_01.</summary>

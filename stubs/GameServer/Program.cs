@@ -70,8 +70,8 @@ public static class GameServerHost
         else
         {
             byte[] data = File.ReadAllBytes(file);
-            // A reply may name a file of this server (the city photos): {server} stands for its address.
-            if (file.EndsWith(".json")) data = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(data).Replace("{server}", server));
+            // A reply may name a file of this server (the city photos): {server} stands for its address; {now} for the UTC time (a battle under way).
+            if (file.EndsWith(".json")) data = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(data).Replace("{server}", server).Replace("{now}", DateTime.UtcNow.ToString("s") + "Z"));
             c.Response.OutputStream.Write(data);
         }
         c.Response.Close();

@@ -109,6 +109,7 @@ namespace UnityEngine
                     var g = new GameObject(f.Name) { depth = b.go.depth + 1 };
                     g.transform.Link(b.transform);
                     object v = ft == typeof(GameObject) ? g : ft.IsInstanceOfType(g.transform) ? g.transform : g.Add(ft);
+                    if (v is UI.Button) g.Add(typeof(UI.Image)); // a UI Button comes with its Image, as in Unity
                     f.SetValue(b, v);
                     foreach (var c in Behaviours(g)) Wire(c);
                 }
