@@ -1178,11 +1178,11 @@ public class InfoPanelController : MonoBehaviour {
 					}
 					if(_item.object_id == 884  ) {
 						q884.text =_item.qta.ToString();
-						o884.interactable = true;
+						o884.interactable = load_interface.PlayerLogged.sabotagecount != 0;
 					}
 					if(_item.object_id == 885  ) {
 						q885.text =_item.qta.ToString();
-						o885.interactable = true;
+						o885.interactable = load_interface.PlayerLogged.sabotagecount != 0;
 					}
 				}
 			}

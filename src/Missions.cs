@@ -849,13 +849,14 @@ public class Missions : MonoBehaviour {
 		audioS.Play();
 		
 		//send db server update status player quest
+		int money = money_earned, reputation = reputation_earned; // ReloadCity zeroes the fields before the answer comes
 		StartCoroutine(send_update_reward((status) => 
 		                                  {
 			
 			if(status != 0 )
 			{
-				load_interface.PlayerInGameData.PlayeringameInformations.money 				= load_interface.PlayerInGameData.PlayeringameInformations.money + money_earned;
-				load_interface.PlayerInGameData.PlayeringameInformations.family_reputation 		= load_interface.PlayerInGameData.PlayeringameInformations.family_reputation + reputation_earned;
+				load_interface.PlayerInGameData.PlayeringameInformations.money 				= load_interface.PlayerInGameData.PlayeringameInformations.money + money;
+				load_interface.PlayerInGameData.PlayeringameInformations.family_reputation 		= load_interface.PlayerInGameData.PlayeringameInformations.family_reputation + reputation;
 				ShowPlayerMoney(load_interface.PlayerInGameData.PlayeringameInformations.money);
 				ShowPlayerReputation();
 			}

@@ -1638,7 +1638,7 @@ public class Player : Singleton<Player>
 
     public void Start_Update()
     {
-        InvokeRepeating("Update_Auction", 10.0f, 40.0f);
+        //X
     }
 
     public void End_Update()
@@ -1814,7 +1814,6 @@ public class Player : Singleton<Player>
         {
             if (status != 0)
             {
-                p_confirm_ransom.SetActive(false);
                 Open_Ransom();
                 Singleton<load_interface>.Instance.GetPlayerMoney(load_interface.PlayerLogged.player_id);
 
@@ -2033,7 +2032,7 @@ public class Player : Singleton<Player>
 
         nomedals.text = Singleton<DIC>.Instance.LMan.getString("nomedals");
         if (_playerMedals.medal.Count == 0)
-            nomedals.gameObject.SetActive(true);
+            //X
         else
             nomedals.gameObject.SetActive(false);
 
@@ -2413,7 +2412,7 @@ public class Player : Singleton<Player>
     {
         item_donation.object_id = object_id_resource;
         item_donation.player_id = load_interface.PlayerInGameData.PlayeringameInformations.player_id;
-        item_donation.qta = (int)s_qta.value;
+        //X
 
         StartCoroutine(Send_Donation((status) =>
         {

@@ -79,11 +79,14 @@ public static class Start
                 default:
                     // One argument takes the rest of the line; a method of several parameters takes one word each.
                     var a = w.Length > 2 ? w[2].Split(' ') : new string[0];
-                    var target = Find(w[0]).GetComponents<MonoBehaviour>()
+                    // A row of MainScene.Rows is made from its prefab first (its panel is not in the game).
+                    var made = MainScene.Rows.TryGetValue(w[0], out var row) ? UnityEngine.Object.Instantiate(row) : null;
+                    var target = (made ?? Find(w[0])).GetComponents<MonoBehaviour>()
                         .Select(b => (b, m: b.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.Name == w[1] && m.GetParameters().Length is var n && (n == Math.Min(a.Length, 1) || n == a.Length))))
                         .First(x => x.m != null);
                     var ps = target.m.GetParameters();
                     target.m.Invoke(target.b, ps.Length == 1 ? new[] { Argument(w[2], ps[0].ParameterType) } : ps.Select((p, i) => Argument(a[i], p.ParameterType)).ToArray());
+                    if (made != null) Console.WriteLine("  made " + made.name);
                     break;
             }
         }

@@ -32,6 +32,8 @@ public static class MainScene
     public const int CityButtons = 12;
 
     static Dictionary<string, object> shared;
+    // Rows whose panel is not in the first commit, by class: the start's command "<class> <Method> <JSON>" makes one from this prefab.
+    public static readonly Dictionary<string, GameObject> Rows = new Dictionary<string, GameObject>();
 
     static GameObject Make(string name, Transform parent, params Type[] components)
     {
@@ -77,7 +79,8 @@ public static class MainScene
         battle.p_battle = battle.gameObject; // the battle panel is the object the Battle script sits on
         controllers[0].GetComponent<GameController>().infoPanelController = controllers[1].GetComponent<InfoPanelController>();
         // Panels the scene keeps hidden until code shows them.
-        foreach (var (c, f) in new[] { (0, "p_confirm_quit"), (0, "p_loader"), (3, "p_battle_result"), (3, "ui_tips") })
+        foreach (var (c, f) in new[] { (0, "p_confirm_quit"), (0, "p_loader"), (3, "p_battle_result"), (3, "ui_tips"), (4, "p_reward"), (5, "p_confirm"),
+            (1, "p_investment"), (1, "p_confirm_plan"), (1, "ui_confirm_delete_investment"), (1, "p_sabotage"), (1, "p_confirm_base"), (1, "ui_spionage"), (1, "ui_confirm_change_base") })
         {
             var g = Make(f, controllers[c].transform);
             components[c].GetType().GetField(f).SetValue(components[c], g);
@@ -137,6 +140,11 @@ public static class MainScene
         }
         mission.b_accept = Make("b_accept", mission.transform, typeof(Button), typeof(Image)).GetComponent<Button>();
         mission.b_accept.interactable = false;
+        foreach (var t in new[] { typeof(Ability_Controller), typeof(Balance_Controller), typeof(ArmedForce_Controller), typeof(Step_Controller) })
+            (Rows[t.Name] = Engine.Prefab(t.Name)).AddComponent(t);
+        var player = (Player)components[2];
+        Rows[nameof(Acquired_Proprerty_Controller)] = player.acquired_prefab; Rows[nameof(Route_Controller)] = player.route_prefab;
+        Rows[nameof(meaple_controller)] = ((Robot)components[3]).meaple_prefab; Rows[nameof(Force_Attack_Controller)] = ((InfoPanelController)components[1]).attackPrefab;
     }
 
     /// <summary>The save library's samples scene: its three sample scripts and the IO component file_01.</summary>
