@@ -258,7 +258,7 @@ public class Auction_Item_Controller : MonoBehaviour
         }
         else
         {
-            your_bid = originalItem.bid_auction + Convert.ToInt32(originalItem.bid_auction * 0.0);
+            your_bid = originalItem.bid_auction + Convert.ToInt32(originalItem.bid_auction * 0.05);
         }
         StartCoroutine(put_bidAuction((int status) =>
         {

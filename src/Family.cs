@@ -184,7 +184,7 @@ public class Family : MonoBehaviour {
             {
                 load_interface.PlayerLogged.family_id = g_family_id;
                 load_interface.Instance.SaveData(load_interface.PlayerLogged);
-                //X
+                load_interface.Instance.login_ok();
             }
         }));
     }

@@ -106,7 +106,7 @@ public class Inventory_Item_Controller : MonoBehaviour
                        
                       int newvalue=load_interface.PlayerInGameData.PlayeringameInformations.money + money;
 
-                       //X
+                       load_interface.PlayerInGameData.PlayeringameInformations.money =  newvalue;
                   }
                   // The inventory is closed before the phase starts. Show_Inventory below still
                   // runs afterwards for every successful use.

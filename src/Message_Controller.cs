@@ -31,7 +31,7 @@ public class Message_Controller : MonoBehaviour
         // Every row gets the same name, so a lookup by name cannot tell rows apart.
         gameObject.name = "message_";
         var container = GameObject.Find("p_background_messages");
-        //X
+        gameObject.transform.SetParent(container.transform);
         gameObject.transform.position = new Vector3(gameObject.transform.position.x, gameObject.transform.position.y, 100);
         gameObject.transform.localScale = new Vector3(1, 1, 1);
         // Each row initialized later is moved above the earlier ones, so the last one initialized

@@ -1638,7 +1638,7 @@ public class Player : Singleton<Player>
 
     public void Start_Update()
     {
-        //X
+        InvokeRepeating("Update_Auction", 10.0f, 40.0f);
     }
 
     public void End_Update()
@@ -1814,6 +1814,7 @@ public class Player : Singleton<Player>
         {
             if (status != 0)
             {
+                p_confirm_ransom.SetActive(false);
                 Open_Ransom();
                 Singleton<load_interface>.Instance.GetPlayerMoney(load_interface.PlayerLogged.player_id);
 
@@ -2032,7 +2033,7 @@ public class Player : Singleton<Player>
 
         nomedals.text = Singleton<DIC>.Instance.LMan.getString("nomedals");
         if (_playerMedals.medal.Count == 0)
-            //X
+            nomedals.gameObject.SetActive(true);
         else
             nomedals.gameObject.SetActive(false);
 
@@ -2412,7 +2413,7 @@ public class Player : Singleton<Player>
     {
         item_donation.object_id = object_id_resource;
         item_donation.player_id = load_interface.PlayerInGameData.PlayeringameInformations.player_id;
-        //X
+        item_donation.qta = (int)s_qta.value;
 
         StartCoroutine(Send_Donation((status) =>
         {

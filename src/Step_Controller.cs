@@ -67,6 +67,6 @@ public class Step_Controller : MonoBehaviour {
 	}
 
 	public void half_price(Moviment_Step data, int flag){
-		var x = data.description_end + "\n" + string.Format("{0:00}:{1:00}:{2:00}", data.travel_total / 3600, (data.travel_total / 60) % 60, data.travel_total % 60);
+		t_name.text = data.description_end + "\n" + string.Format("{0:00}:{1:00}:{2:00}", data.travel_total / 3600, (data.travel_total / 60) % 60, data.travel_total % 60);
 	}
 }

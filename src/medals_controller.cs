@@ -22,7 +22,7 @@ public class medals_controller : MonoBehaviour
     public void Append()
     {
         GameObject grp = GameObject.Find("grp_medal_profile");
-        //X
+        gameObject.transform.SetParent(grp.transform);
         gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
     }
 }

@@ -75,8 +75,8 @@ public class AttackTradeQuestTests
         using var game = new Game();
         game.Run("obj_101 OnClick").Run("InfoPanelController Open_Confirm_Base").Run("slide p14/s_value 19");
         Assert.Equal("0", Game.Text("InfoPanelController/t_costmoneyreinforce")); // 19 x 12 < 240
-        game.Run("slide o894/s_value 12");
-        Assert.Equal("1", Game.Text("InfoPanelController/t_costmoneyreinforce")); // + 12 x 1
+        game.Run("slide o894/s_value 10").Run("slide o950/s_value 2");
+        Assert.Equal("1", Game.Text("InfoPanelController/t_costmoneyreinforce")); // + 12 items x 1
     }
 
     [Theory]
