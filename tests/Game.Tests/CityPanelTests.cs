@@ -65,10 +65,10 @@ public class CityPanelTests
         game.Run("obj_104 OnClick").Run("InfoPanelController open_sabotage").Run("InfoPanelController choose_sabotage 881");
         Assert.Contains("\"object_id\":881,\"player_id\":7,\"qta\":-1", Game.Sent("MoveList_Move_Stock"));
         Assert.True(Game.Get<CityMap_Controller>("obj_104").i_incendi.gameObject.activeSelf);
-        game.Run("obj_105 OnClick").Run("InfoPanelController open_sabotage").Run("InfoPanelController choose_sabotage 884").Run("wait 11");
-        Assert.Contains("\"city_id\":105,\"type\":5", Game.Sent("City_ChangeEnvironment"));
+        game.Run("obj_110 OnClick").Run("InfoPanelController open_sabotage").Run("InfoPanelController choose_sabotage 884").Run("wait 11");
+        Assert.Contains("\"city_id\":110,\"type\":5", Game.Sent("City_ChangeEnvironment"));
         Assert.Contains("\"sabotagecount\":2", Game.SavedFile("savedData.p4"));
-        Assert.Equal(0, Game.Get<CityMap_Controller>("obj_105").original_data.propertyplayer_id);
+        Assert.Equal(0, Game.Get<CityMap_Controller>("obj_110").original_data.propertyplayer_id);
     }
 
     [Fact]
