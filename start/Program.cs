@@ -121,7 +121,7 @@ public class Screen
             var now = (g.activeSelf, g.activeInHierarchy ? g.GetComponent<Text>()?.text : was.text, g.GetComponent<Button>()?.interactable, g.transform.localPosition);
             var name = g.transform.parent ? g.transform.parent.name + "/" + g.name : g.name;
             if (known ? now.activeSelf != was.self : !now.activeSelf) lines.Add($"  {name} {(now.activeSelf ? "shown" : "hidden")}");
-            if (now.Item2 != was.text && g.activeInHierarchy && (known || now.Item2 != "")) lines.Add($"  {name}: {now.Item2}");
+            if ((now.Item2 ?? "") != (was.text ?? "") && g.activeInHierarchy) lines.Add($"  {name}: {now.Item2}");
             if (known && now.Item3 != was.interactable) lines.Add($"  {name} {(now.Item3 == true ? "enabled" : "disabled")}");
             if (known && !now.Item4.Equals(was.position)) lines.Add($"  {name} moved to {now.Item4}");
             seen[g] = now;
