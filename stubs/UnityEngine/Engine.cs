@@ -230,23 +230,31 @@ namespace UnityEngine
                     {
                         var v = f.GetValue(c);
                         if (v is UnityEventBase ev) f.SetValue(c, ev.Copy());
-                        else if (v is Object r) { if (map.TryGetValue(r, out var n)) f.SetValue(c, n); }
-                        else if (v is IList l && l.Cast<object>().Any(x => x != null && map.ContainsKey(x)))
-                        {
-                            var nl = v is Array a ? (IList)a.Clone() : (IList)Activator.CreateInstance(v.GetType());
-                            for (int i = 0; i < l.Count; i++)
-                            {
-                                var x = l[i] != null && map.TryGetValue(l[i], out var y) ? y : l[i];
-                                if (nl is Array) nl[i] = x; else nl.Add(x);
-                            }
-                            f.SetValue(c, nl);
-                        }
+                        else if (v is Object || v is IList || Serialized(f)) f.SetValue(c, Copy(v, map));
                     }
             root.transform.Link(parent);
             if (pos != null) root.transform.position = pos.Value;
             if (rot != null) root.transform.rotation = rot.Value;
             Ready(root);
             return (T)map[o];
+        }
+        static bool Serialized(FieldInfo f) => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized;
+        // As Unity's serializer: each clone gets its own copy of a list, an array or a [Serializable] class; Objects in it point at the clone's.
+        static object Copy(object v, Dictionary<object, object> map)
+        {
+            if (v is Object r) return map.TryGetValue(r, out var n) ? n : r;
+            if (v is IList l)
+            {
+                var nl = v is Array a ? (IList)a.Clone() : (IList)Activator.CreateInstance(v.GetType());
+                for (int i = 0; i < l.Count; i++)
+                    if (nl is Array) nl[i] = Copy(l[i], map); else nl.Add(Copy(l[i], map));
+                return nl;
+            }
+            if (v == null || v is string || v.GetType().IsValueType || !v.GetType().IsSerializable) return v;
+            var k = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
+            foreach (var f in v.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(Serialized))
+                f.SetValue(k, Copy(f.GetValue(k), map));
+            return k;
         }
         static GameObject CloneTree(GameObject s, Dictionary<object, object> map)
         {

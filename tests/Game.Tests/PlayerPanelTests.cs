@@ -26,8 +26,8 @@ public class PlayerPanelTests
     {
         using var game = Run(new Game(), "Player Show_Inventory 0");
         Assert.Equal(("14", "Flour"), (Game.Text("t_qta_consumable"), Game.Text("object_item_1050/t_description")));
-        Run(game, "Player Show_Inventory_store|object_item_982 UseItem");
-        Assert.Contains("\"object_id\":982,\"player_id\":7,\"qta\":1", Game.Sent("UseList_Move_Stock"));
+        Run(game, "object_item_1050 UseItem|Player Show_Inventory_store|object_item_982 UseItem");
+        Assert.Equal("{\"listStock\":[{\"city_id\":0,\"store_id\":0,\"object_id\":982,\"player_id\":7,\"qta\":1,\"buy_price\":0,\"sell_price\":0}]}", Game.Sent("UseList_Move_Stock"));
         Assert.Equal(745000, load_interface.PlayerInGameData.PlayeringameInformations.money);
         Run(game, "object_item_1060 UseItem|type t_code GIFT7|Player Object_Redeem");
         Assert.Equal("Borsieri", Game.Text("family_24/t_description"));
