@@ -76,16 +76,21 @@ public static class MainScene
         var battle = controllers[5].GetComponent<Battle>();
         foreach (var p in new[] { 14, 15, 16, 22, 23, 24, 25, 27 })
             typeof(Battle).GetField("p" + p).SetValue(battle, Make("npc_" + p, battle.transform, typeof(Battle_Controller)).GetComponent<Battle_Controller>());
-        battle.p_battle = battle.gameObject; // the battle panel is the object the Battle script sits on
+        // The battle and city store panels are the objects their scripts sit on; the scene keeps them hidden until code shows them.
+        shared["p_battle"] = controllers[5]; shared["p_city"] = controllers[7];
+        controllers[5].SetActive(false); controllers[7].SetActive(false);
         controllers[0].GetComponent<GameController>().infoPanelController = controllers[1].GetComponent<InfoPanelController>();
         // Panels the scene keeps hidden until code shows them.
         foreach (var (c, f) in new[] { (0, "p_confirm_quit"), (0, "p_loader"), (3, "p_battle_result"), (3, "ui_tips"), (4, "p_reward"), (5, "p_confirm"),
-            (1, "p_investment"), (1, "p_confirm_plan"), (1, "ui_confirm_delete_investment"), (1, "p_sabotage"), (1, "p_confirm_base"), (1, "ui_spionage"), (1, "ui_confirm_change_base") })
+            (1, "p_investment"), (1, "p_confirm_plan"), (1, "ui_confirm_delete_investment"), (1, "p_sabotage"), (1, "p_confirm_base"), (1, "ui_spionage"), (1, "ui_confirm_change_base"),
+            (6, "ui_family"), (2, "p_message"), (2, "p_message_body"), (2, "p_message_body_read"), (2, "p_message_spy_army"), (2, "p_message_spy_commercial"), (2, "p_confirm_ransom"), (2, "grp_resource"), (2, "p_confirm_resource"), (3, "UI_messages_panel") })
         {
             var g = Make(f, controllers[c].transform);
             components[c].GetType().GetField(f).SetValue(components[c], g);
             g.SetActive(false);
         }
+        var player = (Player)components[2];
+        player.p_message_details = Make("p_message_details", player.p_message.transform); // the message list's part of the message panel
         // The map's zoom buttons; the tutorial's sections (hidden) with their texts, in its scroll view.
         var zoom = Make("ZoomClass", s_map.transform.parent, typeof(ZoomClass)).GetComponent<ZoomClass>();
         zoom.minScale = 0.5f; zoom.maxScale = 1.5f; zoom.map = map.AddComponent<Image>();
@@ -142,7 +147,6 @@ public static class MainScene
         mission.b_accept.interactable = false;
         foreach (var t in new[] { typeof(Ability_Controller), typeof(Balance_Controller), typeof(ArmedForce_Controller), typeof(Step_Controller) })
             (Rows[t.Name] = Engine.Prefab(t.Name)).AddComponent(t);
-        var player = (Player)components[2];
         Rows[nameof(Acquired_Proprerty_Controller)] = player.acquired_prefab; Rows[nameof(Route_Controller)] = player.route_prefab;
         Rows[nameof(meaple_controller)] = ((Robot)components[3]).meaple_prefab; Rows[nameof(Force_Attack_Controller)] = ((InfoPanelController)components[1]).attackPrefab;
     }

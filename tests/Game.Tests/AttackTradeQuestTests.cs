@@ -37,6 +37,9 @@ public class AttackTradeQuestTests
         Assert.Contains("\"store_id\":1054,\"object_id\":894,\"player_id\":7,\"qta\":-2", Game.Sent("MoveList_Move_Stock"));
         Assert.Equal("8", Game.Text("object_item_894/t_stock"));
         Assert.Equal("2", Game.Text("load_interface/t_number_inventory"));
+        game.Run("cityController Close").Run("obj_102 OnClick").Run("InfoPanelController Enter").Run("store_1054 SelectStore")
+            .Run("object_item_894 addQta").Run("cityController Store_Moviment_Item");
+        Assert.Contains("\"city_id\":102,\"store_id\":1054,\"object_id\":894", Game.Sent("MoveList_Move_Stock")); // the store panel opens again
     }
 
     [Fact]

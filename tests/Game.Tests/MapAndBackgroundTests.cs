@@ -85,6 +85,9 @@ public class MapAndBackgroundTests
         Assert.Equal("Pietrabianca", Game.Text(uid + "/name"));
         Assert.DoesNotContain(old, Game.SavedFile("moviments.p4"));
         game.Run("wait 12");
+        Assert.False(Game.Obj("ui_family").activeSelf);
+        game.Run("Player Show_Inventory 0").Run("Player Close"); // the unread-messages badge stays
+        Assert.True(Game.Obj("UI_messages_panel").activeSelf);
         Assert.Equal("1", Game.Text("t_number_messages"));
         Assert.Equal("Rocca Alta", Game.Text("gen_7c1e0d4a-0001-4b7e-9a10-000000000001/t_city"));
         Assert.Equal(DIC.Instance.LMan.getString("show_mission_tips"), Game.Text("t_text_tips"));
