@@ -49,19 +49,35 @@ public class load_interface : Singleton<load_interface>
         }));
     }
 
+    bool mapCreated;
+
     /// <summary>
-    /// Shows the player's money and points, then loads the map as Robot.update_world does and
-    /// builds it.
+    /// After the family wizard saved a new family, reloads the player's in-game data first. Shows the
+    /// player's money and points, then, the first time only, loads the map as Robot.update_world
+    /// does and builds it; in a running game the built map stays.
     /// </summary>
     public void login_ok()
+    {
+        if (PlayerInGameData.PlayeringameInformations.family_id != PlayerLogged.family_id)
+            StartCoroutine(GetPlayerInGame((status) => ShowGame()));
+        else
+            ShowGame();
+    }
+
+    void ShowGame()
     {
         ShowPlayerMoney(PlayerInGameData.PlayeringameInformations.money);
         Missions.Instance().ShowPlayerReputation();
         t_point.text = Singleton<DIC>.Instance.LMan.getString("t_description_rank_points") + " " + PlayerInGameData.PlayeringameInformations.family_reputation.ToString("n0").Replace(",", ".");
+        if (mapCreated)
+            return;
         StartCoroutine(GetMap((status) =>
         {
             if (status != 0)
+            {
+                mapCreated = true;
                 GameController.Instance.MapCreate(mapData);
+            }
         }));
     }
 

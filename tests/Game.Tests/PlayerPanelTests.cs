@@ -81,16 +81,27 @@ public class PlayerPanelTests
     [Fact]
     public void J26_family_wizard_for_a_player_without_family()
     {
-        using var game = Run(new Game(change: d => File.WriteAllText(Path.Combine(d, "Get_PlayerInGame.json"),
-            File.ReadAllText(Path.Combine(d, "Get_PlayerInGame.json")).Replace("\"family_id\":23", "\"family_id\":0"))), "emblem_e07 Select|family_24 Select");
-        Assert.Null(Game.Sent("InMapElement_2"));
-        Assert.False(Game.Get<Button>("btn_save_ui").interactable);
-        game.Run("type i_field_name Ginevra");
-        Assert.True(Game.Get<Button>("btn_save_ui").interactable);
-        game.Run("Family SaveFamily");
-        Assert.Contains("\"family_id\":24,\"city_id\":105,\"player_emblem\":\"e07\",\"player_name\":\"Ginevra\"", Game.Sent("FamilySave"));
-        Assert.Contains("\"family_id\":24", Game.SavedFile("savedData.p4"));
-        Assert.Equal("Valdoro", Game.Text("obj_101/t_nome"));
+        string data = null;
+        string PlayerInGame(string from, string to) => File.ReadAllText(Path.Combine(data, "Get_PlayerInGame.json")).Replace(from, to);
+        using (var game = Run(new Game(change: d => { data = d; File.WriteAllText(Path.Combine(d, "Get_PlayerInGame.json"), PlayerInGame("\"family_id\":23", "\"family_id\":0")); }),
+            "emblem_e07 Select|family_24 Select"))
+        {
+            Assert.Null(Game.Sent("InMapElement_2"));
+            Assert.False(Game.Get<Button>("btn_save_ui").interactable);
+            game.Run("type i_field_name Ginevra");
+            Assert.True(Game.Get<Button>("btn_save_ui").interactable);
+            // the server saves the new family and its home city
+            File.WriteAllText(Path.Combine(data, "Get_PlayerInGame.json"), PlayerInGame("\"family_id\":0", "\"family_id\":24")
+                .Replace("\"city_id\":101,\"city_name\":\"Valdoro\",\"city_x\":2", "\"city_id\":105,\"city_name\":\"San Vito\",\"city_x\":8"));
+            game.Run("Family SaveFamily");
+            Assert.Contains("\"family_id\":24,\"city_id\":105,\"player_emblem\":\"e07\",\"player_name\":\"Ginevra\"", Game.Sent("FamilySave"));
+            Assert.Contains("\"city_id\":105,\"city_name\":\"San Vito\",\"city_x\":8,\"city_y\":2,\"family_id\":24", Game.SavedFile("savedData.p4"));
+            Assert.Equal("Valdoro", Game.Text("obj_101/t_nome"));
+        }
+        // From item 1060 in a running game: the map built at the start stays.
+        using var running = Run(new Game(), "Player Show_Inventory 0|Player Show_Inventory_store|object_item_1060 UseItem|emblem_e07 Select|family_24 Select|type i_field_name Ginevra|Family SaveFamily");
+        Assert.NotNull(Game.Sent("FamilySave"));
+        Assert.Equal(1, Asked("InMapElement_2"));
     }
 
     [Fact]
