@@ -591,7 +591,7 @@ public class Battle : MonoBehaviour
                 option5.Check(listItem, Singleton<DIC>.Instance.LMan.getString("obj_957"), 5, original_data.point);
                 option6.Check(listItem, Singleton<DIC>.Instance.LMan.getString("obj_894"), 6, original_data.point);
                 option7.Check(listItem, Singleton<DIC>.Instance.LMan.getString("obj_950"), 7, original_data.point);
-                option8.Check(listItem, Singleton<DIC>.Instance.LMan.getString("obj_959"), 8, original_data.point);
+                option8.Check(listItem, Singleton<DIC>.Instance.LMan.getString("obj_939"), 8, original_data.point);
                 option9.Check(listItem, Singleton<DIC>.Instance.LMan.getString("obj_917"), 9, original_data.point);
                 option10.Check(listItem, Singleton<DIC>.Instance.LMan.getString("obj_928"), 10, original_data.point);
             }
@@ -857,7 +857,7 @@ public class Battle : MonoBehaviour
         }
         else
         {
-            b_start.interactable = true;
+            b_start.interactable = victory_value > 0m;
             t_gold.color = Color.white;
             t_silver.color = Color.white;
             t_bronze.color = Color.white;
@@ -1073,11 +1073,11 @@ public class Battle : MonoBehaviour
         _request.obj_959 = ((n_opt3 == 1) ? 1 : 0);
         _request.obj_958 = ((n_opt4 == 1) ? 1 : 0);
         _request.obj_957 = ((n_opt5 == 1) ? 1 : 0);
-        _request.obj_939 = ((n_opt6 == 1) ? 1 : 0);
-        _request.obj_894 = ((n_opt7 == 1) ? 1 : 0);
-        _request.obj_928 = ((n_opt8 == 1) ? 1 : 0);
-        _request.obj_950 = ((n_opt9 == 1) ? 1 : 0);
-        _request.obj_917 = ((n_opt10 == 1) ? 1 : 0);
+        _request.obj_894 = ((n_opt6 == 1) ? 1 : 0);
+        _request.obj_950 = ((n_opt7 == 1) ? 1 : 0);
+        _request.obj_939 = ((n_opt8 == 1) ? 1 : 0);
+        _request.obj_917 = ((n_opt9 == 1) ? 1 : 0);
+        _request.obj_928 = ((n_opt10 == 1) ? 1 : 0);
         if (GameObject.Find("npc_14") != null)
         {
             Battle_Controller component = GameObject.Find("npc_14").GetComponent<Battle_Controller>();

@@ -131,9 +131,6 @@ public class Battle_Controller : MonoBehaviour {
 		s_value.minValue = 0;
 		s_value.maxValue = quantity;
 
-		// Set after maxValue, otherwise the slider would clamp it to the old range.
-		s_value.value = reinforce;
-
 		string image = DIC.Instance.LMan.getString("rprofession_id_"+data.profession_id);
 		i_force.sprite = Resources.Load<Sprite>(image);
 
@@ -159,6 +156,10 @@ public class Battle_Controller : MonoBehaviour {
 		
 		_id = data.profession_id;
 		_type = "p";
+
+		// Set last: after maxValue, otherwise the slider would clamp it to the old range, and after
+		// the listener and the row's id, so _qta and _cost hold the amount already in the city.
+		s_value.value = reinforce;
 	}
 
 	// Text fast update
@@ -205,8 +206,6 @@ public class Battle_Controller : MonoBehaviour {
 		// data.qta alone.
 		s_value.maxValue = data.qta + reinforce;
 
-		s_value.value = reinforce;
-
 		if (reinforce > 0) {
 			i_field.text = reinforce.ToString();
 		}
@@ -223,6 +222,7 @@ public class Battle_Controller : MonoBehaviour {
 		
 		_id = data.object_id;
 		_type = "o";
+		s_value.value = reinforce; // set last, as in FastInit
 	}
 
 	// Show object

@@ -323,7 +323,7 @@ public class InfoPanelController : MonoBehaviour {
 				b_info.gameObject.SetActive(false);
 				b_quest.gameObject.SetActive(false);
 				b_investment.gameObject.SetActive(false);
-				b_enter.gameObject.SetActive(false);
+				b_changehome.gameObject.SetActive(false);
 				b_conquest.gameObject.SetActive(false);
 			} else {
 				check_info();
@@ -384,11 +384,11 @@ public class InfoPanelController : MonoBehaviour {
 			}
 			if(this.data_original.sommossa == 1) {
 				_request.type = 2;
-				_request.money = 720;
+				_request.money = 1200;
 			}
 			if(this.data_original.peste == 1) {
 				_request.type = 3;
-				_request.money = 720;
+				_request.money = 2400;
 			}
 		}
 		if(type == 1) {
@@ -1296,11 +1296,12 @@ public class InfoPanelController : MonoBehaviour {
 				s928.simple();
 				s917.simple();
 				GetDefenceForce(data_original.point);
+				// The rows start from the garrison's amounts, so they are made once those are in.
+				get_player_force2();
+				get_player_inventory();
 			}
 		}));
 		StopCoroutine("GetDefenceInCity");
-		get_player_force2();
-		get_player_inventory();
 		t_reinforce_description.text = Singleton<DIC>.Instance.LMan.getString("t_reinforce_description");
 		t_reinforce_incity.text = Singleton<DIC>.Instance.LMan.getString("t_reinforce_guarnigione_descrizione");
 		t_reinforce_tocity.text = Singleton<DIC>.Instance.LMan.getString("t_reinforce_force_descrizione");

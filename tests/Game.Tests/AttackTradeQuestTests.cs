@@ -17,10 +17,14 @@ public class AttackTradeQuestTests
     public void J16_attack_sends_the_battle_saves_it_and_starts_the_march()
     {
         using var game = new Game();
-        game.Run("obj_104 OnClick").Run("InfoPanelController Conquest").Run("slide npc_14/s_value 100").Run("click option1/b_option")
+        game.Run("obj_104 OnClick").Run("InfoPanelController Conquest").Run("slide npc_14/s_value 100").Run("slide npc_14/s_value 0");
+        Assert.False(Game.Get<Button>("b_start").interactable); // no troops: no chance of victory
+        Assert.Equal(DIC.Instance.LMan.getString("obj_939"), Game.Text("option8/t_option"));
+        game.Run("slide npc_14/s_value 100").Run("click option1/b_option").Run("click option6/b_option").Run("click option7/b_option")
             .Run("Battle get_confirm").Run("Battle confirm_yes");
         var sent = Game.Sent("Battle_System");
         Assert.Contains("\"costo\":1800,\"duration\":510", sent); // 100 archers x 12 x 1.5 (horses); (4200 steps + 6000) x 0.5 / 10 (family rank 2)
+        Assert.Contains("\"obj_939\":0,\"obj_894\":1,\"obj_928\":0,\"obj_950\":1,\"obj_917\":0", sent); // options 6 and 7: swords and pikes
         Assert.Contains("\"p_14\":100", sent);
         var uid = (string)JObject.Parse(sent)["battle_uid"];
         Assert.Contains(uid, Game.SavedFile("battleData.p4"));
@@ -76,10 +80,10 @@ public class AttackTradeQuestTests
     public void Garrison_row_costs_troops_and_items()
     {
         using var game = new Game();
-        game.Run("obj_101 OnClick").Run("InfoPanelController Open_Confirm_Base").Run("slide p14/s_value 19");
-        Assert.Equal("0", Game.Text("InfoPanelController/t_costmoneyreinforce")); // 19 x 12 < 240
+        game.Run("obj_101 OnClick").Run("InfoPanelController Open_Confirm_Base").Run("slide p14/s_value 32");
+        Assert.Equal("3", Game.Text("InfoPanelController/t_costmoneyreinforce")); // (32 x 12 + 568 of the garrison's other rows) / 240
         game.Run("slide o894/s_value 10").Run("slide o950/s_value 2");
-        Assert.Equal("1", Game.Text("InfoPanelController/t_costmoneyreinforce")); // + 12 items x 1
+        Assert.Equal("4", Game.Text("InfoPanelController/t_costmoneyreinforce")); // + 10 items x 1
     }
 
     [Theory]

@@ -24,13 +24,19 @@ public class CityPanelTests
         Assert.Equal("This is your family's fortress.", Game.Text("t_note"));
     }
 
-    [Fact]
-    public void J9_repair_puts_out_the_fire()
+    [Theory]
+    [InlineData("incendio", "3", 1, 720, "a_flame")] // 3 gold
+    [InlineData("sommossa", "5", 2, 1200, "i_sommossa")]
+    [InlineData("peste", "10", 3, 2400, "i_peste")]
+    public void J9_repair_a_disaster_pays_its_price(string disaster, string gold, int type, int money, string icon)
     {
-        using var game = new Game();
-        game.Run("obj_102 OnClick").Run("InfoPanelController Open_Confirm").Run("InfoPanelController Ok_Confirm");
-        Assert.Contains("\"city_id\":102,\"type\":1,\"money\":720", Game.Sent("City_ChangeEnvironment"));
-        Assert.False(Game.Get<CityMap_Controller>("obj_102").a_flame.gameObject.activeSelf);
+        using var game = new Game(change: d => File.WriteAllText(Path.Combine(d, "InMapElement_2.json"),
+            File.ReadAllText(Path.Combine(d, "InMapElement_2.json")).Replace("\"incendio\":1", "\"" + disaster + "\":1")));
+        game.Run("obj_102 OnClick").Run("InfoPanelController Open_Confirm");
+        Assert.Equal(gold, Game.Text("InfoPanelController/t_gold"));
+        game.Run("InfoPanelController Ok_Confirm");
+        Assert.Contains($"\"city_id\":102,\"type\":{type},\"money\":{money}", Game.Sent("City_ChangeEnvironment"));
+        Assert.False(Game.Obj("obj_102").transform.Find(icon).gameObject.activeSelf);
         Assert.False(Game.Obj("InfoPanelController").activeSelf);
     }
 
@@ -87,7 +93,8 @@ public class CityPanelTests
     {
         using var game = new Game();
         game.Run("obj_101 OnClick").Run("InfoPanelController Open_Confirm_Base").Run("slide p14/s_value 50").Run("InfoPanelController send_reinforcement");
-        Assert.Contains(GameServerHost.Received, r => r.Endpoint == "PutForce_Reinforcement" && r.Request.Contains("\"mode\":1,\"player_id\":7,\"city_id\":101,\"p14\":50"));
+        // an untouched row sends the amount already in the city
+        Assert.Contains(GameServerHost.Received, r => r.Endpoint == "PutForce_Reinforcement" && r.Request.Contains("\"mode\":1,\"player_id\":7,\"city_id\":101,\"p14\":50") && r.Request.Contains("\"p16\":10,") && r.Request.Contains("\"o894\":2,"));
         Assert.Contains("Archers (<b>420</b>)", Game.Text("p14/t_description"));
     }
 
@@ -108,12 +115,14 @@ public class CityPanelTests
         game.Run("obj_103 OnClick").Run("InfoPanelController open_confirm_change_base").Run("InfoPanelController ok_confirm_change_base");
         Assert.Contains("\"city_id\":103,\"city_name\":\"Pietrabianca\",\"city_x\":3,\"city_y\":4", Game.SavedFile("savedData.p4"));
         Assert.Equal("Pietrabianca", Game.Text("t_base"));
+        game.Run("obj_101 OnClick").Run("fortress_112 OnClick");
+        Assert.False(Panel.b_changehome.gameObject.activeSelf); // no "move home here" on the fortress
     }
 
-    // Cost = sum of row costs / 240; reputation: personal 3 + cost/60, family 1 + cost/120.
+    // Cost = sum of row costs (568 of the garrison's rows left as they are) / 240; reputation: personal 3 + cost/60, family 1 + cost/120.
     [Theory]
-    [InlineData("p14:50", "2", "3", "1")]
-    [InlineData("p14:400 p15:600 p22:300", "60", "4", "1")]
+    [InlineData("p14:50", "4", "3", "1")]
+    [InlineData("p14:400 p15:600 p22:300", "62", "4", "1")]
     [InlineData("p14:400 p23:250 p15:600 p24:250 p16:180 p25:120 p22:300 p27:80", "133", "5", "2")]
     public void Reinforcement_cost_and_earnings(string slides, string cost, string personal, string family)
     {
