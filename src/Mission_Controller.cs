@@ -239,7 +239,7 @@ public class Mission_Controller : MonoBehaviour
 			t_name_target.gameObject.SetActive(false);
 			t_description_mission.text =  Singleton<DIC>.Instance.LMan.getString ("t_quest_1_0");
 			t_description_force.gameObject.SetActive(false);
-			b_accept.interactable = true;
+			b_accept.interactable = timer >= 0; // a quest whose time is past stays disabled
 		}
 
 		if(_data.type_id == 2 ){
@@ -269,7 +269,7 @@ public class Mission_Controller : MonoBehaviour
 			if( _data.target.pericolosity >= 3) { i3.sprite = Resources.Load<Sprite>("image/stella_rossa"); }
 			if( _data.target.pericolosity >= 4) { i4.sprite = Resources.Load<Sprite>("image/stella_rossa"); }
 			if( _data.target.pericolosity == 5 ) { i5.sprite = Resources.Load<Sprite>("image/stella_rossa"); }
-			b_accept.interactable = true;
+			b_accept.interactable = timer >= 0;
 		}
 
 		if(_data.type_id == 5){
@@ -367,7 +367,7 @@ public class Mission_Controller : MonoBehaviour
 				// Accepting needs every row to pass. With an empty ForceType, 0 equals 0 and the
 				// button is enabled without any check.
 				if(state == _data.ForceType.Count){
-					b_accept.interactable = true;
+					b_accept.interactable = timer >= 0;
 				}
 			}
 		} ));
@@ -515,7 +515,7 @@ public class Mission_Controller : MonoBehaviour
 				// max counts the rows shown, so the button turns on only when every shown resource
 				// passes.
 				if(state == max){
-					b_accept.interactable = true;
+					b_accept.interactable = timer >= 0;
 				}
 			}
 		} ));

@@ -2259,10 +2259,7 @@ public class Player : Singleton<Player>
 
 
 
-
-        }));
-        StopCoroutine("get_fotresslevel");
-
+        // The donations are shown once the levels are in: show_doned must run after show.
         StartCoroutine(get_fotressdonation((start) =>
         {
             fo_888.show_doned(_fortressdonations.objects.Find(s => s.object_id == 888).qta);
@@ -2283,6 +2280,8 @@ public class Player : Singleton<Player>
             fo_1053.show_doned(_fortressdonations.objects.Find(s => s.object_id == 1053).qta);
         }));
         StopCoroutine("get_fotressdonation");
+        }));
+        StopCoroutine("get_fotresslevel");
 
     }
 

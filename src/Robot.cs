@@ -413,9 +413,10 @@ public class Robot : MonoBehaviour
 						battleShortList.BattleShortList.Add (_battle);
 					}
 				}
-				// The buttons are set before the panel is drawn. Result_Show uses idx as it stands
-				// and does not reset it.
+				// A new set of results is shown from the first one; the buttons are set before the
+				// panel is drawn.
 				if (battleShortList.BattleShortList.Count > 0) {
+					idx = 0;
 					Result_Check ();
 					Result_Show ();
 				}

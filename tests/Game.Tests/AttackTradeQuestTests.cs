@@ -9,7 +9,7 @@ public class AttackTradeQuestTests
     // The device's quest file, written into the fresh save folder before the game starts.
     static Game WithQuests(params string[] quests) => new Game(change: _ =>
         File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("SAVE_DIR"), "missionData.p4"), "{\"City\":[" + string.Join(",", quests) + "]}"));
-    static string Quest(string uid, int city, int type, int accepted, int minutes, string needs = "") =>
+    static string Quest(string uid, int city, int type, int accepted, double minutes, string needs = "") =>
         $"{{\"mission_uid\":\"{uid}\",\"city_id\":{city},\"type_id\":{type},\"accepted\":{accepted},\"state\":1,\"face\":\"07\",\"reward_money\":300,\"reputation_family\":3,\"obj_sabotage\":2,\"end_start\":\"{DateTime.Now.AddMinutes(minutes):o}\"{needs}}}";
     static string Coins(string row) => Game.Text(row + "/t_gold") + " " + Game.Text(row + "/t_silver") + " " + Game.Text(row + "/t_bronze");
 
@@ -49,8 +49,16 @@ public class AttackTradeQuestTests
     [Fact]
     public void J18_finished_quest_pays_and_a_new_one_is_accepted()
     {
-        using var game = WithQuests(Quest("quest-done", 110, 1, 1, -1), Quest("quest-new", 111, 0, 0, 5, ",\"ForceType\":[{\"profession_id\":14,\"qta\":50}]"));
+        var late = DateTime.Now.AddSeconds(5); // two quests still open at the start, whose time then runs out
+        using var game = WithQuests(Quest("quest-done", 110, 1, 1, -1), Quest("quest-new", 111, 0, 0, 5, ",\"ForceType\":[{\"profession_id\":14,\"qta\":50}]"),
+            Quest("quest-late", 109, 1, 0, 5 / 60.0), Quest("quest-late-troops", 108, 0, 0, 5 / 60.0, ",\"ForceType\":[{\"profession_id\":14,\"qta\":50}]"));
         Assert.Contains("\"money\":300", Game.Sent("Update_PlayerRewards"));
+        System.Threading.Thread.Sleep(late.AddSeconds(1) - DateTime.Now);
+        foreach (var city in new[] { 109, 108 })
+        {
+            game.Run($"obj_{city} OnClick").Run("InfoPanelController Quest");
+            Assert.False(Game.Get<Button>("b_accept").interactable);
+        }
         Assert.Equal("105", Game.Text("Missions/t_gold")); // 25000 + 300
         game.Run("obj_111 OnClick").Run("InfoPanelController Quest").Run("mission_111 accept_mission");
         var quest = JObject.Parse(Game.SavedFile("missionData.p4"))["City"][0];

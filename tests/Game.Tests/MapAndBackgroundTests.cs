@@ -101,6 +101,7 @@ public class MapAndBackgroundTests
         File.WriteAllText(map, File.ReadAllText(map).Replace("\"population\":26000", "\"population\":27000"));
         game.Run("wait 170");
         Assert.EndsWith(" 27.000", Game.Text("obj_104/t_population"));
+        Assert.Contains("San Vito", Game.Text("t_conquest")); // the next poll's results start from the first one
     }
 
     [Fact]

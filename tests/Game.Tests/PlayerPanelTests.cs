@@ -68,6 +68,8 @@ public class PlayerPanelTests
     [Fact]
     public void J25_fortress_donation()
     {
+        using (Run(new Game(change: d => File.Delete(Path.Combine(d, "Get_FortressLevel.json"))), "fortress_112 OnClick|click b_upgrade_fortress"))
+            Assert.Equal("", Game.Text("fo_960/t_number")); // the donations wait for the levels
         using var game = Run(new Game(), "fortress_112 OnClick|click b_upgrade_fortress");
         Assert.Equal("12 (20)", Game.Text("fo_960/t_number"));
         Assert.False(Game.Get<LevelObject>("fo_961").b_select.interactable);
