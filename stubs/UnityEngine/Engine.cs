@@ -95,7 +95,7 @@ namespace UnityEngine
             // As Unity's serializer: a serialized string is never null, nor a [Serializable] class or a List.
             for (var t = b.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly && f.GetValue(b) == null)
+                    if (Serialized(f) && !f.IsInitOnly && f.GetValue(b) == null)
                         if (f.FieldType == typeof(string)) f.SetValue(b, "");
                         else if (f.FieldType.IsClass && !typeof(Object).IsAssignableFrom(f.FieldType) && (f.FieldType.IsSerializable || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) && f.FieldType.GetConstructor(Type.EmptyTypes) != null)
                             f.SetValue(b, Activator.CreateInstance(f.FieldType));
@@ -104,7 +104,7 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     var ft = f.FieldType;
-                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.IsInitOnly || ft == b.GetType() || ft.IsAbstract
+                    if (!Serialized(f) || f.IsInitOnly || ft == b.GetType() || ft.IsAbstract
                         || !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) || f.GetValue(b) is not null) continue;
                     var g = new GameObject(f.Name) { depth = b.go.depth + 1 };
                     g.transform.Link(b.transform);
