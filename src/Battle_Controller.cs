@@ -72,8 +72,9 @@ public class Battle_Controller : MonoBehaviour {
 
 	// Text update
 	public void textUpdate() {
-		// An empty field would make Convert.ToInt32 throw, so it is treated as zero.
-		if (i_field.text == string.Empty) {i_field.text = 0.ToString();}
+		// An empty field or one that is not a whole number would make Convert.ToInt32 throw, so it is
+		// treated as zero.
+		if (IsNumeric(i_field.text) == false) {i_field.text = 0.ToString();}
 		int value = Convert.ToInt32(i_field.text);
 
 		// The cap is recomputed from live data rather than read from the slider's maxValue.
@@ -164,14 +165,12 @@ public class Battle_Controller : MonoBehaviour {
 
 	// Text fast update
 	public void textFastUpdate() {
-		// Non-numeric text becomes zero, but text like "1.5" passes this check and still makes
-		// Convert.ToInt32 throw.
+		// Text that is not a whole number becomes zero.
 		if (IsNumeric(i_field.text) == false) {i_field.text = 0.ToString();}
 		int value = Convert.ToInt32(i_field.text);
 
-		// This cap leaves out the reinforce amount added in FastInit, so typing can allow less
-		// than the slider does.
-		int quantity = forcePlayer.qta - forcePlayer.qta_in_use;
+		// The slider's cap from FastInit, which counts the reinforce amount already in the city.
+		int quantity = (int)s_value.maxValue;
 
 		if (value > quantity) {
 			value = quantity;
@@ -202,8 +201,7 @@ public class Battle_Controller : MonoBehaviour {
 
 		s_value.interactable = true;
 		s_value.minValue = 0;
-		// The object cap includes the reinforce amount, while typed input below is capped at
-		// data.qta alone.
+		// The object cap includes the reinforce amount; typed input below keeps to the same cap.
 		s_value.maxValue = data.qta + reinforce;
 
 		if (reinforce > 0) {
@@ -250,10 +248,10 @@ public class Battle_Controller : MonoBehaviour {
 
 	// Text Object update
 	public void textFastObjectUpdate() {
-		if (i_field.text == string.Empty) {i_field.text = 0.ToString();}
+		if (IsNumeric(i_field.text) == false) {i_field.text = 0.ToString();}
 		int value = Convert.ToInt32(i_field.text);
 
-		int quantity = objectPlayer.qta;
+		int quantity = (int)s_value.maxValue;
 
 		if (value > quantity) {
 			value = quantity;
@@ -330,10 +328,10 @@ public class Battle_Controller : MonoBehaviour {
 	// Is numeric?
 	public static bool IsNumeric(object Expression)
 	{
-		double retNum;
+		int retNum;
 
-		// Any number style with invariant culture, so "1e3" or "1.5" count as numeric.
-		bool isNum = Double.TryParse(Convert.ToString(Expression), System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out retNum );
+		// Whole numbers only, as Convert.ToInt32 reads them, so "1e3" or "1.5" are not numeric.
+		bool isNum = Int32.TryParse(Convert.ToString(Expression), System.Globalization.NumberStyles.Integer, System.Globalization.NumberFormatInfo.InvariantInfo, out retNum );
 		return isNum;
 	}
 }

@@ -32,9 +32,8 @@ public class Battle_Controller_General : MonoBehaviour {
 		// Once the countdown passes zero the last shown text stays.
 		if (seconds < 0) {return;}
 
-		// Hours only; a remaining time of a day or more drops the day part, so 90000 seconds shows
-		// 01:00:00.
-		string countdown = string.Format("{0:D2}:{1:D2}:{2:D2}", t.Hours, t.Minutes, t.Seconds);
+		// Hours count whole days too, so 90000 seconds shows 25:00:00.
+		string countdown = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)t.TotalHours, t.Minutes, t.Seconds);
 
 		t_time.text = "» "+countdown;
 	}
@@ -48,9 +47,9 @@ public class Battle_Controller_General : MonoBehaviour {
 		TimeSpan timeSpan = now.Subtract( newDate );
 
 		int secondsRemain = Convert.ToInt32(timeSpan.TotalSeconds);
-		// The absolute value is taken, so a battle already past its end counts down again from how
-		// long ago it ended.
-		if (secondsRemain < 0) {secondsRemain = secondsRemain * -1;}
+		// The sign is turned, so the time left counts down; a battle already past its end shows
+		// zero and does not tick.
+		if (secondsRemain < 0) {secondsRemain = secondsRemain * -1;} else {secondsRemain = 0;}
 
 		timerMax = Convert.ToInt32(secondsRemain);
 		timer = timerMax;

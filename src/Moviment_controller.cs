@@ -205,8 +205,8 @@ public class Moviment_controller : MonoBehaviour {
             Vector3 m_copy_well = _city_script.transform.localPosition;
             string _rename_city = target_city.name;
             // Draws the leg from the previous city to this one, then the next leg starts from this
-            // city.
-            SpawnImage(m_slats_well, m_copy_well, _lower_city + ">" + _rename_city, initial_time);
+            // city. The time already travelled is taken off, so a resumed route keeps its end.
+            SpawnImage(m_slats_well, m_copy_well, _lower_city + ">" + _rename_city, initial_time - Convert.ToInt32(currentTime));
             m_slats_well = _city_script.transform.localPosition;
             _lower_city = target_city.name;
 

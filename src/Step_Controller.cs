@@ -47,7 +47,7 @@ public class Step_Controller : MonoBehaviour {
 		} else {
 
 			// get end step and set data
-			stepName = data.description_start;
+			stepName = data.description_end;
 			t_name.text = data.description_end  + "\n" + string.Format("{0:00}:{1:00}:{2:00}", data.travel_total / 3600, (data.travel_total / 60) % 60, data.travel_total % 60);
 			string obj_e = "obj_" + data.object_id_end;
 			CityMap_Controller city = GameObject.Find(obj_e).GetComponent<CityMap_Controller>();
@@ -67,6 +67,8 @@ public class Step_Controller : MonoBehaviour {
 	}
 
 	public void half_price(Moviment_Step data, int flag){
-		t_name.text = data.description_end + "\n" + string.Format("{0:00}:{1:00}:{2:00}", data.travel_total / 3600, (data.travel_total / 60) % 60, data.travel_total % 60);
+		// Flag 1 shows the halved travel time kept by Init, any other flag the full one.
+		int travel = (flag == 1) ? travel_total_option : travel_total;
+		t_name.text = data.description_end + "\n" + string.Format("{0:00}:{1:00}:{2:00}", travel / 3600, (travel / 60) % 60, travel % 60);
 	}
 }

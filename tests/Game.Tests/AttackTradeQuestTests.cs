@@ -92,6 +92,9 @@ public class AttackTradeQuestTests
         Assert.Equal("3", Game.Text("InfoPanelController/t_costmoneyreinforce")); // (32 x 12 + 568 of the garrison's other rows) / 240
         game.Run("slide o894/s_value 10").Run("slide o950/s_value 2");
         Assert.Equal("4", Game.Text("InfoPanelController/t_costmoneyreinforce")); // + 10 items x 1
+        game.Run("type p16/i_field 190").Run("type o894/i_field 12"); // typed up to the slider's cap: free plus those already in the garrison
+        var panel = Game.Get<InfoPanelController>("InfoPanelController");
+        Assert.Equal((190, 12), (panel.p16._qta, panel.o894._qta));
     }
 
     [Theory]

@@ -113,7 +113,7 @@ public class PlayerPanelTests
         using var game = Run(new Game(), "Ability_Controller Init {\"ability_id\":3,\"level\":2,\"l1\":5,\"t1\":\"0\"}|Balance_Controller Init {\"code\":\"TOTAL\",\"money\":-2400}"
             + "|Acquired_Proprerty_Controller Init {\"city_id\":104,\"object_id\":59,\"state\":1,\"value\":12}|ArmedForce_Controller Init {\"profession_id\":14,\"code\":\"A\",\"qta\":300,\"qta_in_use\":40}"
             + "|Route_Controller Init {\"object_id\":105,\"player_property\":\"\",\"player_reputation\":\"\"} Friendly #009900 1"
-            + "|Step_Controller Init {\"id\":5,\"object_id_end\":104,\"travel_total\":5400,\"family_emblem\":\"\"} 1|step_5 half_price {\"description_end\":\"Rocca\",\"travel_total\":2700} 1"
+            + "|Step_Controller Init {\"id\":5,\"object_id_end\":104,\"travel_total\":5400,\"family_emblem\":\"\"} 1|step_5 half_price {\"description_end\":\"Rocca\",\"travel_total\":5400} 1"
             + "|meaple_controller Init_Battle {\"battle_uid\":\"b1\",\"date_start\":\"" + start + "\",\"movimentList\":{\"Moviment_Step\":[{\"object_id_end\":103,\"travel_total\":3600}]}}"
             + "|Force_Attack_Controller Init {\"x\":5,\"y\":4} 884");
         var map = Game.Obj("map").transform.localPosition;
