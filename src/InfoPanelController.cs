@@ -397,11 +397,11 @@ public class InfoPanelController : MonoBehaviour {
 				_request.money = 0;
 			}
 			if(object_id == 882) {
-				_request.type = 2;
+				_request.type = 3;
 				_request.money = 0;
 			}
 			if(object_id == 883) {
-				_request.type = 3;
+				_request.type = 2;
 				_request.money = 0;
 			}
 		}
@@ -774,6 +774,7 @@ public class InfoPanelController : MonoBehaviour {
 				i_image_1.onClick.RemoveAllListeners();
 				i_image_1.onClick.AddListener(() => {this.show_image1(infoObject.photo1);});
 				HTTPRequest request = new HTTPRequest(new Uri(url), (req, response) => {
+					if(response == null) return;
 					Rect rec = new Rect(0, 0, response.DataAsTexture2D.width, response.DataAsTexture2D.height);
 					Sprite spriteToUse = Sprite.Create(response.DataAsTexture2D, rec, new Vector2(0.5f,
 						0.5f), 100);
@@ -781,6 +782,8 @@ public class InfoPanelController : MonoBehaviour {
 				});
 
 				request.Send();
+			} else {
+				p_image_1.SetActive(false);
 			}
 			if(infoObject.photo2 != string.Empty) {
 				p_image_2.SetActive(true);
@@ -788,6 +791,7 @@ public class InfoPanelController : MonoBehaviour {
 				i_image_2.onClick.RemoveAllListeners();
 				i_image_2.onClick.AddListener(() => {this.show_image2(infoObject.photo2);});
 				HTTPRequest request = new HTTPRequest(new Uri(url), (req, response) => {
+					if(response == null) return;
 					Rect rec = new Rect(0, 0, response.DataAsTexture2D.width, response.DataAsTexture2D.height);
 					Sprite spriteToUse = Sprite.Create(response.DataAsTexture2D, rec, new Vector2(0.5f,
 						0.5f), 100);
@@ -795,10 +799,14 @@ public class InfoPanelController : MonoBehaviour {
 				});
 
 				request.Send();
-			}		
+			} else {
+				p_image_2.SetActive(false);
+			}
 		if(infoObject.link1 != string.Empty) {
 			b_www.interactable = true;
 			Link = infoObject.link1;
+		} else {
+			b_www.interactable = false;
 		}
 		this.gameObject.SetActive(false);
 	}
@@ -813,6 +821,7 @@ public class InfoPanelController : MonoBehaviour {
 			print(url);
 			ui_show_image.gameObject.SetActive(true);
 			new HTTPRequest(new Uri(url), (request, response) => {
+				if(response == null) return;
 				Rect rec = new Rect(0, 0, response.DataAsTexture2D.width, response.DataAsTexture2D.height);
 				Sprite spriteToUse = Sprite.Create(response.DataAsTexture2D, rec, new Vector2(0.5f,
 					0.5f), 100);
@@ -822,6 +831,7 @@ public class InfoPanelController : MonoBehaviour {
 		public void show_image2(string url) {
 			ui_show_image.gameObject.SetActive(true);
 			new HTTPRequest(new Uri(url), (request, response) => {
+				if(response == null) return;
 				Rect rec = new Rect(0, 0, response.DataAsTexture2D.width, response.DataAsTexture2D.height);
 				Sprite spriteToUse = Sprite.Create(response.DataAsTexture2D, rec, new Vector2(0.5f,
 					0.5f), 100);
@@ -1045,9 +1055,9 @@ public class InfoPanelController : MonoBehaviour {
 		q882.text = "0";
 		t883.text = "<b>" + Singleton<DIC>.Instance.LMan.getString("obj_883") + "</b>" + Environment.NewLine +	Singleton<DIC>.Instance.LMan.getString("obj_883_info");
 		q883.text = "0";
-		t884.text = "<b>" + Singleton<DIC>.Instance.LMan.getString("obj_885") + "</b>" + Environment.NewLine +	Singleton<DIC>.Instance.LMan.getString("obj_885_info");
+		t884.text = "<b>" + Singleton<DIC>.Instance.LMan.getString("obj_884") + "</b>" + Environment.NewLine +	Singleton<DIC>.Instance.LMan.getString("obj_884_info");
 		q884.text = "0";
-		t885.text = "<b>" + Singleton<DIC>.Instance.LMan.getString("obj_884") + "</b>" + Environment.NewLine +	Singleton<DIC>.Instance.LMan.getString("obj_884_info");
+		t885.text = "<b>" + Singleton<DIC>.Instance.LMan.getString("obj_885") + "</b>" + Environment.NewLine +	Singleton<DIC>.Instance.LMan.getString("obj_885_info");
 		q885.text = "0";
 		Get_Inventory();
 		if(load_interface.PlayerLogged.sabotagecount == 0) {
@@ -1281,6 +1291,7 @@ public class InfoPanelController : MonoBehaviour {
 		o950.s_value.value = 0;
 		o917.s_value.value = 0;
 		o928.s_value.value = 0;
+		check_cost();
 		StartCoroutine(GetDefenceInCity((int status) => {
 			if(status != 0) {
 				c14.simple();
@@ -1501,9 +1512,9 @@ public class InfoPanelController : MonoBehaviour {
 	}
 	public void get_player_inventory() {
 		o894.ShowObject(894, "stores/detail/oggetti casse-armi");
-		o950.ShowObject(950, "stores/detail/oggetti casse-armi6");
-		o917.ShowObject(917, "stores/detail/oggetti casse-armi3");
-		o928.ShowObject(928, "stores/detail/oggetti casse-armi4");
+		o950.ShowObject(950, "stores/detail/oggetti casse-armi3");
+		o917.ShowObject(917, "stores/detail/oggetti casse-armi4");
+		o928.ShowObject(928, "stores/detail/oggetti casse-armi6");
 		StartCoroutine( get_inventoryItem((int status) => {
 			if(status != 0) {
 				foreach (Item_Stock _item in _listItem.List_Item) {
@@ -1572,7 +1583,7 @@ public class InfoPanelController : MonoBehaviour {
 			personalearn = 3 + cost / 60;
 			t_earnreputation_reinforce.text = personalearn.ToString("n0").Replace(",",".");
 			t_earnfamily_reinforce.text = familyearn.ToString("n0").Replace(",",".");
-			if(cost < 0) {
+			if(cost <= 0) {
 				b_sendreinforce.interactable = false;
 			} else {
 				b_sendreinforce.interactable = true;

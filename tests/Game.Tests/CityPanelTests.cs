@@ -22,6 +22,8 @@ public class CityPanelTests
         Assert.True(Game.Obj("grp_fortress").activeSelf);
         Assert.False(Game.Obj("grp_city").activeSelf);
         Assert.Equal("This is your family's fortress.", Game.Text("t_note"));
+        game.Run("obj_104 OnClick"); // the icons hidden on the first opening are found again
+        Assert.Equal("Farms: 2", Game.Text("i_59/t_59"));
     }
 
     [Theory]
@@ -133,6 +135,15 @@ public class CityPanelTests
         Assert.Equal(personal, Game.Text("t_earnreputation_reinforce"));
         Assert.Equal(family, Game.Text("t_earnfamily_reinforce"));
         Assert.True(Panel.b_sendreinforce.interactable);
+    }
+
+    [Fact]
+    public void Reinforcement_of_nothing_cannot_be_sent()
+    {
+        using var game = new Game(change: d => File.WriteAllText(Path.Combine(d, "PutForce_Reinforcement.json"), "{}"));
+        game.Run("obj_101 OnClick").Run("InfoPanelController Open_Confirm_Base");
+        Assert.Equal("0", Game.Text("t_costmoneyreinforce"));
+        Assert.False(Panel.b_sendreinforce.interactable);
     }
 
     // Plan of 4800 (reputation 2 family / 4 player), industry value 7: discount and multiplier by fortress level.
