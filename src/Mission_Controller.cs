@@ -351,7 +351,7 @@ public class Mission_Controller : MonoBehaviour
 						t_force3.color = HexToColor( "e8515c" );
 					}
 				}
-				if(  _data.ForceType.Count == 4 ) {
+				if(  _data.ForceType.Count >= 4 ) {
 					i_force4.gameObject.SetActive(true);
 					i_force4.sprite = Resources.Load<Sprite>("armedforces/"+_data.ForceType[3].image);
 					t_force4.text = _data.ForceType[3].qta.ToString();
@@ -434,9 +434,9 @@ public class Mission_Controller : MonoBehaviour
 		// Throws if forcePlayer is still null, so this may only run from inside the force_player
 		// callback.
 		foreach( Npc_Force_Player _data in forcePlayer.Force_player){
-			// The check is strict: holding exactly the required quantity fails. For example, 10
-			// owned with 2 in use leaves 8, which passes a need of 7 but not 8.
-			if( _data.profession_id == profession_id && _data.qta - _data.qta_in_use >qta){
+			// Holding exactly the required quantity passes. For example, 10 owned with 2 in use
+			// leaves 8, which passes a need of 8 but not 9.
+			if( _data.profession_id == profession_id && _data.qta - _data.qta_in_use >=qta){
 				// Matching units are reserved in the shared forcePlayer list, so later rows for
 				// the same profession see fewer free units. Because the loop does not stop at the
 				// first match, every matching entry reserves qta.
@@ -452,8 +452,8 @@ public class Mission_Controller : MonoBehaviour
 		// Only valid once inventory_player has filled listItem. Unlike troops, nothing is reserved
 		// here, so two rows for the same object each test the full stock.
 		foreach( Item_Stock _data in listItem.List_Item){
-			// Strict comparison, so owning exactly qta counts as missing.
-			if( _data.object_id == object_id && _data.qta >qta){
+			// Owning exactly qta is enough.
+			if( _data.object_id == object_id && _data.qta >=qta){
 				state = 1;
 			}
 		}

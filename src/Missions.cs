@@ -202,7 +202,7 @@ public class Missions : MonoBehaviour {
 		CityInQuest missione = new CityInQuest();
 
 		//city select
-		int  seed = UnityEngine.Random.Range (0,listCityonMap.City.Count-1); 
+		int  seed = UnityEngine.Random.Range (0,listCityonMap.City.Count); 
 
 		//start quest time
 		DateTime dateStart = new DateTime ();
@@ -216,7 +216,7 @@ public class Missions : MonoBehaviour {
 		missione.city_id = listCityonMap.City[seed].object_id ;
 		missione.city_image = listCityonMap.City[seed].city_image;
 
-		int  _type  = UnityEngine.Random.Range (0,3);
+		int  _type  = UnityEngine.Random.Range (0,4);
 		missione.type_id =_type;
 
 		missione.date_start = dateStart;
@@ -227,7 +227,7 @@ public class Missions : MonoBehaviour {
 
 		
 		//la missione sabotaggio viene assegnata a caso.
-		missione.obj_sabotage = UnityEngine.Random.Range (1,5); 
+		missione.obj_sabotage = UnityEngine.Random.Range (1,6); 
 
 		//target img
 		int imgIndex  = UnityEngine.Random.Range(1,60);
@@ -254,7 +254,7 @@ public class Missions : MonoBehaviour {
 			for( int i= 1 ; i<= 4; i++)
 			{
 				int qta = UnityEngine.Random.Range (10,100);
-				int qtaType = UnityEngine.Random.Range (0,7);
+				int qtaType = UnityEngine.Random.Range (0,8);
 
 				MissionForceType item = new MissionForceType();
 				item.profession_id = profession[qtaType];
@@ -341,7 +341,7 @@ public class Missions : MonoBehaviour {
 			_target.name =  final_name;
 			_target.face = targetFinalIndex.Substring(targetFinalIndex.Length - 2, 2);
 			_target.age = UnityEngine.Random.Range (19,53).ToString();	
-			_target.pericolosity = UnityEngine.Random.Range (1,5);
+			_target.pericolosity = UnityEngine.Random.Range (1,6);
 
 			//calcolo possibilità in base alla quest e al reward.
 			_target.possibility = UnityEngine.Random.Range (10,30);; 
@@ -974,8 +974,8 @@ public class Missions : MonoBehaviour {
 		string randomname = string.Empty ;
 		int length_attribute=17;
 		
-		int name_index = UnityEngine.Random.Range (0,370);
-		int attri_index = UnityEngine.Random.Range(0,length_attribute-1);
+		int name_index = UnityEngine.Random.Range (0,371);
+		int attri_index = UnityEngine.Random.Range(0,length_attribute);
 		string[] attribute = new string[]{"lo Strano","lo Zoppo","il Bello","il Biondo","il Rosso"
 			,"il Brutto","il Moro","il Bruno","il Pazzo","il Veloce","lo Svelto","il Ladro","l'Ingannatore"
 			,"il Serio","lo Storpio","il Duro","il Leone"};

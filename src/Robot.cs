@@ -390,13 +390,14 @@ public class Robot : MonoBehaviour
 						if (controllercity.timerMax == 0) {
 							DateTime dt = DateTime.UtcNow;
 							DateTime dd = _battle.date_start.AddSeconds (_battle.duration);
-							// The end time is date_start + duration, measured in UTC. The sign is
-							// dropped, so a battle ending in 90 s and one that ended 90 s ago both
-							// pass 90.
+							// The end time is date_start + duration, measured in UTC. A battle
+							// ending in 90 s passes 90; one that has already ended passes 0.
 							TimeSpan diff = dt.Subtract (dd);
 							int diffsec = Convert.ToInt32 (diff.TotalSeconds);
 							if (diffsec < 0) {
 								diffsec *= -1;
+							} else {
+								diffsec = 0;
 							}
 							controllercity.show_time_battle (diffsec);
 						}
@@ -671,6 +672,9 @@ public class Robot : MonoBehaviour
 				listCityinQuest.City.RemoveAll(x=>x.type_id == 0);
 				listCityinQuest.City.RemoveAll(x=>x.type_id == 2);
 				listCityinQuest.City.RemoveAll(x=>x.accepted == 1);
+				if (listCityinQuest.City.Count == 0) {
+					return;
+				}
 				// With the int overload, the upper bound of Random.Range is exclusive, so random
 				// stays within 0..Count-1.
 				int random = UnityEngine.Random.Range(0,listCityinQuest.City.Count);
@@ -732,6 +736,9 @@ public class Robot : MonoBehaviour
 			listCityonMap.City.RemoveAll(x=>x.size >4);
 			listCityonMap.City.RemoveAll(x=>x.timetoretake > 0);
 			listCityonMap.City.RemoveAll(x=>x.propertyplayerfamily_id == load_interface.PlayerInGameData.PlayeringameInformations.family_id);
+			if (listCityonMap.City.Count == 0) {
+				return;
+			}
 			int random = UnityEngine.Random.Range(0,listCityonMap.City.Count);
 			ui_tips.gameObject.SetActive(true);
 			t_text_tips.text = Singleton<DIC>.Instance.LMan.getString ("show_mission_tips_war");

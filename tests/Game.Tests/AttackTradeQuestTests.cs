@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using UnityEngine.UI;
 using Xunit;
@@ -94,12 +95,27 @@ public class AttackTradeQuestTests
         Assert.Equal("4", Game.Text("InfoPanelController/t_costmoneyreinforce")); // + 10 items x 1
     }
 
+    [Fact]
+    public void New_quests_come_in_every_kind_and_reach_the_last_city()
+    {
+        using var game = new Game(change: d =>
+        {
+            var map = Path.Combine(d, "InMapElement_2.json"); // 101-109 turn fortresses: only 110 and 111 can get quests
+            File.WriteAllText(map, Regex.Replace(File.ReadAllText(map), "(\"object_id\":10\\d,\"point\":)\\d+", "${1}30"));
+            File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("SAVE_DIR"), "missionData.p4"), "{\"City\":[]}"); // 40 new quests
+        });
+        var quests = JObject.Parse(Game.SavedFile("missionData.p4"))["City"];
+        Assert.Contains(quests, q => (int)q["city_id"] == 111);
+        Assert.Contains(quests, q => (int)q["type_id"] == 3);
+        Assert.Contains(quests, q => (int)q["obj_sabotage"] == 5); // the fifth sabotage item, 885
+    }
+
     [Theory]
-    [InlineData(0, ",\"ForceType\":[{\"profession_id\":14,\"qta\":399}]", true)] // 400 free > 399
+    [InlineData(0, ",\"ForceType\":[{\"profession_id\":14,\"qta\":400}]", true)] // exactly the 400 free
     [InlineData(0, ",\"ForceType\":[{\"profession_id\":14,\"qta\":300},{\"profession_id\":14,\"qta\":300}]", false)] // the first row holds 300
-    [InlineData(2, ",\"ResourceType\":[{\"object_id\":1053,\"qta\":12}]", false)] // owns exactly 12
+    [InlineData(2, ",\"ResourceType\":[{\"object_id\":1053,\"qta\":12}]", true)] // owns exactly 12
     [InlineData(2, ",\"ResourceType\":[{\"object_id\":1053,\"qta\":11},{\"object_id\":960,\"qta\":5}]", true)]
-    public void Quest_accept_needs_more_troops_or_goods_than_asked(int type, string needs, bool enabled)
+    public void Quest_accept_needs_the_troops_or_goods_asked(int type, string needs, bool enabled)
     {
         using var game = WithQuests(Quest("quest-check", 111, type, 0, 5, needs));
         game.Run("obj_111 OnClick").Run("InfoPanelController Quest");

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -102,6 +103,20 @@ public class MapAndBackgroundTests
         game.Run("wait 170");
         Assert.EndsWith(" 27.000", Game.Text("obj_104/t_population"));
         Assert.Contains("San Vito", Game.Text("t_conquest")); // the next poll's results start from the first one
+    }
+
+    [Fact]
+    public void Tips_wait_while_no_quest_or_small_city_is_free()
+    {
+        var quest = "{\"city_id\":110,\"type_id\":1,\"accepted\":1,\"state\":1,\"end_start\":\"" + DateTime.Now.AddMinutes(30).ToString("o") + "\"}";
+        using var game = new Game(change: d =>
+        {
+            var map = Path.Combine(d, "InMapElement_2.json");
+            File.WriteAllText(map, File.ReadAllText(map).Replace("\"timetoretake\":0", "\"timetoretake\":60")); // no city free to attack
+            File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("SAVE_DIR"), "missionData.p4"), "{\"City\":[" + string.Join(",", Enumerable.Repeat(quest, 40)) + "]}"); // every quest accepted
+        });
+        game.Run("wait 27"); // past the first quest tip (11 s) and the first battle tip (26 s)
+        Assert.False(Game.Obj("ui_tips").activeSelf);
     }
 
     [Fact]
