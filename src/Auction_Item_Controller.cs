@@ -150,12 +150,12 @@ public class Auction_Item_Controller : MonoBehaviour
 
         // BIDS INFORMATIONS
         PlayerMoney playerMoneyBid = new PlayerMoney();
-        // The next price shown is the sell value before any bid, otherwise the current bid,
-        // matching the first-bid case in PutBid.
-        if (Item.bid_auction == 0)
+        // The next price shown is the sell value before any bid, otherwise the current bid + 5%,
+        // as PutBid sends it.
+        if (Item.bidplayer_id == 0)
             this.value = Item.sell_value;
         else
-            this.value = Item.bid_auction;
+            this.value = Item.bid_auction + Convert.ToInt32(Item.bid_auction * 0.05);
         
         playerMoneyBid = MoneyConverter.conversion(this.value);
             
@@ -234,7 +234,7 @@ public class Auction_Item_Controller : MonoBehaviour
             this.i_production_3.gameObject.SetActive(false);
         }
 
-        if (Item.AuctionProductionList.Count == 4)
+        if (Item.AuctionProductionList.Count >= 4)
         {
             this.i_production_4.gameObject.SetActive(true);
             i_production_4.sprite = Resources.Load<Sprite>(Item.AuctionProductionList[3].image);

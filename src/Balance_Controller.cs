@@ -37,13 +37,12 @@ public class Balance_Controller : MonoBehaviour {
 		this.gameObject.transform.SetParent(canvas.transform);
 		this.gameObject.transform.localScale = new Vector3(1.0f,1.0f,1.0f);
 		this.gameObject.transform.position=new Vector3(this.gameObject.transform.position.x,this.gameObject.transform.position.y,100);
-		// The date shown is one day after the stored one, and the stored value is changed too, so
-		// calling Init twice on the same data moves it by two days.
-		data.data=data.data.AddDays(1);
+		// The date shown is one day after the stored one; the stored value stays as it is.
+		System.DateTime data_shown=data.data.AddDays(1);
 		t_description.text = DIC.Instance.LMan.getString("balance_"+data.code);
 		// The "TOTAL" row has no date.
 		if (data.code!= "TOTAL")
-			t_data.text = string.Format("{0:dd/MM}", data.data);
+			t_data.text = string.Format("{0:dd/MM}", data_shown);
 		else 
 			t_data.text = string.Empty;
 				

@@ -174,7 +174,7 @@ public class Family : MonoBehaviour {
 
     /// <summary>
     /// Hides the choice panel at once; the logged player record is updated and saved locally only
-    /// after the server accepts the save.
+    /// after the server accepts the save, else the panel shows again for another try.
     /// </summary>
     public void SaveFamily(){
         p_fase1.SetActive(false);
@@ -186,6 +186,7 @@ public class Family : MonoBehaviour {
                 load_interface.Instance.SaveData(load_interface.PlayerLogged);
                 load_interface.Instance.login_ok();
             }
+            else p_fase1.SetActive(true);
         }));
     }
 
@@ -214,15 +215,14 @@ public class Family : MonoBehaviour {
         {
             // The request finished without any problem.
             case HTTPRequestStates.Finished:
-                // The callback runs only for a successful HTTP status; on a server error, network
-                // error, abort or timeout it is never called, so SaveFamily does nothing further.
+                // Only a successful HTTP status can give 1; a server error, network error, abort or
+                // timeout gives the callback 0.
                 if (request.Response.IsSuccess)
                 {
                     // Any non-null body counts as success; its content is not inspected.
                     if(request.Response.DataAsText!=null){
                         doned = 1;
                     }
-                    callback(doned);
                 }
                 else
                 {
@@ -249,6 +249,7 @@ public class Family : MonoBehaviour {
                 Debug.LogError("Processing the request Timed Out!");
                 break;
         }
+        callback(doned);
 
     }
 

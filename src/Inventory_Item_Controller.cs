@@ -28,7 +28,7 @@ public class Inventory_Item_Controller : MonoBehaviour
     public Button b_use;
     public Item_Stock originalItem;
     /// <summary>
-    /// Each UseItem call appends one move here, and Send_Stock_Move serializes the whole list.
+    /// Each UseItem call puts its one move here, and Send_Stock_Move serializes the list.
     /// </summary>
     public List_Move_Stock _list = new List_Move_Stock();
 
@@ -77,6 +77,7 @@ public class Inventory_Item_Controller : MonoBehaviour
 
         _s.buy_price = 0;
         _s.sell_price = 0;
+        _list.listStock.Clear(); // an earlier use, sent or failed, is not sent again
         _list.listStock.Add(_s);
 
         // The callback runs only when the server answered with success, so local money and the

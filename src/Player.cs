@@ -1603,6 +1603,9 @@ public class Player : Singleton<Player>
                     childbg5_image.gameObject.SetActive(true);
                 }
 
+                b_alchemist.transform.Find("p_selected").gameObject.SetActive(type == 1200);
+                b_armory.transform.Find("p_selected").gameObject.SetActive(type == 1201);
+
                 foreach (Transform child in GameObject.Find("p_background_auction").transform)
                 {
                     Destroy(child.gameObject);

@@ -281,7 +281,7 @@ public class cityController : MonoBehaviour
 
                     
 
-                    Item_Stock _item_stock = listItem.List_Item.Find(x => x.object_id == _item.object_id);
+                    Item_Stock _item_stock = listItem?.List_Item?.Find(x => x.object_id == _item.object_id); // none while the inventory is not in
 
                     instanceController.Init(_item, data_original.object_id, data_original_store.store_id, _item_stock, fortresslevel);
 
@@ -418,6 +418,9 @@ public class cityController : MonoBehaviour
             bilancio = load_interface.PlayerInGameData.PlayeringameInformations.money - Balance;
         }
 
+        int money_before = load_interface.PlayerInGameData.PlayeringameInformations.money;
+        List<Move_Stock> moved = new List<Move_Stock>(list.listStock);
+
         load_interface.PlayerInGameData.PlayeringameInformations.money = bilancio;
 
         Singleton<load_interface>.Instance.ShowPlayerMoney(bilancio);
@@ -431,6 +434,25 @@ public class cityController : MonoBehaviour
                 Text b = Singleton<load_interface>.Instance.t_number_inventory;
                 b.text = numeroOggetti.ToString();
                 UI_inventory_panel.gameObject.SetActive(true);
+
+                // reloaded once the server has made the move
+                StartCoroutine(get_listItem((System.Action<int>)(status_item =>
+                {
+                    if (status_item != 0)
+                    {
+                    }
+                })));
+            }
+            else
+            {
+                // the server made no move: money, the shop's stock and the rows go back as they were
+                load_interface.PlayerInGameData.PlayeringameInformations.money += money_before - bilancio;
+                Singleton<load_interface>.Instance.ShowPlayerMoney(load_interface.PlayerInGameData.PlayeringameInformations.money);
+                foreach (Move_Stock move in moved)
+                    foreach (Item_Created item in load_interface.ListItem.ItemCreated)
+                        if (move.store_id != 1054 && item.city_id == move.city_id && item.store_id == move.store_id && item.object_id == move.object_id)
+                            item.inventory = item.inventory + move.qta;
+                Get_Stores_Inventory(data_original_store);
             }
         })));
 
@@ -445,13 +467,6 @@ public class cityController : MonoBehaviour
         OperationCost = 0;
 
         b_buy.interactable = false;
-
-        StartCoroutine(get_listItem((System.Action<int>)(status =>
-        {
-            if (status != 0)
-            {
-            }
-        })));
     }
 
     IEnumerator Send_Stock_Move(System.Action<int> callback)
@@ -476,7 +491,6 @@ public class cityController : MonoBehaviour
                 if (request.Response.IsSuccess)
                 {
                     doned = 1;
-                    callback(doned);
 
                 }
                 else
@@ -506,6 +520,7 @@ public class cityController : MonoBehaviour
                 Debug.LogError("Processing the request Timed Out!");
                 break;
         }
+        callback(doned); // 0 when the server made no move
     }
 
     public void Reset()

@@ -46,6 +46,29 @@ public class AttackTradeQuestTests
         Assert.Contains("\"city_id\":102,\"store_id\":1054,\"object_id\":894", Game.Sent("MoveList_Move_Stock")); // the store panel opens again
     }
 
+    [Theory]
+    [InlineData(1054, 894, "10")] // selling: the player's own stock
+    [InlineData(1055, 1053, "5")] // buying: the shop's stock
+    public void A_failed_trade_keeps_money_and_stock(int store, int item, string stock)
+    {
+        load_interface.ListItem.ItemCreated.Clear();
+        load_interface.ListItem.ItemCreated.Add(new Item_Created { city_id = 104, store_id = 1055, object_id = 1053, inventory = 5, price_buy = 40, price_sell = 30 });
+        using var game = new Game(change: d => File.Delete(Path.Combine(d, "MoveList_Move_Stock.json")));
+        (int money, string shown) = (load_interface.PlayerInGameData.PlayeringameInformations.money, Game.Text("Missions/t_gold"));
+        game.Run("obj_104 OnClick").Run("InfoPanelController Enter").Run($"store_{store} SelectStore")
+            .Run($"object_item_{item} addQta").Run($"object_item_{item} addQta").Run("cityController Store_Moviment_Item");
+        Assert.Equal((money, shown), (load_interface.PlayerInGameData.PlayeringameInformations.money, Game.Text("Missions/t_gold")));
+        Assert.Equal(stock, Game.Text($"object_item_{item}/t_stock"));
+    }
+
+    [Fact]
+    public void Store_lists_its_goods_without_the_inventory()
+    {
+        using var game = new Game(change: d => File.Delete(Path.Combine(d, "Get_Inventory.json")));
+        game.Run("obj_104 OnClick").Run("InfoPanelController Enter").Run("store_1055 SelectStore");
+        Assert.Equal("Bread", Game.Text("object_item_1052/t_item"));
+    }
+
     [Fact]
     public void J18_finished_quest_pays_and_a_new_one_is_accepted()
     {

@@ -35,6 +35,13 @@ public class PlayerPanelTests
     }
 
     [Fact]
+    public void Inventory_use_after_a_failed_request_sends_that_use_alone()
+    {
+        using var game = Run(new Game(change: d => File.Delete(Path.Combine(d, "UseList_Move_Stock.json"))), "Player Show_Inventory 0|object_item_1050 UseItem|object_item_1050 UseItem");
+        Assert.Equal("{\"listStock\":[{\"city_id\":0,\"store_id\":0,\"object_id\":1050,\"player_id\":7,\"qta\":1,\"buy_price\":0,\"sell_price\":0}]}", Game.Sent("UseList_Move_Stock"));
+    }
+
+    [Fact]
     public void J22_auction_house_lists_by_industry_and_refreshes()
     {
         using var game = Run(new Game(), "Player Show_Auction|Player ShowTypeAuction 59");
@@ -131,11 +138,14 @@ public class PlayerPanelTests
     }
 
     [Theory]
-    [InlineData(501, 2400)] // nobody bid yet: the starting price
-    [InlineData(502, 3150)] // else the last bid + 5%
-    public void Auction_next_bid(int activity, int bid)
+    [InlineData(501, 2400, "10 0 0")] // nobody bid yet: the starting price
+    [InlineData(502, 3150, "13 2 6")] // else the last bid + 5%
+    public void Auction_next_bid(int activity, int bid, string shown)
     {
-        using var game = Run(new Game(), $"Player Show_Auction|Player ShowTypeAuction 59|object_item_{activity} PutBid");
+        using var game = Run(new Game(), "Player Show_Auction|Player ShowTypeAuction 59");
+        string row = $"object_item_{activity}/";
+        Assert.Equal(shown, Game.Text(row + "t_oro_bid") + " " + Game.Text(row + "t_argento_bid") + " " + Game.Text(row + "t_bronzo_bid"));
+        game.Run(row.TrimEnd('/') + " PutBid");
         Assert.Equal($"{{\"activity_id\":{activity},\"player_id\":7,\"bid\":{bid}}}", Game.Sent("PutBid_Auction"));
     }
 
@@ -152,6 +162,7 @@ public class PlayerPanelTests
     [InlineData("FreeRansom", "Player Open_Ransom|Ransom_1 Confirm_Free|Player Confirm_yes_free_ransom", "p_confirm_ransom")]
     [InlineData("Put_FortressDonations", "fortress_112 OnClick|click b_upgrade_fortress|Player show_fortressdonation_resource 960|slide s_qta 5|Player send_resource_ok", "grp_resource")]
     [InlineData("Ins_PMessages", "Player Show_Messages|Player show_message_body|type f_message_text Hi|Player send_message", "p_message_body")]
+    [InlineData("FamilySave", "Player Show_Inventory 0|Player Show_Inventory_store|object_item_1060 UseItem|emblem_e07 Select|family_24 Select|type i_field_name Ginevra|Family SaveFamily", "p_fase1")]
     public void A_failed_request_leaves_the_panel_open(string endpoint, string commands, string panel)
     {
         using var game = Run(new Game(change: d => File.Delete(Path.Combine(d, endpoint + ".json"))), commands);
