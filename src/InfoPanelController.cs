@@ -774,7 +774,6 @@ public class InfoPanelController : MonoBehaviour {
 				i_image_1.onClick.RemoveAllListeners();
 				i_image_1.onClick.AddListener(() => {this.show_image1(infoObject.photo1);});
 				HTTPRequest request = new HTTPRequest(new Uri(url), (req, response) => {
-					if(response == null) return;
 					Rect rec = new Rect(0, 0, response.DataAsTexture2D.width, response.DataAsTexture2D.height);
 					Sprite spriteToUse = Sprite.Create(response.DataAsTexture2D, rec, new Vector2(0.5f,
 						0.5f), 100);
@@ -791,7 +790,6 @@ public class InfoPanelController : MonoBehaviour {
 				i_image_2.onClick.RemoveAllListeners();
 				i_image_2.onClick.AddListener(() => {this.show_image2(infoObject.photo2);});
 				HTTPRequest request = new HTTPRequest(new Uri(url), (req, response) => {
-					if(response == null) return;
 					Rect rec = new Rect(0, 0, response.DataAsTexture2D.width, response.DataAsTexture2D.height);
 					Sprite spriteToUse = Sprite.Create(response.DataAsTexture2D, rec, new Vector2(0.5f,
 						0.5f), 100);
@@ -821,7 +819,6 @@ public class InfoPanelController : MonoBehaviour {
 			print(url);
 			ui_show_image.gameObject.SetActive(true);
 			new HTTPRequest(new Uri(url), (request, response) => {
-				if(response == null) return;
 				Rect rec = new Rect(0, 0, response.DataAsTexture2D.width, response.DataAsTexture2D.height);
 				Sprite spriteToUse = Sprite.Create(response.DataAsTexture2D, rec, new Vector2(0.5f,
 					0.5f), 100);
@@ -831,7 +828,6 @@ public class InfoPanelController : MonoBehaviour {
 		public void show_image2(string url) {
 			ui_show_image.gameObject.SetActive(true);
 			new HTTPRequest(new Uri(url), (request, response) => {
-				if(response == null) return;
 				Rect rec = new Rect(0, 0, response.DataAsTexture2D.width, response.DataAsTexture2D.height);
 				Sprite spriteToUse = Sprite.Create(response.DataAsTexture2D, rec, new Vector2(0.5f,
 					0.5f), 100);
