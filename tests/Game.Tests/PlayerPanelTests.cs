@@ -55,10 +55,11 @@ public class PlayerPanelTests
     [Fact]
     public void J23_ransom_free_a_noble()
     {
-        using var game = Run(new Game(), "Player Open_Ransom|Ransom_1 Confirm_Free|Player Confirm_yes_free_ransom");
+        // The battle won at 5 s (its 4 points) is let in first, so the total does not hang on the machine's speed.
+        using var game = Run(new Game(), "wait 6|Player Open_Ransom|Ransom_1 Confirm_Free|Player Confirm_yes_free_ransom");
         Assert.Equal("{\"id\":1,\"player_id\":7}", Game.Sent("FreeRansom"));
         Assert.False(Game.Obj("p_confirm_ransom").activeSelf);
-        Assert.Equal("Reputation: 324", Game.Text("load_interface/t_point"));
+        Assert.Equal("Reputation: 328", Game.Text("load_interface/t_point"));
     }
 
     [Fact]
