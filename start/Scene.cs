@@ -32,7 +32,7 @@ public static class MainScene
     public const int CityButtons = 12;
 
     static Dictionary<string, object> shared;
-    // Rows whose panel is not in the first commit, by class: the start's command "<class> <Method> <JSON>" makes one from this prefab.
+    // Rows whose panel is not in the game, by class: the start's command "<class> <Method> <JSON>" makes one from this prefab.
     public static readonly Dictionary<string, GameObject> Rows = new Dictionary<string, GameObject>();
 
     static GameObject Make(string name, Transform parent, params Type[] components)

@@ -15,7 +15,7 @@ public class AttackTradeQuestTests
     static string Coins(string row) => Game.Text(row + "/t_gold") + " " + Game.Text(row + "/t_silver") + " " + Game.Text(row + "/t_bronze");
 
     [Fact]
-    public void J16_attack_sends_the_battle_saves_it_and_starts_the_march()
+    public void Attack_sends_the_battle_saves_it_and_starts_the_march()
     {
         using var game = new Game();
         game.Run("obj_104 OnClick").Run("InfoPanelController Conquest").Run("slide npc_14/s_value 100").Run("slide npc_14/s_value 0");
@@ -34,7 +34,7 @@ public class AttackTradeQuestTests
     }
 
     [Fact]
-    public void J17_selling_goods_in_a_city_market()
+    public void Selling_goods_in_a_city_market()
     {
         using var game = new Game();
         game.Run("obj_104 OnClick").Run("InfoPanelController Enter").Run("store_1054 SelectStore")
@@ -71,7 +71,7 @@ public class AttackTradeQuestTests
     }
 
     [Fact]
-    public void J18_finished_quest_pays_and_a_new_one_is_accepted()
+    public void Finished_quest_pays_and_a_new_one_is_accepted()
     {
         var late = DateTime.Now.AddSeconds(5); // two quests still open at the start, whose time then runs out
         using var game = WithQuests(Quest("quest-done", 110, 1, 1, -1), Quest("quest-new", 111, 0, 0, 5, ",\"ForceType\":[{\"profession_id\":14,\"qta\":50}]"),

@@ -11,7 +11,7 @@ using Xunit;
 public class ChatTests
 {
     [Fact]
-    public void J7_chat_rows_show_general_and_own_family_lines_only()
+    public void Chat_rows_show_general_and_own_family_lines_only()
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();

@@ -9,7 +9,7 @@ public class CityPanelTests
     static InfoPanelController Panel => Game.Get<InfoPanelController>("InfoPanelController");
 
     [Fact]
-    public void J8_city_panel_shows_owner_population_and_industries()
+    public void City_panel_shows_owner_population_and_industries()
     {
         using var game = new Game();
         game.Run("obj_104 OnClick");
@@ -30,7 +30,7 @@ public class CityPanelTests
     [InlineData("incendio", "3", 1, 720, "a_flame")] // 3 gold
     [InlineData("sommossa", "5", 2, 1200, "i_sommossa")]
     [InlineData("peste", "10", 3, 2400, "i_peste")]
-    public void J9_repair_a_disaster_pays_its_price(string disaster, string gold, int type, int money, string icon)
+    public void Repair_a_disaster_pays_its_price(string disaster, string gold, int type, int money, string icon)
     {
         using var game = new Game(change: d => File.WriteAllText(Path.Combine(d, "InMapElement_2.json"),
             File.ReadAllText(Path.Combine(d, "InMapElement_2.json")).Replace("\"incendio\":1", "\"" + disaster + "\":1")));
@@ -43,7 +43,7 @@ public class CityPanelTests
     }
 
     [Fact]
-    public void J10_city_description_and_photo()
+    public void City_description_and_photo()
     {
         using var game = new Game();
         game.Run("obj_101 OnClick").Run("InfoPanelController show_info").Run("click i_image_1");
@@ -54,7 +54,7 @@ public class CityPanelTests
     }
 
     [Fact]
-    public void J11_invest_then_withdraw()
+    public void Invest_then_withdraw()
     {
         using var game = new Game();
         game.Run("obj_103 OnClick").Run("InfoPanelController InvestMent");
@@ -67,7 +67,7 @@ public class CityPanelTests
     }
 
     [Fact]
-    public void J12_sabotage_fire_then_army()
+    public void Sabotage_fire_then_army()
     {
         using var game = new Game();
         game.Run("obj_104 OnClick").Run("InfoPanelController open_sabotage").Run("InfoPanelController choose_sabotage 881");
@@ -91,7 +91,7 @@ public class CityPanelTests
     }
 
     [Fact]
-    public void J13_reinforce_garrison_sends_chosen_troops()
+    public void Reinforce_garrison_sends_chosen_troops()
     {
         using var game = new Game();
         game.Run("obj_101 OnClick").Run("InfoPanelController Open_Confirm_Base").Run("slide p14/s_value 50").Run("InfoPanelController send_reinforcement");
@@ -101,7 +101,7 @@ public class CityPanelTests
     }
 
     [Fact]
-    public void J14_spy_on_a_city()
+    public void Spy_on_a_city()
     {
         using var game = new Game();
         game.Run("obj_108 OnClick").Run("InfoPanelController open_spionage").Run("InfoPanelController choose_spionage 2");
@@ -111,7 +111,7 @@ public class CityPanelTests
     }
 
     [Fact]
-    public void J15_make_city_home_base()
+    public void Make_city_home_base()
     {
         using var game = new Game();
         game.Run("obj_103 OnClick").Run("InfoPanelController open_confirm_change_base").Run("InfoPanelController ok_confirm_change_base");

@@ -7,7 +7,7 @@ using Xunit;
 public class MapAndBackgroundTests
 {
     [Fact]
-    public void J2_quit_clears_the_saved_login_and_a_restart_finds_nobody()
+    public void Quit_clears_the_saved_login_and_a_restart_finds_nobody()
     {
         using (var game = new Game())
         {
@@ -25,7 +25,7 @@ public class MapAndBackgroundTests
     }
 
     [Fact]
-    public void J3_music_button_stops_and_plays_the_loop()
+    public void Music_button_stops_and_plays_the_loop()
     {
         using var game = new Game();
         var gc = Game.Get<GameController>("GameController");
@@ -38,7 +38,7 @@ public class MapAndBackgroundTests
     }
 
     [Fact]
-    public void J4_loader_shows_its_text_and_hides()
+    public void Loader_shows_its_text_and_hides()
     {
         using var game = new Game();
         var gc = Game.Get<GameController>("GameController");
@@ -50,7 +50,7 @@ public class MapAndBackgroundTests
     }
 
     [Fact]
-    public void J5_events_get_numbered_markers_on_their_map_cell()
+    public void Events_get_numbered_markers_on_their_map_cell()
     {
         using var game = new Game();
         game.Run("GameController ShowEvent 3 4 1").Run("GameController ShowEvent 1 1 2");
@@ -63,7 +63,7 @@ public class MapAndBackgroundTests
     }
 
     [Fact]
-    public void J6_zoom_buttons_stop_at_the_largest_scale()
+    public void Zoom_buttons_stop_at_the_largest_scale()
     {
         using var game = new Game();
         var zoom = Game.Get<ZoomClass>("ZoomClass");
@@ -74,7 +74,7 @@ public class MapAndBackgroundTests
     }
 
     [Fact]
-    public void J19_background_updates_show_messages_battles_tips_movements_and_refresh_the_world()
+    public void Background_updates_show_messages_battles_tips_movements_and_refresh_the_world()
     {
         string data = null, uid = "9b2f-0001", old = "9b2f-0002";
         using var game = new Game(change: d =>
@@ -120,7 +120,7 @@ public class MapAndBackgroundTests
     }
 
     [Fact]
-    public void J27_tutorial_shows_one_section_at_a_time()
+    public void Tutorial_shows_one_section_at_a_time()
     {
         using var game = new Game();
         var tutorial = Game.Get<Tutorial>("Tutorial");
@@ -133,7 +133,7 @@ public class MapAndBackgroundTests
     }
 
     [Fact]
-    public void J29_samples_raise_the_level_and_save_the_marked_fields()
+    public void Samples_raise_the_level_and_save_the_marked_fields()
     {
         _ = Game.Server;
         Directory.CreateDirectory(Environment.GetEnvironmentVariable("SAVE_DIR"));

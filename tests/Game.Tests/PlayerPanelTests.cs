@@ -11,7 +11,7 @@ public class PlayerPanelTests
     static Game Run(Game game, string commands) { foreach (var c in commands.Split('|')) game.Run(c); return game; }
 
     [Fact]
-    public void J20_messages_list_spy_report_and_send()
+    public void Messages_list_spy_report_and_send()
     {
         using var game = Run(new Game(), "Player Show_Messages|message_ Read");
         Assert.Equal(4, Game.Obj("p_background_messages").transform.childCount);
@@ -22,7 +22,7 @@ public class PlayerPanelTests
     }
 
     [Fact]
-    public void J21_inventory_tabs_use_and_redeem()
+    public void Inventory_tabs_use_and_redeem()
     {
         using var game = Run(new Game(), "Player Show_Inventory 0");
         Assert.Equal(("14", "Flour"), (Game.Text("t_qta_consumable"), Game.Text("object_item_1050/t_description")));
@@ -42,7 +42,7 @@ public class PlayerPanelTests
     }
 
     [Fact]
-    public void J22_auction_house_lists_by_industry_and_refreshes()
+    public void Auction_house_lists_by_industry_and_refreshes()
     {
         using var game = Run(new Game(), "Player Show_Auction|Player ShowTypeAuction 59");
         Assert.Equal("2", Game.Text("p_farm/t_n_farm"));
@@ -53,7 +53,7 @@ public class PlayerPanelTests
     }
 
     [Fact]
-    public void J23_ransom_free_a_noble()
+    public void Ransom_free_a_noble()
     {
         // The battle won at 5 s (its 4 points) is let in first, so the total does not hang on the machine's speed.
         using var game = Run(new Game(), "wait 6|Player Open_Ransom|Ransom_1 Confirm_Free|Player Confirm_yes_free_ransom");
@@ -63,7 +63,7 @@ public class PlayerPanelTests
     }
 
     [Fact]
-    public void J24_owner_profile_medals_and_age_panel()
+    public void Owner_profile_medals_and_age_panel()
     {
         using var game = Run(new Game(), "obj_104 OnClick|click btn_profile");
         Assert.Equal("{\"player_id\":21}", Game.Sent("Get_IstanceMedal"));
@@ -74,7 +74,7 @@ public class PlayerPanelTests
     }
 
     [Fact]
-    public void J25_fortress_donation()
+    public void Fortress_donation()
     {
         using (Run(new Game(change: d => File.Delete(Path.Combine(d, "Get_FortressLevel.json"))), "fortress_112 OnClick|click b_upgrade_fortress"))
             Assert.Equal("", Game.Text("fo_960/t_number")); // the donations wait for the levels
@@ -89,7 +89,7 @@ public class PlayerPanelTests
     }
 
     [Fact]
-    public void J26_family_wizard_for_a_player_without_family()
+    public void Family_wizard_for_a_player_without_family()
     {
         string data = null;
         string PlayerInGame(string from, string to) => File.ReadAllText(Path.Combine(data, "Get_PlayerInGame.json")).Replace(from, to);
@@ -115,7 +115,7 @@ public class PlayerPanelTests
     }
 
     [Fact]
-    public void J28_rows_without_their_panel_show_under_their_container()
+    public void Rows_without_their_panel_show_under_their_container()
     {
         var start = System.DateTime.Now.AddMinutes(-10).ToString("s");
         using var game = Run(new Game(), "Ability_Controller Init {\"ability_id\":3,\"level\":2,\"l1\":5,\"t1\":\"0\"}|Balance_Controller Init {\"code\":\"TOTAL\",\"money\":-2400}"

@@ -4,7 +4,7 @@ using Xunit;
 public class StartTests
 {
     [Fact]
-    public void J1_start_builds_the_map_of_the_saved_player()
+    public void Start_builds_the_map_of_the_saved_player()
     {
         using var game = new Game();
         Assert.Equal("100%", Game.Text("t_loader_note"));
