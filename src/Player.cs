@@ -1324,37 +1324,37 @@ public class Player : Singleton<Player>
         t_auction_description.text = Singleton<DIC>.Instance.LMan.getString("ui_auction_house");
         t_newauction_description.text = Singleton<DIC>.Instance.LMan.getString("t_newauction_description");
 
-        var child = b_farm.transform.Find("t_farm");
-        Text resourcestext = child.GetComponent<Text>();
-        resourcestext.text = Singleton<DIC>.Instance.LMan.getString("t1_auction_house");
+        var farm_child = b_farm.transform.Find("t_farm");
+        Text farmtext = farm_child.GetComponent<Text>();
+        farmtext.text = Singleton<DIC>.Instance.LMan.getString("t1_auction_house");
 
-        var child6 = b_forge.transform.Find("t_forge");
-        Text numberstext = child6.GetComponent<Text>();
-        numberstext.text = Singleton<DIC>.Instance.LMan.getString("t2_auction_house");
+        var forge_child = b_forge.transform.Find("t_forge");
+        Text forgetext = forge_child.GetComponent<Text>();
+        forgetext.text = Singleton<DIC>.Instance.LMan.getString("t2_auction_house");
 
-        var child5 = b_tailors.transform.Find("t_tailors");
-        Text colorstext = child5.GetComponent<Text>();
-        colorstext.text = Singleton<DIC>.Instance.LMan.getString("t4_auction_house");
+        var tailors_child = b_tailors.transform.Find("t_tailors");
+        Text tailorstext = tailors_child.GetComponent<Text>();
+        tailorstext.text = Singleton<DIC>.Instance.LMan.getString("t4_auction_house");
 
-        var child4 = b_carpentry.transform.Find("t_carpentry");
-        Text shapestext = child4.GetComponent<Text>();
-        shapestext.text = Singleton<DIC>.Instance.LMan.getString("t5_auction_house");
+        var carpentry_child = b_carpentry.transform.Find("t_carpentry");
+        Text carpentrytext = carpentry_child.GetComponent<Text>();
+        carpentrytext.text = Singleton<DIC>.Instance.LMan.getString("t5_auction_house");
 
-        var child3 = b_taverns.transform.Find("t_taverns");
-        Text audiotext = child3.GetComponent<Text>();
-        audiotext.text = Singleton<DIC>.Instance.LMan.getString("t6_auction_house");
+        var taverns_child = b_taverns.transform.Find("t_taverns");
+        Text tavernstext = taverns_child.GetComponent<Text>();
+        tavernstext.text = Singleton<DIC>.Instance.LMan.getString("t6_auction_house");
 
-        var child2 = b_ceramics.transform.Find("t_ceramics");
-        Text phrasestext = child2.GetComponent<Text>();
-        phrasestext.text = Singleton<DIC>.Instance.LMan.getString("t3_auction_house");
+        var ceramics_child = b_ceramics.transform.Find("t_ceramics");
+        Text ceramicstext = ceramics_child.GetComponent<Text>();
+        ceramicstext.text = Singleton<DIC>.Instance.LMan.getString("t3_auction_house");
 
-        var child7 = b_alchemist.transform.Find("t_alchemist");
-        Text animationstext = child7.GetComponent<Text>();
-        animationstext.text = Singleton<DIC>.Instance.LMan.getString("t7_auction_house");
+        var alchemist_child = b_alchemist.transform.Find("t_alchemist");
+        Text alchemisttext = alchemist_child.GetComponent<Text>();
+        alchemisttext.text = Singleton<DIC>.Instance.LMan.getString("t7_auction_house");
 
-        var child8 = b_armory.transform.Find("t_armory");
-        Text wallpaperstext = child8.GetComponent<Text>();
-        wallpaperstext.text = Singleton<DIC>.Instance.LMan.getString("t8_auction_house");
+        var armory_child = b_armory.transform.Find("t_armory");
+        Text armorytext = armory_child.GetComponent<Text>();
+        armorytext.text = Singleton<DIC>.Instance.LMan.getString("t8_auction_house");
 
         var childbg = b_farm.transform.Find("p_selected");
         Image childbg_image = childbg.GetComponent<Image>();
