@@ -1397,79 +1397,79 @@ public class Player : Singleton<Player>
                 timerMax = listAuction.TimetoNew;
                 timer = timerMax;
 
-                int s20 = 0;
-                int s30 = 0;
-                int s40 = 0;
-                int s41 = 0;
-                int s42 = 0;
-                int s43 = 0;
-                int s44 = 0;
-                int s45 = 0;
+                int n59 = 0;
+                int n874 = 0;
+                int n875 = 0;
+                int n876 = 0;
+                int n877 = 0;
+                int n878 = 0;
+                int n1200 = 0;
+                int n1201 = 0;
 
                 foreach (Auction item in listAuction.AuctionList)
                 {
                     if (item.object_id == 59)
-                        s20++;
+                        n59++;
 
                     if (item.object_id == 874)
-                        s30++;
+                        n874++;
 
                     if (item.object_id == 875)
-                        s40++;
+                        n875++;
 
                     if (item.object_id == 876)
-                        s41++;
+                        n876++;
 
                     if (item.object_id == 877)
-                        s42++;
+                        n877++;
 
                     if (item.object_id == 878)
-                        s43++;
+                        n878++;
 
                     if (item.object_id == 1200)
-                        s44++;
+                        n1200++;
 
                     if (item.object_id == 1201)
-                        s45++;
+                        n1201++;
 
                 }
-                if (s20 > 0)
-                    show_element("farm", s20);
+                if (n59 > 0)
+                    show_element("farm", n59);
                 else
                     hidden_element("farm");
 
-                if (s30 > 0)
-                    show_element("forge", s30);
+                if (n874 > 0)
+                    show_element("forge", n874);
                 else
                     hidden_element("forge");
 
-                if (s40 > 0)
-                    show_element("tailors", s40);
+                if (n875 > 0)
+                    show_element("tailors", n875);
                 else
                     hidden_element("tailors");
 
-                if (s41 > 0)
-                    show_element("carpentry", s41);
+                if (n876 > 0)
+                    show_element("carpentry", n876);
                 else
                     hidden_element("carpentry");
 
-                if (s42 > 0)
-                    show_element("taverns", s42);
+                if (n877 > 0)
+                    show_element("taverns", n877);
                 else
                     hidden_element("taverns");
 
-                if (s43 > 0)
-                    show_element("ceramics", s43);
+                if (n878 > 0)
+                    show_element("ceramics", n878);
                 else
                     hidden_element("ceramics");
 
-                if (s44 > 0)
-                    show_element("alchemist", s44);
+                if (n1200 > 0)
+                    show_element("alchemist", n1200);
                 else
                     hidden_element("alchemist");
 
-                if (s45 > 0)
-                    show_element("armory", s45);
+                if (n1201 > 0)
+                    show_element("armory", n1201);
                 else
                     hidden_element("armory");
 
