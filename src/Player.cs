@@ -1103,25 +1103,25 @@ public class Player : Singleton<Player>
         {
             if (status != 0)
             {
-                int t20 = 0;
-                int t30 = 0;
-                int t40 = 0;
+                int qta_consumable = 0;
+                int qta_power = 0;
+                int qta_store = 0;
 
                 foreach (Item_Stock item in listItem.List_Item)
                 {
                     if (item.object_type_id == 20)
-                        t20++;
+                        qta_consumable++;
 
                     if (item.object_type_id == 30)
-                        t30++;
+                        qta_power++;
 
                     if (item.object_type_id == 40)
-                        t40++;
+                        qta_store++;
                 }
 
-                t_qta_consumable.text = t20.ToString();
-                t_qta_power.text = t30.ToString();
-                t_qta_store.text = t40.ToString();
+                t_qta_consumable.text = qta_consumable.ToString();
+                t_qta_power.text = qta_power.ToString();
+                t_qta_store.text = qta_store.ToString();
 
                 if (type == 0)
                     Show_Inventory_data(20);
