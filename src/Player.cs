@@ -2023,8 +2023,8 @@ public class Player : Singleton<Player>
 
         ui_profile.gameObject.SetActive(true);
 
-        string[] am = _playerMedals.player_emblem.Split(new string[] { "." }, System.StringSplitOptions.None);
-        i_profile_player_emblem.sprite = Resources.Load<Sprite>("emblem/" + am[0]);
+        string[] emblem_parts = _playerMedals.player_emblem.Split(new string[] { "." }, System.StringSplitOptions.None);
+        i_profile_player_emblem.sprite = Resources.Load<Sprite>("emblem/" + emblem_parts[0]);
         i_profile_player_family.sprite = Resources.Load<Sprite>("emblem_custom/" + _playerMedals.family_emblem);
 
         t_profile_player_name.text = _playerMedals.family_rank + " " + _playerMedals.player_name + System.Environment.NewLine + _playerMedals.family_name;
