@@ -2520,17 +2520,17 @@ public class Player : Singleton<Player>
 
         if (p_message_details.activeInHierarchy)
         {
-            int cmsg = 0;
+            int unread = 0;
             foreach (Transform child in GameObject.Find("p_background_messages").transform)
             {
 
                 Message_Controller li = child.gameObject.GetComponent<Message_Controller>();
                 if (li.originaldata.readed == 0)
-                    cmsg++;
+                    unread++;
 
                 Destroy(child.gameObject);
             }
-            Robot.Instance().showMessage(cmsg);
+            Robot.Instance().showMessage(unread);
         }
 
         if (p_message.activeInHierarchy)
