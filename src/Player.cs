@@ -1103,25 +1103,25 @@ public class Player : Singleton<Player>
         {
             if (status != 0)
             {
-                int t20 = 0;
-                int t30 = 0;
-                int t40 = 0;
+                int qta_consumable = 0;
+                int qta_power = 0;
+                int qta_store = 0;
 
                 foreach (Item_Stock item in listItem.List_Item)
                 {
                     if (item.object_type_id == 20)
-                        t20++;
+                        qta_consumable++;
 
                     if (item.object_type_id == 30)
-                        t30++;
+                        qta_power++;
 
                     if (item.object_type_id == 40)
-                        t40++;
+                        qta_store++;
                 }
 
-                t_qta_consumable.text = t20.ToString();
-                t_qta_power.text = t30.ToString();
-                t_qta_store.text = t40.ToString();
+                t_qta_consumable.text = qta_consumable.ToString();
+                t_qta_power.text = qta_power.ToString();
+                t_qta_store.text = qta_store.ToString();
 
                 if (type == 0)
                     Show_Inventory_data(20);
@@ -1324,37 +1324,37 @@ public class Player : Singleton<Player>
         t_auction_description.text = Singleton<DIC>.Instance.LMan.getString("ui_auction_house");
         t_newauction_description.text = Singleton<DIC>.Instance.LMan.getString("t_newauction_description");
 
-        var child = b_farm.transform.Find("t_farm");
-        Text resourcestext = child.GetComponent<Text>();
-        resourcestext.text = Singleton<DIC>.Instance.LMan.getString("t1_auction_house");
+        var farm_child = b_farm.transform.Find("t_farm");
+        Text farmtext = farm_child.GetComponent<Text>();
+        farmtext.text = Singleton<DIC>.Instance.LMan.getString("t1_auction_house");
 
-        var child6 = b_forge.transform.Find("t_forge");
-        Text numberstext = child6.GetComponent<Text>();
-        numberstext.text = Singleton<DIC>.Instance.LMan.getString("t2_auction_house");
+        var forge_child = b_forge.transform.Find("t_forge");
+        Text forgetext = forge_child.GetComponent<Text>();
+        forgetext.text = Singleton<DIC>.Instance.LMan.getString("t2_auction_house");
 
-        var child5 = b_tailors.transform.Find("t_tailors");
-        Text colorstext = child5.GetComponent<Text>();
-        colorstext.text = Singleton<DIC>.Instance.LMan.getString("t4_auction_house");
+        var tailors_child = b_tailors.transform.Find("t_tailors");
+        Text tailorstext = tailors_child.GetComponent<Text>();
+        tailorstext.text = Singleton<DIC>.Instance.LMan.getString("t4_auction_house");
 
-        var child4 = b_carpentry.transform.Find("t_carpentry");
-        Text shapestext = child4.GetComponent<Text>();
-        shapestext.text = Singleton<DIC>.Instance.LMan.getString("t5_auction_house");
+        var carpentry_child = b_carpentry.transform.Find("t_carpentry");
+        Text carpentrytext = carpentry_child.GetComponent<Text>();
+        carpentrytext.text = Singleton<DIC>.Instance.LMan.getString("t5_auction_house");
 
-        var child3 = b_taverns.transform.Find("t_taverns");
-        Text audiotext = child3.GetComponent<Text>();
-        audiotext.text = Singleton<DIC>.Instance.LMan.getString("t6_auction_house");
+        var taverns_child = b_taverns.transform.Find("t_taverns");
+        Text tavernstext = taverns_child.GetComponent<Text>();
+        tavernstext.text = Singleton<DIC>.Instance.LMan.getString("t6_auction_house");
 
-        var child2 = b_ceramics.transform.Find("t_ceramics");
-        Text phrasestext = child2.GetComponent<Text>();
-        phrasestext.text = Singleton<DIC>.Instance.LMan.getString("t3_auction_house");
+        var ceramics_child = b_ceramics.transform.Find("t_ceramics");
+        Text ceramicstext = ceramics_child.GetComponent<Text>();
+        ceramicstext.text = Singleton<DIC>.Instance.LMan.getString("t3_auction_house");
 
-        var child7 = b_alchemist.transform.Find("t_alchemist");
-        Text animationstext = child7.GetComponent<Text>();
-        animationstext.text = Singleton<DIC>.Instance.LMan.getString("t7_auction_house");
+        var alchemist_child = b_alchemist.transform.Find("t_alchemist");
+        Text alchemisttext = alchemist_child.GetComponent<Text>();
+        alchemisttext.text = Singleton<DIC>.Instance.LMan.getString("t7_auction_house");
 
-        var child8 = b_armory.transform.Find("t_armory");
-        Text wallpaperstext = child8.GetComponent<Text>();
-        wallpaperstext.text = Singleton<DIC>.Instance.LMan.getString("t8_auction_house");
+        var armory_child = b_armory.transform.Find("t_armory");
+        Text armorytext = armory_child.GetComponent<Text>();
+        armorytext.text = Singleton<DIC>.Instance.LMan.getString("t8_auction_house");
 
         var childbg = b_farm.transform.Find("p_selected");
         Image childbg_image = childbg.GetComponent<Image>();
@@ -1397,79 +1397,79 @@ public class Player : Singleton<Player>
                 timerMax = listAuction.TimetoNew;
                 timer = timerMax;
 
-                int s20 = 0;
-                int s30 = 0;
-                int s40 = 0;
-                int s41 = 0;
-                int s42 = 0;
-                int s43 = 0;
-                int s44 = 0;
-                int s45 = 0;
+                int n59 = 0;
+                int n874 = 0;
+                int n875 = 0;
+                int n876 = 0;
+                int n877 = 0;
+                int n878 = 0;
+                int n1200 = 0;
+                int n1201 = 0;
 
                 foreach (Auction item in listAuction.AuctionList)
                 {
                     if (item.object_id == 59)
-                        s20++;
+                        n59++;
 
                     if (item.object_id == 874)
-                        s30++;
+                        n874++;
 
                     if (item.object_id == 875)
-                        s40++;
+                        n875++;
 
                     if (item.object_id == 876)
-                        s41++;
+                        n876++;
 
                     if (item.object_id == 877)
-                        s42++;
+                        n877++;
 
                     if (item.object_id == 878)
-                        s43++;
+                        n878++;
 
                     if (item.object_id == 1200)
-                        s44++;
+                        n1200++;
 
                     if (item.object_id == 1201)
-                        s45++;
+                        n1201++;
 
                 }
-                if (s20 > 0)
-                    show_element("farm", s20);
+                if (n59 > 0)
+                    show_element("farm", n59);
                 else
                     hidden_element("farm");
 
-                if (s30 > 0)
-                    show_element("forge", s30);
+                if (n874 > 0)
+                    show_element("forge", n874);
                 else
                     hidden_element("forge");
 
-                if (s40 > 0)
-                    show_element("tailors", s40);
+                if (n875 > 0)
+                    show_element("tailors", n875);
                 else
                     hidden_element("tailors");
 
-                if (s41 > 0)
-                    show_element("carpentry", s41);
+                if (n876 > 0)
+                    show_element("carpentry", n876);
                 else
                     hidden_element("carpentry");
 
-                if (s42 > 0)
-                    show_element("taverns", s42);
+                if (n877 > 0)
+                    show_element("taverns", n877);
                 else
                     hidden_element("taverns");
 
-                if (s43 > 0)
-                    show_element("ceramics", s43);
+                if (n878 > 0)
+                    show_element("ceramics", n878);
                 else
                     hidden_element("ceramics");
 
-                if (s44 > 0)
-                    show_element("alchemist", s44);
+                if (n1200 > 0)
+                    show_element("alchemist", n1200);
                 else
                     hidden_element("alchemist");
 
-                if (s45 > 0)
-                    show_element("armory", s45);
+                if (n1201 > 0)
+                    show_element("armory", n1201);
                 else
                     hidden_element("armory");
 
@@ -2023,8 +2023,8 @@ public class Player : Singleton<Player>
 
         ui_profile.gameObject.SetActive(true);
 
-        string[] am = _playerMedals.player_emblem.Split(new string[] { "." }, System.StringSplitOptions.None);
-        i_profile_player_emblem.sprite = Resources.Load<Sprite>("emblem/" + am[0]);
+        string[] emblem_parts = _playerMedals.player_emblem.Split(new string[] { "." }, System.StringSplitOptions.None);
+        i_profile_player_emblem.sprite = Resources.Load<Sprite>("emblem/" + emblem_parts[0]);
         i_profile_player_family.sprite = Resources.Load<Sprite>("emblem_custom/" + _playerMedals.family_emblem);
 
         t_profile_player_name.text = _playerMedals.family_rank + " " + _playerMedals.player_name + System.Environment.NewLine + _playerMedals.family_name;
@@ -2520,17 +2520,17 @@ public class Player : Singleton<Player>
 
         if (p_message_details.activeInHierarchy)
         {
-            int cmsg = 0;
+            int unread = 0;
             foreach (Transform child in GameObject.Find("p_background_messages").transform)
             {
 
                 Message_Controller li = child.gameObject.GetComponent<Message_Controller>();
                 if (li.originaldata.readed == 0)
-                    cmsg++;
+                    unread++;
 
                 Destroy(child.gameObject);
             }
-            Robot.Instance().showMessage(cmsg);
+            Robot.Instance().showMessage(unread);
         }
 
         if (p_message.activeInHierarchy)
