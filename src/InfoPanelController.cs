@@ -243,10 +243,10 @@ public class InfoPanelController : MonoBehaviour {
 			btn_message.gameObject.SetActive(false);
 			btn_profile.gameObject.SetActive(false);
 			if(data.propertyplayer_id > 0) {
-				string[] _data = data.propertyplayer_simbol.Split(new string[] {"."},StringSplitOptions.None);
+				string[] simbolParts = data.propertyplayer_simbol.Split(new string[] {"."},StringSplitOptions.None);
 				l_propertyplayer.text = Singleton<DIC>.Instance.LMan.getString("show_city_proprietary") + Environment.NewLine + "<b>" + data.propertyplayer_name +"</b>";
 				l_propertyplayer.text = l_propertyplayer.text + Environment.NewLine + "<b>" + data.propertyplayer_family_name +"</b>";
-				i_emblem.sprite = Resources.Load<Sprite>("emblem/" + _data[0]); 
+				i_emblem.sprite = Resources.Load<Sprite>("emblem/" + simbolParts[0]); 
 				i_emblem.gameObject.SetActive(true);
 				i_family.sprite = Resources.Load<Sprite>("emblem_custom/" + data.propertyplayer_family_emblem); 
 				i_family.gameObject.SetActive(true);
