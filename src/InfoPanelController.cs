@@ -358,15 +358,15 @@ public class InfoPanelController : MonoBehaviour {
 				Singleton<load_interface>.Instance.GetPlayerMoney(load_interface.PlayerLogged.player_id);
 				p_confirm.SetActive(false);
 				this.gameObject.SetActive(false);
-				CityMap_Controller operationProcess = GameObject.Find("obj_" + this.data_original.object_id).GetComponent<CityMap_Controller>();
+				CityMap_Controller mapcontroller = GameObject.Find("obj_" + this.data_original.object_id).GetComponent<CityMap_Controller>();
 				if(this.data_original.incendio == 1) {
-					operationProcess.a_flame.gameObject.SetActive(false);
+					mapcontroller.a_flame.gameObject.SetActive(false);
 				}
 				if(this.data_original.sommossa == 1) {
-					operationProcess.i_sommossa.gameObject.SetActive(false);
+					mapcontroller.i_sommossa.gameObject.SetActive(false);
 				}
 				if(this.data_original.peste == 1) {
-					operationProcess.i_peste.gameObject.SetActive(false);
+					mapcontroller.i_peste.gameObject.SetActive(false);
 				}
 			}
 		}));
