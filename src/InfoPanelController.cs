@@ -1073,7 +1073,7 @@ public class InfoPanelController : MonoBehaviour {
 		_object_id = object_id;
 		_city_id = data_original.object_id;
 		CityMap_Controller mapcontroller = GameObject.Find("obj_" + data_original.object_id).GetComponent<CityMap_Controller>();
-		Vector2 _vector = new Vector2(mapcontroller.original_data.x, mapcontroller.original_data.y);
+		Vector2 cityPosition = new Vector2(mapcontroller.original_data.x, mapcontroller.original_data.y);
 		Remove_Item_Inventory(object_id);
 		switch(object_id) {
 		case 881:
@@ -1101,7 +1101,7 @@ public class InfoPanelController : MonoBehaviour {
 			Invoke("end_attack", 10);
 			GameObject nGameObject = (GameObject)Instantiate(attackPrefab);
 			Force_Attack_Controller nUnitTemplateToUI = nGameObject.GetComponent<Force_Attack_Controller>();
-			nUnitTemplateToUI.Init(_vector, object_id);
+			nUnitTemplateToUI.Init(cityPosition, object_id);
 			close_sabotage();
 			this.gameObject.SetActive(false);
 			load_interface.PlayerLogged.sabotagecount = load_interface.PlayerLogged.sabotagecount -1;
@@ -1115,7 +1115,7 @@ public class InfoPanelController : MonoBehaviour {
 			Invoke("end_attack", 10);
 			GameObject nGameObject1 = (GameObject)Instantiate(attackPrefab);
 			Force_Attack_Controller nUnitTemplateToUI1 = nGameObject1.GetComponent<Force_Attack_Controller>();
-			nUnitTemplateToUI1.Init(_vector, object_id);
+			nUnitTemplateToUI1.Init(cityPosition, object_id);
 			close_sabotage();
 			this.gameObject.SetActive(false);
 			load_interface.PlayerLogged.sabotagecount = load_interface.PlayerLogged.sabotagecount -1;
