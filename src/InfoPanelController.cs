@@ -476,27 +476,27 @@ public class InfoPanelController : MonoBehaviour {
 		GameObject nGameObject;
 		Investment_Controller nUnitTemplateToUI;
 		decimal disc = 0;
-		int disc_money = 0;
+		int molti = 0;
 		switch(load_interface.PlayerInGameData.PlayeringameInformations.fortress_level) {
 		case 1:
 			disc = 5;
-			disc_money = 1;
+			molti = 1;
 			break;
 		case 2:
 			disc = 15;
-			disc_money = 2;
+			molti = 2;
 			break;
 		case 3:
 			disc = 30;
-			disc_money = 3;
+			molti = 3;
 			break;
 		case 4:
 			disc = 45;
-			disc_money = 5;
+			molti = 5;
 			break;
 		case 5:
 			disc = 65;
-			disc_money = 8;
+			molti = 8;
 			break;
 		}
 
@@ -504,7 +504,7 @@ public class InfoPanelController : MonoBehaviour {
 				+ Environment.NewLine
 				+ "<b>" + load_interface.PlayerInGameData.PlayeringameInformations.fortress_level+"</b>"
 				+ Environment.NewLine
-				+ Singleton<DIC>.Instance.LMan.getString("level_discount_inv").Replace("[sconto]", disc.ToString()).Replace("[molti]", disc_money.ToString());
+				+ Singleton<DIC>.Instance.LMan.getString("level_discount_inv").Replace("[sconto]", disc.ToString()).Replace("[molti]", molti.ToString());
 		t_note2.text = Singleton<DIC>.Instance.LMan.getString("alert_inv_remove");
 		foreach(Transform item in GameObject.Find("p_list_investment").transform) {
 			Destroy(item.gameObject);
@@ -516,7 +516,7 @@ public class InfoPanelController : MonoBehaviour {
 				Debug.LogError("Npc Controll errore");
 				return;
 			}
-			nUnitTemplateToUI.Init(investimentsINFO, industryvalue, investmentOnCity.money, disc, disc_money);
+			nUnitTemplateToUI.Init(investimentsINFO, industryvalue, investmentOnCity.money, disc, molti);
 		}
 
 	}
