@@ -571,37 +571,37 @@ public class InfoPanelController : MonoBehaviour {
 		StopCoroutine("_GetStateCity");
 	}
 	private IEnumerator _GetStateCity(System.Action<int> callback){
-		int _doned = 0;
-		Global _globaldata = new Global();
+		int doned = 0;
+		Global globaldata = new Global();
 		DataRowState _request = new DataRowState();
 		_request.x = data_original.x;
 		_request.y = data_original.y;
 		_request.player_id = load_interface.PlayerLogged.player_id;
 		string serialized =JsonConvert.SerializeObject(_request);
-		HTTPRequest request_ = new HTTPRequest(new Uri(_globaldata.http_path_v2 + "/GetInDataMap"), HTTPMethods.Post);
-		request_.FormUsage = BestHTTP.Forms.HTTPFormUsage.UrlEncoded;
-		request_.AddField("request", serialized);
-		request_.Send();
-		yield return StartCoroutine(request_);
-		switch(request_.State)
+		HTTPRequest request = new HTTPRequest(new Uri(globaldata.http_path_v2 + "/GetInDataMap"), HTTPMethods.Post);
+		request.FormUsage = BestHTTP.Forms.HTTPFormUsage.UrlEncoded;
+		request.AddField("request", serialized);
+		request.Send();
+		yield return StartCoroutine(request);
+		switch(request.State)
 		{
 		case HTTPRequestStates.Finished:
-			if(request_.Response.IsSuccess)
+			if(request.Response.IsSuccess)
 			{	
-				if(request_.Response.DataAsText != null)
+				if(request.Response.DataAsText != null)
 				{
-					_getdatarowstate = JsonConvert.DeserializeObject<GetDataRowState>(request_.Response.DataAsText);
-					_doned = 1;
+					_getdatarowstate = JsonConvert.DeserializeObject<GetDataRowState>(request.Response.DataAsText);
+					doned = 1;
 				}
-				callback(_doned);
+				callback(doned);
 			}
 			else
 			{
-				Debug.LogWarning(string.Format("Request Finished Successfully, but the server sent an error. Status Code: {0}-{1} Message: {2}",request_.Response.StatusCode,request_.Response.Message,request_.Response.DataAsText));
+				Debug.LogWarning(string.Format("Request Finished Successfully, but the server sent an error. Status Code: {0}-{1} Message: {2}",request.Response.StatusCode,request.Response.Message,request.Response.DataAsText));
 			}
 			break;
 		case HTTPRequestStates.Error:
-			Debug.LogWarning("Request Finished with Error! " + (request_.Exception != null ? (request_.Exception.Message + "\n" + request_.Exception.StackTrace): "No Exception"));
+			Debug.LogWarning("Request Finished with Error! " + (request.Exception != null ? (request.Exception.Message + "\n" + request.Exception.StackTrace): "No Exception"));
 			break;
 		case HTTPRequestStates.Aborted:
 			Debug.LogWarning("Request Aborted!");
