@@ -510,7 +510,7 @@ public class InfoPanelController : MonoBehaviour {
 			Destroy(item.gameObject);
 		}
 		foreach(Investiment investimentsINFO in load_interface.InvestimentsConfig.investiments.investiment) {
-			nGameObject = (GameObject)Instantiate(Investiment_Prefab);
+			nGameObject = Instantiate(Investiment_Prefab);
 			nUnitTemplateToUI = nGameObject.GetComponent<Investment_Controller>();
 			if (nUnitTemplateToUI == null) {
 				Debug.LogError("Npc Controll errore");
@@ -553,7 +553,7 @@ public class InfoPanelController : MonoBehaviour {
 			if(_status != 0) {
 				if(_getdatarowstate.timetoretake > 0) {
 					t_conquest_limit.gameObject.SetActive(true);
-					t_conquest_limit.text = Singleton<DIC>.Instance.LMan.getString("t_protect").Replace("%1", string.Format("{0:00}:{1:00}:{2:00}",(int)(_getdatarowstate.timetoretake / 3600), (int)(_getdatarowstate.timetoretake/60) % 60, (int)(_getdatarowstate.timetoretake % 60)));
+					t_conquest_limit.text = Singleton<DIC>.Instance.LMan.getString("t_protect").Replace("%1", string.Format("{0:00}:{1:00}:{2:00}",_getdatarowstate.timetoretake / 3600, (_getdatarowstate.timetoretake/60) % 60, _getdatarowstate.timetoretake % 60));
 					b_conquest.gameObject.SetActive(false);
 				}
 
@@ -1099,7 +1099,7 @@ public class InfoPanelController : MonoBehaviour {
 				}
 			}));
 			Invoke("end_attack", 10);
-			GameObject nGameObject = (GameObject)Instantiate(attackPrefab);
+			GameObject nGameObject = Instantiate(attackPrefab);
 			Force_Attack_Controller nUnitTemplateToUI = nGameObject.GetComponent<Force_Attack_Controller>();
 			nUnitTemplateToUI.Init(cityPosition, object_id);
 			close_sabotage();
@@ -1113,7 +1113,7 @@ public class InfoPanelController : MonoBehaviour {
 				}
 			}));
 			Invoke("end_attack", 10);
-			GameObject nGameObject1 = (GameObject)Instantiate(attackPrefab);
+			GameObject nGameObject1 = Instantiate(attackPrefab);
 			Force_Attack_Controller nUnitTemplateToUI1 = nGameObject1.GetComponent<Force_Attack_Controller>();
 			nUnitTemplateToUI1.Init(cityPosition, object_id);
 			close_sabotage();
