@@ -473,8 +473,8 @@ public class InfoPanelController : MonoBehaviour {
 		t_investment_title.text = Singleton<DIC>.Instance.LMan.getString("t_investiment_description");
 		t_investment_description.text = Singleton<DIC>.Instance.LMan.getString("t_investiment");
 		t_ear_description.text = Singleton<DIC>.Instance.LMan.getString("t_earn");
-		GameObject nGameObject;
-		Investment_Controller nUnitTemplateToUI;
+		GameObject rowObject;
+		Investment_Controller investmentRow;
 		decimal disc = 0;
 		int molti = 0;
 		switch(load_interface.PlayerInGameData.PlayeringameInformations.fortress_level) {
@@ -510,13 +510,13 @@ public class InfoPanelController : MonoBehaviour {
 			Destroy(item.gameObject);
 		}
 		foreach(Investiment investimentsINFO in load_interface.InvestimentsConfig.investiments.investiment) {
-			nGameObject = Instantiate(Investiment_Prefab);
-			nUnitTemplateToUI = nGameObject.GetComponent<Investment_Controller>();
-			if (nUnitTemplateToUI == null) {
+			rowObject = Instantiate(Investiment_Prefab);
+			investmentRow = rowObject.GetComponent<Investment_Controller>();
+			if (investmentRow == null) {
 				Debug.LogError("Npc Controll errore");
 				return;
 			}
-			nUnitTemplateToUI.Init(investimentsINFO, industryvalue, investmentOnCity.money, disc, molti);
+			investmentRow.Init(investimentsINFO, industryvalue, investmentOnCity.money, disc, molti);
 		}
 
 	}
