@@ -43,12 +43,12 @@ public class Investment_Controller : MonoBehaviour
         i_reputation_player.sprite = Resources.Load<Sprite>("emblem/" + load_interface.PlayerInGameData.PlayeringameInformations.emblem_name.Replace(".png", string.Empty));
         i_reputation_family.sprite = Resources.Load<Sprite>("emblem_custom/" + load_interface.PlayerInGameData.PlayeringameInformations.family_emblem);
 
-        decimal t_m = Convert.ToDecimal(data.money);
-        t_m = t_m - (t_m * discount);
+        decimal cost = Convert.ToDecimal(data.money);
+        cost = cost - (cost * discount);
         t_description.text =  Singleton<DIC>.Instance.LMan.getString("inv"+data.txt);
 
         // Example: money 48000 with discount 25 gives 36000, shown as 36000/240 = "150".
-        t_money.text = (t_m / 240).ToString("n0").Replace(",", ".");
+        t_money.text = (cost / 240).ToString("n0").Replace(",", ".");
         t_reputation_family.text = (Convert.ToInt32(data.reputation_family) * molti *industryvalue).ToString();
         t_reputation_player.text = (Convert.ToInt32(data.reputation_player)* molti * industryvalue).ToString();
 
