@@ -243,10 +243,10 @@ public class InfoPanelController : MonoBehaviour {
 			btn_message.gameObject.SetActive(false);
 			btn_profile.gameObject.SetActive(false);
 			if(data.propertyplayer_id > 0) {
-				string[] _data = data.propertyplayer_simbol.Split(new string[] {"."},StringSplitOptions.None);
+				string[] simbolParts = data.propertyplayer_simbol.Split(new string[] {"."},StringSplitOptions.None);
 				l_propertyplayer.text = Singleton<DIC>.Instance.LMan.getString("show_city_proprietary") + Environment.NewLine + "<b>" + data.propertyplayer_name +"</b>";
 				l_propertyplayer.text = l_propertyplayer.text + Environment.NewLine + "<b>" + data.propertyplayer_family_name +"</b>";
-				i_emblem.sprite = Resources.Load<Sprite>("emblem/" + _data[0]); 
+				i_emblem.sprite = Resources.Load<Sprite>("emblem/" + simbolParts[0]); 
 				i_emblem.gameObject.SetActive(true);
 				i_family.sprite = Resources.Load<Sprite>("emblem_custom/" + data.propertyplayer_family_emblem); 
 				i_family.gameObject.SetActive(true);
@@ -358,15 +358,15 @@ public class InfoPanelController : MonoBehaviour {
 				Singleton<load_interface>.Instance.GetPlayerMoney(load_interface.PlayerLogged.player_id);
 				p_confirm.SetActive(false);
 				this.gameObject.SetActive(false);
-				CityMap_Controller operationProcess = GameObject.Find("obj_" + this.data_original.object_id).GetComponent<CityMap_Controller>();
+				CityMap_Controller mapcontroller = GameObject.Find("obj_" + this.data_original.object_id).GetComponent<CityMap_Controller>();
 				if(this.data_original.incendio == 1) {
-					operationProcess.a_flame.gameObject.SetActive(false);
+					mapcontroller.a_flame.gameObject.SetActive(false);
 				}
 				if(this.data_original.sommossa == 1) {
-					operationProcess.i_sommossa.gameObject.SetActive(false);
+					mapcontroller.i_sommossa.gameObject.SetActive(false);
 				}
 				if(this.data_original.peste == 1) {
-					operationProcess.i_peste.gameObject.SetActive(false);
+					mapcontroller.i_peste.gameObject.SetActive(false);
 				}
 			}
 		}));
@@ -473,30 +473,30 @@ public class InfoPanelController : MonoBehaviour {
 		t_investment_title.text = Singleton<DIC>.Instance.LMan.getString("t_investiment_description");
 		t_investment_description.text = Singleton<DIC>.Instance.LMan.getString("t_investiment");
 		t_ear_description.text = Singleton<DIC>.Instance.LMan.getString("t_earn");
-		GameObject nGameObject;
-		Investment_Controller nUnitTemplateToUI;
+		GameObject rowObject;
+		Investment_Controller investmentRow;
 		decimal disc = 0;
-		int disc_money = 0;
+		int molti = 0;
 		switch(load_interface.PlayerInGameData.PlayeringameInformations.fortress_level) {
 		case 1:
 			disc = 5;
-			disc_money = 1;
+			molti = 1;
 			break;
 		case 2:
 			disc = 15;
-			disc_money = 2;
+			molti = 2;
 			break;
 		case 3:
 			disc = 30;
-			disc_money = 3;
+			molti = 3;
 			break;
 		case 4:
 			disc = 45;
-			disc_money = 5;
+			molti = 5;
 			break;
 		case 5:
 			disc = 65;
-			disc_money = 8;
+			molti = 8;
 			break;
 		}
 
@@ -504,19 +504,19 @@ public class InfoPanelController : MonoBehaviour {
 				+ Environment.NewLine
 				+ "<b>" + load_interface.PlayerInGameData.PlayeringameInformations.fortress_level+"</b>"
 				+ Environment.NewLine
-				+ Singleton<DIC>.Instance.LMan.getString("level_discount_inv").Replace("[sconto]", disc.ToString()).Replace("[molti]", disc_money.ToString());
+				+ Singleton<DIC>.Instance.LMan.getString("level_discount_inv").Replace("[sconto]", disc.ToString()).Replace("[molti]", molti.ToString());
 		t_note2.text = Singleton<DIC>.Instance.LMan.getString("alert_inv_remove");
 		foreach(Transform item in GameObject.Find("p_list_investment").transform) {
 			Destroy(item.gameObject);
 		}
 		foreach(Investiment investimentsINFO in load_interface.InvestimentsConfig.investiments.investiment) {
-			nGameObject = (GameObject)Instantiate(Investiment_Prefab);
-			nUnitTemplateToUI = nGameObject.GetComponent<Investment_Controller>();
-			if (nUnitTemplateToUI == null) {
+			rowObject = Instantiate(Investiment_Prefab);
+			investmentRow = rowObject.GetComponent<Investment_Controller>();
+			if (investmentRow == null) {
 				Debug.LogError("Npc Controll errore");
 				return;
 			}
-			nUnitTemplateToUI.Init(investimentsINFO, industryvalue, investmentOnCity.money, disc, disc_money);
+			investmentRow.Init(investimentsINFO, industryvalue, investmentOnCity.money, disc, molti);
 		}
 
 	}
@@ -553,7 +553,7 @@ public class InfoPanelController : MonoBehaviour {
 			if(_status != 0) {
 				if(_getdatarowstate.timetoretake > 0) {
 					t_conquest_limit.gameObject.SetActive(true);
-					t_conquest_limit.text = Singleton<DIC>.Instance.LMan.getString("t_protect").Replace("%1", string.Format("{0:00}:{1:00}:{2:00}",(int)(_getdatarowstate.timetoretake / 3600), (int)(_getdatarowstate.timetoretake/60) % 60, (int)(_getdatarowstate.timetoretake % 60)));
+					t_conquest_limit.text = Singleton<DIC>.Instance.LMan.getString("t_protect").Replace("%1", string.Format("{0:00}:{1:00}:{2:00}",_getdatarowstate.timetoretake / 3600, (_getdatarowstate.timetoretake/60) % 60, _getdatarowstate.timetoretake % 60));
 					b_conquest.gameObject.SetActive(false);
 				}
 
@@ -571,37 +571,37 @@ public class InfoPanelController : MonoBehaviour {
 		StopCoroutine("_GetStateCity");
 	}
 	private IEnumerator _GetStateCity(System.Action<int> callback){
-		int _doned = 0;
-		Global _globaldata = new Global();
+		int doned = 0;
+		Global globaldata = new Global();
 		DataRowState _request = new DataRowState();
 		_request.x = data_original.x;
 		_request.y = data_original.y;
 		_request.player_id = load_interface.PlayerLogged.player_id;
 		string serialized =JsonConvert.SerializeObject(_request);
-		HTTPRequest request_ = new HTTPRequest(new Uri(_globaldata.http_path_v2 + "/GetInDataMap"), HTTPMethods.Post);
-		request_.FormUsage = BestHTTP.Forms.HTTPFormUsage.UrlEncoded;
-		request_.AddField("request", serialized);
-		request_.Send();
-		yield return StartCoroutine(request_);
-		switch(request_.State)
+		HTTPRequest request = new HTTPRequest(new Uri(globaldata.http_path_v2 + "/GetInDataMap"), HTTPMethods.Post);
+		request.FormUsage = BestHTTP.Forms.HTTPFormUsage.UrlEncoded;
+		request.AddField("request", serialized);
+		request.Send();
+		yield return StartCoroutine(request);
+		switch(request.State)
 		{
 		case HTTPRequestStates.Finished:
-			if(request_.Response.IsSuccess)
+			if(request.Response.IsSuccess)
 			{	
-				if(request_.Response.DataAsText != null)
+				if(request.Response.DataAsText != null)
 				{
-					_getdatarowstate = JsonConvert.DeserializeObject<GetDataRowState>(request_.Response.DataAsText);
-					_doned = 1;
+					_getdatarowstate = JsonConvert.DeserializeObject<GetDataRowState>(request.Response.DataAsText);
+					doned = 1;
 				}
-				callback(_doned);
+				callback(doned);
 			}
 			else
 			{
-				Debug.LogWarning(string.Format("Request Finished Successfully, but the server sent an error. Status Code: {0}-{1} Message: {2}",request_.Response.StatusCode,request_.Response.Message,request_.Response.DataAsText));
+				Debug.LogWarning(string.Format("Request Finished Successfully, but the server sent an error. Status Code: {0}-{1} Message: {2}",request.Response.StatusCode,request.Response.Message,request.Response.DataAsText));
 			}
 			break;
 		case HTTPRequestStates.Error:
-			Debug.LogWarning("Request Finished with Error! " + (request_.Exception != null ? (request_.Exception.Message + "\n" + request_.Exception.StackTrace): "No Exception"));
+			Debug.LogWarning("Request Finished with Error! " + (request.Exception != null ? (request.Exception.Message + "\n" + request.Exception.StackTrace): "No Exception"));
 			break;
 		case HTTPRequestStates.Aborted:
 			Debug.LogWarning("Request Aborted!");
@@ -1073,7 +1073,7 @@ public class InfoPanelController : MonoBehaviour {
 		_object_id = object_id;
 		_city_id = data_original.object_id;
 		CityMap_Controller mapcontroller = GameObject.Find("obj_" + data_original.object_id).GetComponent<CityMap_Controller>();
-		Vector2 _vector = new Vector2(mapcontroller.original_data.x, mapcontroller.original_data.y);
+		Vector2 cityPosition = new Vector2(mapcontroller.original_data.x, mapcontroller.original_data.y);
 		Remove_Item_Inventory(object_id);
 		switch(object_id) {
 		case 881:
@@ -1099,9 +1099,9 @@ public class InfoPanelController : MonoBehaviour {
 				}
 			}));
 			Invoke("end_attack", 10);
-			GameObject nGameObject = (GameObject)Instantiate(attackPrefab);
+			GameObject nGameObject = Instantiate(attackPrefab);
 			Force_Attack_Controller nUnitTemplateToUI = nGameObject.GetComponent<Force_Attack_Controller>();
-			nUnitTemplateToUI.Init(_vector, object_id);
+			nUnitTemplateToUI.Init(cityPosition, object_id);
 			close_sabotage();
 			this.gameObject.SetActive(false);
 			load_interface.PlayerLogged.sabotagecount = load_interface.PlayerLogged.sabotagecount -1;
@@ -1113,9 +1113,9 @@ public class InfoPanelController : MonoBehaviour {
 				}
 			}));
 			Invoke("end_attack", 10);
-			GameObject nGameObject1 = (GameObject)Instantiate(attackPrefab);
+			GameObject nGameObject1 = Instantiate(attackPrefab);
 			Force_Attack_Controller nUnitTemplateToUI1 = nGameObject1.GetComponent<Force_Attack_Controller>();
-			nUnitTemplateToUI1.Init(_vector, object_id);
+			nUnitTemplateToUI1.Init(cityPosition, object_id);
 			close_sabotage();
 			this.gameObject.SetActive(false);
 			load_interface.PlayerLogged.sabotagecount = load_interface.PlayerLogged.sabotagecount -1;
