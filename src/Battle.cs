@@ -804,18 +804,18 @@ public class Battle : MonoBehaviour
 
     public void show_percentage()
     {
-        decimal num = attackForceValue / defenceForceValue;
-        decimal num2 = num * 100m / 1.6m;
-        if (num2 > 100m)
+        decimal force_ratio = attackForceValue / defenceForceValue;
+        decimal victory_percent = force_ratio * 100m / 1.6m;
+        if (victory_percent > 100m)
         {
-            num2 = 100m;
+            victory_percent = 100m;
         }
-        if (num2 < 0m)
+        if (victory_percent < 0m)
         {
-            num2 = 0m;
+            victory_percent = 0m;
         }
-        num2 = decimal.Round(num2, 2, MidpointRounding.AwayFromZero);
-        if (num2 > 0m)
+        victory_percent = decimal.Round(victory_percent, 2, MidpointRounding.AwayFromZero);
+        if (victory_percent > 0m)
         {
             b_start.interactable = true;
         }
@@ -823,7 +823,7 @@ public class Battle : MonoBehaviour
         {
             b_start.interactable = false;
         }
-        lose_value = 100m - num2;
+        lose_value = 100m - victory_percent;
         if (lose_value > 100m)
         {
             lose_value = 100m;
@@ -834,7 +834,7 @@ public class Battle : MonoBehaviour
         t_gold.text = playerMoney.gold.ToString("n0").Replace(",", ".");
         t_silver.text = playerMoney.silver.ToString();
         t_bronze.text = playerMoney.bronze.ToString();
-        victory_value = num2;
+        victory_value = victory_percent;
         switch (load_interface.PlayerInGameData.PlayeringameInformations.family_rank_id)
         {
             case 1:
