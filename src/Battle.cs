@@ -385,39 +385,39 @@ public class Battle : MonoBehaviour
                 defenceForce.list.Add(force_defence_row);
             }
         }
-        foreach (Battle.force_defence_row item2 in defenceForce.list)
+        foreach (Battle.force_defence_row row in defenceForce.list)
         {
-            if (item2.profession_id == 14)
+            if (row.profession_id == 14)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
             }
-            if (item2.profession_id == 23)
+            if (row.profession_id == 23)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
             }
-            if (item2.profession_id == 15)
+            if (row.profession_id == 15)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
             }
-            if (item2.profession_id == 24)
+            if (row.profession_id == 24)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
             }
-            if (item2.profession_id == 16)
+            if (row.profession_id == 16)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
             }
-            if (item2.profession_id == 25)
+            if (row.profession_id == 25)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
             }
-            if (item2.profession_id == 22)
+            if (row.profession_id == 22)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
             }
-            if (item2.profession_id == 27)
+            if (row.profession_id == 27)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
             }
         }
     }
