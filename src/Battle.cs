@@ -389,35 +389,35 @@ public class Battle : MonoBehaviour
         {
             if (row.profession_id == 14)
             {
-                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
             if (row.profession_id == 23)
             {
-                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
             if (row.profession_id == 15)
             {
-                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
             if (row.profession_id == 24)
             {
-                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
             if (row.profession_id == 16)
             {
-                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
             if (row.profession_id == 25)
             {
-                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
             if (row.profession_id == 22)
             {
-                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
             if (row.profession_id == 27)
             {
-                defenceForceValue += (decimal)ForceTypeValue(row.profession_id, row.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
         }
     }
@@ -659,14 +659,14 @@ public class Battle : MonoBehaviour
         attackFoce._22_center = Convert.ToInt32(p22.i_field.text);
         attackFoce._27_center = Convert.ToInt32(p27.i_field.text);
         attackForceValue = 0m;
-        attackForceValue += (decimal)ForceTypeValue(14, attackFoce._14_center);
-        attackForceValue += (decimal)ForceTypeValue(23, attackFoce._23_center);
-        attackForceValue += (decimal)ForceTypeValue(15, attackFoce._15_center);
-        attackForceValue += (decimal)ForceTypeValue(24, attackFoce._24_center);
-        attackForceValue += (decimal)ForceTypeValue(16, attackFoce._16_center);
-        attackForceValue += (decimal)ForceTypeValue(25, attackFoce._25_center);
-        attackForceValue += (decimal)ForceTypeValue(22, attackFoce._22_center);
-        attackForceValue += (decimal)ForceTypeValue(27, attackFoce._27_center);
+        attackForceValue += ForceTypeValue(14, attackFoce._14_center);
+        attackForceValue += ForceTypeValue(23, attackFoce._23_center);
+        attackForceValue += ForceTypeValue(15, attackFoce._15_center);
+        attackForceValue += ForceTypeValue(24, attackFoce._24_center);
+        attackForceValue += ForceTypeValue(16, attackFoce._16_center);
+        attackForceValue += ForceTypeValue(25, attackFoce._25_center);
+        attackForceValue += ForceTypeValue(22, attackFoce._22_center);
+        attackForceValue += ForceTypeValue(27, attackFoce._27_center);
         sum_cost = 0;
         sum_cost += ForceCostValue(14, attackFoce._14_center);
         sum_cost += ForceCostValue(23, attackFoce._23_center);
@@ -683,7 +683,7 @@ public class Battle : MonoBehaviour
                 sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[1].cost));
             }
             sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[1].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[1].power);
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[1].power);
         }
         else
         {
@@ -696,7 +696,7 @@ public class Battle : MonoBehaviour
                 sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[2].cost));
             }
             sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[2].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[2].power);
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[2].power);
         }
         else
         {
@@ -709,7 +709,7 @@ public class Battle : MonoBehaviour
                 sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[3].cost));
             }
             sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[3].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[3].power);
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[3].power);
         }
         else
         {
@@ -722,7 +722,7 @@ public class Battle : MonoBehaviour
                 sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[4].cost));
             }
             sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[4].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[4].power);
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[4].power);
         }
         else
         {
@@ -735,7 +735,7 @@ public class Battle : MonoBehaviour
                 sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[5].cost));
             }
             sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[5].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[5].power);
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[5].power);
         }
         else
         {
@@ -748,7 +748,7 @@ public class Battle : MonoBehaviour
                 sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[6].cost));
             }
             sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[6].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[6].power);
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[6].power);
         }
         else
         {
@@ -761,7 +761,7 @@ public class Battle : MonoBehaviour
                 sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[7].cost));
             }
             sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[7].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[7].power);
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[7].power);
         }
         else
         {
@@ -774,7 +774,7 @@ public class Battle : MonoBehaviour
                 sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[8].cost));
             }
             sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[8].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[8].power);
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[8].power);
         }
         else
         {
@@ -787,7 +787,7 @@ public class Battle : MonoBehaviour
                 sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[9].cost));
             }
             sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[9].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[9].power);
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[9].power);
         }
         else
         {
@@ -797,7 +797,7 @@ public class Battle : MonoBehaviour
         {
             sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[0].cost));
             sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[0].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[0].power);
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[0].power);
         }
         show_percentage();
     }
