@@ -1080,8 +1080,8 @@ public class Battle : MonoBehaviour
         _request.obj_928 = ((n_opt10 == 1) ? 1 : 0);
         if (GameObject.Find("npc_14") != null)
         {
-            Battle_Controller component = GameObject.Find("npc_14").GetComponent<Battle_Controller>();
-            _request.p_14 = Convert.ToInt32(component.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_14").GetComponent<Battle_Controller>();
+            _request.p_14 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
@@ -1089,8 +1089,8 @@ public class Battle : MonoBehaviour
         }
         if (GameObject.Find("npc_23") != null)
         {
-            Battle_Controller component2 = GameObject.Find("npc_23").GetComponent<Battle_Controller>();
-            _request.p_23 = Convert.ToInt32(component2.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_23").GetComponent<Battle_Controller>();
+            _request.p_23 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
@@ -1098,8 +1098,8 @@ public class Battle : MonoBehaviour
         }
         if (GameObject.Find("npc_15") != null)
         {
-            Battle_Controller component3 = GameObject.Find("npc_15").GetComponent<Battle_Controller>();
-            _request.p_15 = Convert.ToInt32(component3.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_15").GetComponent<Battle_Controller>();
+            _request.p_15 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
@@ -1107,8 +1107,8 @@ public class Battle : MonoBehaviour
         }
         if (GameObject.Find("npc_24") != null)
         {
-            Battle_Controller component4 = GameObject.Find("npc_24").GetComponent<Battle_Controller>();
-            _request.p_24 = Convert.ToInt32(component4.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_24").GetComponent<Battle_Controller>();
+            _request.p_24 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
@@ -1116,8 +1116,8 @@ public class Battle : MonoBehaviour
         }
         if (GameObject.Find("npc_16") != null)
         {
-            Battle_Controller component5 = GameObject.Find("npc_16").GetComponent<Battle_Controller>();
-            _request.p_16 = Convert.ToInt32(component5.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_16").GetComponent<Battle_Controller>();
+            _request.p_16 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
@@ -1125,8 +1125,8 @@ public class Battle : MonoBehaviour
         }
         if (GameObject.Find("npc_25") != null)
         {
-            Battle_Controller component6 = GameObject.Find("npc_25").GetComponent<Battle_Controller>();
-            _request.p_25 = Convert.ToInt32(component6.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_25").GetComponent<Battle_Controller>();
+            _request.p_25 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
@@ -1134,8 +1134,8 @@ public class Battle : MonoBehaviour
         }
         if (GameObject.Find("npc_22") != null)
         {
-            Battle_Controller component7 = GameObject.Find("npc_22").GetComponent<Battle_Controller>();
-            _request.p_22 = Convert.ToInt32(component7.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_22").GetComponent<Battle_Controller>();
+            _request.p_22 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
@@ -1143,8 +1143,8 @@ public class Battle : MonoBehaviour
         }
         if (GameObject.Find("npc_27") != null)
         {
-            Battle_Controller component8 = GameObject.Find("npc_27").GetComponent<Battle_Controller>();
-            _request.p_27 = Convert.ToInt32(component8.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_27").GetComponent<Battle_Controller>();
+            _request.p_27 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
