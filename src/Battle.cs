@@ -1041,7 +1041,7 @@ public class Battle : MonoBehaviour
     public void get_confirm()
     {
         p_confirm.gameObject.SetActive(value: true);
-        int num = Robot.Instance().battleShortList.BattleShortList.FindAll((Battle_Short e) => e.stato == 0).Count;
+        int running_battles = Robot.Instance().battleShortList.BattleShortList.FindAll((Battle_Short e) => e.stato == 0).Count;
         t_description_confirm.text = Singleton<DIC>.Instance.LMan.getString("t_confirm_war_description");
         btn_ok.interactable = true;
         t_player.text = (original_data.point * 2).ToString();
