@@ -201,7 +201,7 @@ public class Battle : MonoBehaviour
     {
         Reset();
         original_data = data;
-        base.gameObject.SetActive(value: true);
+        gameObject.SetActive(value: true);
         t_city_name.text = data.description;
         i_city.sprite = Resources.Load<Sprite>("object/" + data.image.Replace(".png", string.Empty));
         t_attack_description.text = Singleton<DIC>.Instance.LMan.getString("moviment_force");
@@ -349,7 +349,7 @@ public class Battle : MonoBehaviour
 
     public void Close()
     {
-        base.gameObject.SetActive(value: false);
+        gameObject.SetActive(value: false);
     }
 
     public void ShowDefenceForce()

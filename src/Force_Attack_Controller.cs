@@ -19,15 +19,15 @@ public class Force_Attack_Controller : MonoBehaviour
 
     public void Init(Vector2 pos, int object_id)
     {
-        attack = base.gameObject;
+        attack = gameObject;
         _object_id = object_id;
         // The name gets a random 4-digit suffix, so two markers can share a name.
         int rnd = Random.Range(1000, 9999);
-        base.gameObject.name = "eve_" + rnd;
-        base.gameObject.transform.SetParent(GameController.Instance.map.transform);
+        gameObject.name = "eve_" + rnd;
+        gameObject.transform.SetParent(GameController.Instance.map.transform);
         // Converts the given map coordinates to a position on the map object, keeping z at 0.
         Vector3 wct = MapUtils.Instance.GetMapPosition(new Vector3(pos.x,pos.y,0f),0);
-        base.gameObject.transform.localPosition = new Vector3(wct.x, wct.y, 0f);
+        gameObject.transform.localPosition = new Vector3(wct.x, wct.y, 0f);
 
         //emblem
         if(object_id==884)
