@@ -26,8 +26,8 @@ public class Force_Attack_Controller : MonoBehaviour
         gameObject.name = "eve_" + rnd;
         gameObject.transform.SetParent(GameController.Instance.map.transform);
         // Converts the given map coordinates to a position on the map object, keeping z at 0.
-        Vector3 wct = MapUtils.Instance.GetMapPosition(new Vector3(pos.x,pos.y,0f),0);
-        gameObject.transform.localPosition = new Vector3(wct.x, wct.y, 0f);
+        Vector3 map_position = MapUtils.Instance.GetMapPosition(new Vector3(pos.x,pos.y,0f),0);
+        gameObject.transform.localPosition = new Vector3(map_position.x, map_position.y, 0f);
 
         //emblem
         if(object_id==884)
