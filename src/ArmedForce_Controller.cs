@@ -24,7 +24,7 @@ public class ArmedForce_Controller : MonoBehaviour
 		this.gameObject.transform.SetParent (canvas.transform);
 		this.gameObject.transform.position = new Vector3 (this.gameObject.transform.position.x, this.gameObject.transform.position.y, 100);
 		this.gameObject.transform.localScale = new Vector3 (1.0f, 1.0f, 1.0f);
-		string force="";
+		string sprite_path="";
 		string code = "";
 
 				// The codes "CACCI" and "LANCI" map to sprite names that differ from the code;
@@ -34,7 +34,7 @@ public class ArmedForce_Controller : MonoBehaviour
 			code="caccia";
 		if (data.code=="LANCI")
 			code="lancie";
-		force="armedforces/"+code.ToLower()+"_on";
+		sprite_path="armedforces/"+code.ToLower()+"_on";
 
 	
 		// Single-digit profession ids are zero-padded for the localisation key, so 7 becomes
@@ -42,7 +42,7 @@ public class ArmedForce_Controller : MonoBehaviour
 		string idx = data.profession_id.ToString ();
 		if (data.profession_id.ToString().Length == 1)
 			idx = "0" + data.profession_id.ToString ();
-		i_armedforce.sprite = Resources.Load<Sprite> (force);
+		i_armedforce.sprite = Resources.Load<Sprite> (sprite_path);
 
 
 		this.t_description_armedforce.text = DIC.Instance.LMan.getString ("profession_id_" + idx);
