@@ -26,11 +26,11 @@ public class Route_Controller : MonoBehaviour {
 		gameObject.transform.SetParent(parent.transform);
 		gameObject.transform.position = new Vector3 (this.gameObject.transform.position.x, this.gameObject.transform.position.y, 100);
 		gameObject.transform.localScale = new Vector3 (1f, 1f, 1f);
-		string tmp = "object/" + data.object_image;
+		string image_path = "object/" + data.object_image;
 		// Resources.Load paths carry no file extension, so ".png" is stripped.
-		tmp = tmp.Replace (".png", string.Empty);
+		image_path = image_path.Replace (".png", string.Empty);
 		Image b_img = b_city.GetComponent<Image> ();
-		b_img.sprite = Resources.Load<Sprite> (tmp);
+		b_img.sprite = Resources.Load<Sprite> (image_path);
 
 		// An empty value hides the image instead of loading a sprite.
 		if (data.player_property != string.Empty) {
