@@ -172,8 +172,8 @@ public class Moviment_controller : MonoBehaviour {
         List<string> names_easy = new List<string>();
 
         // Start of the CHAIN..
-        Vector3 m_slats_well = City.transform.localPosition;
-        string _lower_city = City.name;
+        Vector3 previous_position = City.transform.localPosition;
+        string previous_city_name = City.name;
         positions_easy.Add(new Vector3(City.transform.localPosition.x, City.transform.localPosition.y, 0));
         int j = 1;
         int initial_time = 0;
@@ -202,13 +202,13 @@ public class Moviment_controller : MonoBehaviour {
             initial_time = initial_time + timer + 1;
 
             // SPAWN IMAGE
-            Vector3 m_copy_well = _city_script.transform.localPosition;
-            string _rename_city = target_city.name;
+            Vector3 target_position = _city_script.transform.localPosition;
+            string target_city_name = target_city.name;
             // Draws the leg from the previous city to this one, then the next leg starts from this
             // city. The time already travelled is taken off, so a resumed route keeps its end.
-            SpawnImage(m_slats_well, m_copy_well, _lower_city + ">" + _rename_city, initial_time - Convert.ToInt32(currentTime));
-            m_slats_well = _city_script.transform.localPosition;
-            _lower_city = target_city.name;
+            SpawnImage(previous_position, target_position, previous_city_name + ">" + target_city_name, initial_time - Convert.ToInt32(currentTime));
+            previous_position = _city_script.transform.localPosition;
+            previous_city_name = target_city.name;
 
             times_easy.Add(timer);
             positions_easy.Add(new Vector3(target_city.transform.localPosition.x, target_city.transform.localPosition.y, 0));
