@@ -131,7 +131,7 @@ public class Moviment_controller : MonoBehaviour {
         _im_guest.preserveAspect = true;
         GameObject _text_object_hour = new GameObject();
         GameObject _text_object_name = new GameObject();
-        UnityEngine.Font ArialFont = (UnityEngine.Font)Resources.Load<Font>("Fonts/Vegur-Regular");
+        UnityEngine.Font ArialFont = Resources.Load<Font>("Fonts/Vegur-Regular");
 
         
         _text_object_hour.AddComponent<Text>();
