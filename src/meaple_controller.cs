@@ -64,12 +64,12 @@ public class meaple_controller : MonoBehaviour
         var name = pawn.Find("name").GetComponent<Text>();
         // Remaining whole seconds of this segment. Example: totTime 3725 and cTime 0 show
         // "01:02:05".
-        var io = System.Convert.ToInt32(totTime) - System.Convert.ToInt32(cTime);
+        var secondsLeft = System.Convert.ToInt32(totTime) - System.Convert.ToInt32(cTime);
         // With nothing left to count, both labels are blanked.
-        if (io != 0)
+        if (secondsLeft != 0)
         {
 
-            timer.text = string.Format("{0:00}:{1:00}:{2:00}", io / 3600, (io / 60) % 60, io % 60);
+            timer.text = string.Format("{0:00}:{1:00}:{2:00}", secondsLeft / 3600, (secondsLeft / 60) % 60, secondsLeft % 60);
             name.text = names[index];
         }
         else
