@@ -26,18 +26,18 @@ public class meaple_controller : MonoBehaviour
         // currentTime counts seconds since the battle started, not since the pawn appeared.
         currentTime += Time.deltaTime;
         int idx=-1;
-        float backupcurrentTime = 0f;
+        float segmentStart = 0f;
         // Finds the current segment. Example: times {60, 120} and currentTime 90 give idx 1 with
-        // backupcurrentTime 60, so the pawn is 30 s into a 120 s segment.
+        // segmentStart 60, so the pawn is 30 s into a 120 s segment.
         for (int i = 0; i < times.Length; ++i)
         {
-            if (currentTime > backupcurrentTime && currentTime < backupcurrentTime + times[i])
+            if (currentTime > segmentStart && currentTime < segmentStart + times[i])
            {
                 idx = i;
                 break; 
            }
 
-            backupcurrentTime += times[i];
+            segmentStart += times[i];
         }
           
         // Past the sum of all times, or with no segments at all, nothing matches. Destroy(this)
@@ -48,7 +48,7 @@ public class meaple_controller : MonoBehaviour
         }
         else
         {
-            movePawn(idx, positions[idx], positions[idx + 1], currentTime - backupcurrentTime, times[idx]);
+            movePawn(idx, positions[idx], positions[idx + 1], currentTime - segmentStart, times[idx]);
         }
     }
 
