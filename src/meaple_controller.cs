@@ -117,8 +117,8 @@ public class meaple_controller : MonoBehaviour
         // The labels are named "timer" and "name" so that movePawn can find them as children of
         // the pawn image.
         Timer.name = "timer";
-        RectTransform rectLabelName = (RectTransform)Timer.transform;
-        rectLabelName.sizeDelta = new Vector2(50, 50);
+        RectTransform rectLabelTimer = (RectTransform)Timer.transform;
+        rectLabelTimer.sizeDelta = new Vector2(50, 50);
         Timer.font = tickerFont;
         Timer.fontSize = 12;
         Timer.alignment = TextAnchor.UpperCenter;
