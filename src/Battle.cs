@@ -680,9 +680,9 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[1].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[1].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[1].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[1].time));
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[1].time));
             attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[1].power);
         }
         else
@@ -693,9 +693,9 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[2].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[2].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[2].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[2].time));
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[2].time));
             attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[2].power);
         }
         else
@@ -706,9 +706,9 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[3].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[3].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[3].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[3].time));
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[3].time));
             attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[3].power);
         }
         else
@@ -719,9 +719,9 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[4].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[4].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[4].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[4].time));
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[4].time));
             attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[4].power);
         }
         else
@@ -732,9 +732,9 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[5].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[5].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[5].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[5].time));
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[5].time));
             attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[5].power);
         }
         else
@@ -745,9 +745,9 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[6].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[6].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[6].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[6].time));
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[6].time));
             attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[6].power);
         }
         else
@@ -758,9 +758,9 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[7].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[7].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[7].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[7].time));
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[7].time));
             attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[7].power);
         }
         else
@@ -771,9 +771,9 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[8].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[8].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[8].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[8].time));
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[8].time));
             attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[8].power);
         }
         else
@@ -784,9 +784,9 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[9].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[9].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[9].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[9].time));
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[9].time));
             attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[9].power);
         }
         else
@@ -795,8 +795,8 @@ public class Battle : MonoBehaviour
         }
         if (n_opt1 == 1)
         {
-            sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[0].cost));
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[0].time));
+            sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[0].cost));
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[0].time));
             attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[0].power);
         }
         show_percentage();
