@@ -147,11 +147,11 @@ public class meaple_controller : MonoBehaviour
         // one label, which keeps positions one longer than times.
         positionsTemp.Add(new Vector3(cityObject_start.transform.localPosition.x, cityObject_start.transform.localPosition.y, 0));
         int io = 1;
-        foreach (var d in data_battle.movimentList.Moviment_Step)
+        foreach (var step in data_battle.movimentList.Moviment_Step)
         {
             // Steps whose city object is missing are skipped, as are cities placed at world (0,
             // 0).
-            var city_end = GameObject.Find("obj_" + d.object_id_end);
+            var city_end = GameObject.Find("obj_" + step.object_id_end);
             if (city_end != null)
             {
                 var cityObject_end = city_end.GetComponent<CityMap_Controller>();
@@ -164,7 +164,7 @@ public class meaple_controller : MonoBehaviour
 
                 }
 
-                timesT.Add(d.travel_total);
+                timesT.Add(step.travel_total);
                 positionsTemp.Add(new Vector3(cityObject_end.transform.localPosition.x, cityObject_end.transform.localPosition.y, 0));
                 labels.Add(cityObject_end.t_nome.text);
                 io++;
