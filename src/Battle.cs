@@ -201,7 +201,7 @@ public class Battle : MonoBehaviour
     {
         Reset();
         original_data = data;
-        base.gameObject.SetActive(value: true);
+        gameObject.SetActive(value: true);
         t_city_name.text = data.description;
         i_city.sprite = Resources.Load<Sprite>("object/" + data.image.Replace(".png", string.Empty));
         t_attack_description.text = Singleton<DIC>.Instance.LMan.getString("moviment_force");
@@ -349,7 +349,7 @@ public class Battle : MonoBehaviour
 
     public void Close()
     {
-        base.gameObject.SetActive(value: false);
+        gameObject.SetActive(value: false);
     }
 
     public void ShowDefenceForce()
@@ -385,39 +385,39 @@ public class Battle : MonoBehaviour
                 defenceForce.list.Add(force_defence_row);
             }
         }
-        foreach (Battle.force_defence_row item2 in defenceForce.list)
+        foreach (Battle.force_defence_row row in defenceForce.list)
         {
-            if (item2.profession_id == 14)
+            if (row.profession_id == 14)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
-            if (item2.profession_id == 23)
+            if (row.profession_id == 23)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
-            if (item2.profession_id == 15)
+            if (row.profession_id == 15)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
-            if (item2.profession_id == 24)
+            if (row.profession_id == 24)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
-            if (item2.profession_id == 16)
+            if (row.profession_id == 16)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
-            if (item2.profession_id == 25)
+            if (row.profession_id == 25)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
-            if (item2.profession_id == 22)
+            if (row.profession_id == 22)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
-            if (item2.profession_id == 27)
+            if (row.profession_id == 27)
             {
-                defenceForceValue += (decimal)ForceTypeValue(item2.profession_id, item2.qta);
+                defenceForceValue += ForceTypeValue(row.profession_id, row.qta);
             }
         }
     }
@@ -659,14 +659,14 @@ public class Battle : MonoBehaviour
         attackFoce._22_center = Convert.ToInt32(p22.i_field.text);
         attackFoce._27_center = Convert.ToInt32(p27.i_field.text);
         attackForceValue = 0m;
-        attackForceValue += (decimal)ForceTypeValue(14, attackFoce._14_center);
-        attackForceValue += (decimal)ForceTypeValue(23, attackFoce._23_center);
-        attackForceValue += (decimal)ForceTypeValue(15, attackFoce._15_center);
-        attackForceValue += (decimal)ForceTypeValue(24, attackFoce._24_center);
-        attackForceValue += (decimal)ForceTypeValue(16, attackFoce._16_center);
-        attackForceValue += (decimal)ForceTypeValue(25, attackFoce._25_center);
-        attackForceValue += (decimal)ForceTypeValue(22, attackFoce._22_center);
-        attackForceValue += (decimal)ForceTypeValue(27, attackFoce._27_center);
+        attackForceValue += ForceTypeValue(14, attackFoce._14_center);
+        attackForceValue += ForceTypeValue(23, attackFoce._23_center);
+        attackForceValue += ForceTypeValue(15, attackFoce._15_center);
+        attackForceValue += ForceTypeValue(24, attackFoce._24_center);
+        attackForceValue += ForceTypeValue(16, attackFoce._16_center);
+        attackForceValue += ForceTypeValue(25, attackFoce._25_center);
+        attackForceValue += ForceTypeValue(22, attackFoce._22_center);
+        attackForceValue += ForceTypeValue(27, attackFoce._27_center);
         sum_cost = 0;
         sum_cost += ForceCostValue(14, attackFoce._14_center);
         sum_cost += ForceCostValue(23, attackFoce._23_center);
@@ -680,10 +680,10 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[1].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[1].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[1].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[1].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[1].power);
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[1].time));
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[1].power);
         }
         else
         {
@@ -693,10 +693,10 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[2].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[2].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[2].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[2].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[2].power);
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[2].time));
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[2].power);
         }
         else
         {
@@ -706,10 +706,10 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[3].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[3].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[3].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[3].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[3].power);
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[3].time));
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[3].power);
         }
         else
         {
@@ -719,10 +719,10 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[4].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[4].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[4].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[4].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[4].power);
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[4].time));
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[4].power);
         }
         else
         {
@@ -732,10 +732,10 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[5].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[5].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[5].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[5].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[5].power);
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[5].time));
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[5].power);
         }
         else
         {
@@ -745,10 +745,10 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[6].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[6].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[6].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[6].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[6].power);
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[6].time));
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[6].power);
         }
         else
         {
@@ -758,10 +758,10 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[7].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[7].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[7].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[7].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[7].power);
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[7].time));
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[7].power);
         }
         else
         {
@@ -771,10 +771,10 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[8].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[8].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[8].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[8].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[8].power);
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[8].time));
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[8].power);
         }
         else
         {
@@ -784,10 +784,10 @@ public class Battle : MonoBehaviour
         {
             if (Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[9].cost) > 0m)
             {
-                sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[9].cost));
+                sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[9].cost));
             }
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[9].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[9].power);
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[9].time));
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[9].power);
         }
         else
         {
@@ -795,27 +795,27 @@ public class Battle : MonoBehaviour
         }
         if (n_opt1 == 1)
         {
-            sum_cost = Convert.ToInt32((decimal)sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[0].cost));
-            sum_time = Convert.ToInt32((decimal)sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[0].time));
-            attackForceValue += (decimal)Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[0].power);
+            sum_cost = Convert.ToInt32(sum_cost * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[0].cost));
+            sum_time = Convert.ToInt32(sum_time * Convert.ToDecimal(load_interface.DefenceConfigValue.type_objects.options.option[0].time));
+            attackForceValue += Convert.ToInt32(load_interface.DefenceConfigValue.type_objects.options.option[0].power);
         }
         show_percentage();
     }
 
     public void show_percentage()
     {
-        decimal num = attackForceValue / defenceForceValue;
-        decimal num2 = num * 100m / 1.6m;
-        if (num2 > 100m)
+        decimal force_ratio = attackForceValue / defenceForceValue;
+        decimal victory_percent = force_ratio * 100m / 1.6m;
+        if (victory_percent > 100m)
         {
-            num2 = 100m;
+            victory_percent = 100m;
         }
-        if (num2 < 0m)
+        if (victory_percent < 0m)
         {
-            num2 = 0m;
+            victory_percent = 0m;
         }
-        num2 = decimal.Round(num2, 2, MidpointRounding.AwayFromZero);
-        if (num2 > 0m)
+        victory_percent = decimal.Round(victory_percent, 2, MidpointRounding.AwayFromZero);
+        if (victory_percent > 0m)
         {
             b_start.interactable = true;
         }
@@ -823,7 +823,7 @@ public class Battle : MonoBehaviour
         {
             b_start.interactable = false;
         }
-        lose_value = 100m - num2;
+        lose_value = 100m - victory_percent;
         if (lose_value > 100m)
         {
             lose_value = 100m;
@@ -834,7 +834,7 @@ public class Battle : MonoBehaviour
         t_gold.text = playerMoney.gold.ToString("n0").Replace(",", ".");
         t_silver.text = playerMoney.silver.ToString();
         t_bronze.text = playerMoney.bronze.ToString();
-        victory_value = num2;
+        victory_value = victory_percent;
         switch (load_interface.PlayerInGameData.PlayeringameInformations.family_rank_id)
         {
             case 1:
@@ -1041,7 +1041,7 @@ public class Battle : MonoBehaviour
     public void get_confirm()
     {
         p_confirm.gameObject.SetActive(value: true);
-        int num = Robot.Instance().battleShortList.BattleShortList.FindAll((Battle_Short e) => e.stato == 0).Count;
+        int running_battles = Robot.Instance().battleShortList.BattleShortList.FindAll((Battle_Short e) => e.stato == 0).Count;
         t_description_confirm.text = Singleton<DIC>.Instance.LMan.getString("t_confirm_war_description");
         btn_ok.interactable = true;
         t_player.text = (original_data.point * 2).ToString();
@@ -1080,8 +1080,8 @@ public class Battle : MonoBehaviour
         _request.obj_928 = ((n_opt10 == 1) ? 1 : 0);
         if (GameObject.Find("npc_14") != null)
         {
-            Battle_Controller component = GameObject.Find("npc_14").GetComponent<Battle_Controller>();
-            _request.p_14 = Convert.ToInt32(component.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_14").GetComponent<Battle_Controller>();
+            _request.p_14 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
@@ -1089,8 +1089,8 @@ public class Battle : MonoBehaviour
         }
         if (GameObject.Find("npc_23") != null)
         {
-            Battle_Controller component2 = GameObject.Find("npc_23").GetComponent<Battle_Controller>();
-            _request.p_23 = Convert.ToInt32(component2.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_23").GetComponent<Battle_Controller>();
+            _request.p_23 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
@@ -1098,8 +1098,8 @@ public class Battle : MonoBehaviour
         }
         if (GameObject.Find("npc_15") != null)
         {
-            Battle_Controller component3 = GameObject.Find("npc_15").GetComponent<Battle_Controller>();
-            _request.p_15 = Convert.ToInt32(component3.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_15").GetComponent<Battle_Controller>();
+            _request.p_15 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
@@ -1107,8 +1107,8 @@ public class Battle : MonoBehaviour
         }
         if (GameObject.Find("npc_24") != null)
         {
-            Battle_Controller component4 = GameObject.Find("npc_24").GetComponent<Battle_Controller>();
-            _request.p_24 = Convert.ToInt32(component4.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_24").GetComponent<Battle_Controller>();
+            _request.p_24 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
@@ -1116,8 +1116,8 @@ public class Battle : MonoBehaviour
         }
         if (GameObject.Find("npc_16") != null)
         {
-            Battle_Controller component5 = GameObject.Find("npc_16").GetComponent<Battle_Controller>();
-            _request.p_16 = Convert.ToInt32(component5.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_16").GetComponent<Battle_Controller>();
+            _request.p_16 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
@@ -1125,8 +1125,8 @@ public class Battle : MonoBehaviour
         }
         if (GameObject.Find("npc_25") != null)
         {
-            Battle_Controller component6 = GameObject.Find("npc_25").GetComponent<Battle_Controller>();
-            _request.p_25 = Convert.ToInt32(component6.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_25").GetComponent<Battle_Controller>();
+            _request.p_25 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
@@ -1134,8 +1134,8 @@ public class Battle : MonoBehaviour
         }
         if (GameObject.Find("npc_22") != null)
         {
-            Battle_Controller component7 = GameObject.Find("npc_22").GetComponent<Battle_Controller>();
-            _request.p_22 = Convert.ToInt32(component7.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_22").GetComponent<Battle_Controller>();
+            _request.p_22 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {
@@ -1143,8 +1143,8 @@ public class Battle : MonoBehaviour
         }
         if (GameObject.Find("npc_27") != null)
         {
-            Battle_Controller component8 = GameObject.Find("npc_27").GetComponent<Battle_Controller>();
-            _request.p_27 = Convert.ToInt32(component8.s_value.value);
+            Battle_Controller npc_row = GameObject.Find("npc_27").GetComponent<Battle_Controller>();
+            _request.p_27 = Convert.ToInt32(npc_row.s_value.value);
         }
         else
         {

@@ -26,18 +26,18 @@ public class meaple_controller : MonoBehaviour
         // currentTime counts seconds since the battle started, not since the pawn appeared.
         currentTime += Time.deltaTime;
         int idx=-1;
-        float backupcurrentTime = 0f;
+        float segmentStart = 0f;
         // Finds the current segment. Example: times {60, 120} and currentTime 90 give idx 1 with
-        // backupcurrentTime 60, so the pawn is 30 s into a 120 s segment.
+        // segmentStart 60, so the pawn is 30 s into a 120 s segment.
         for (int i = 0; i < times.Length; ++i)
         {
-            if (currentTime > backupcurrentTime && currentTime < backupcurrentTime + times[i])
+            if (currentTime > segmentStart && currentTime < segmentStart + times[i])
            {
                 idx = i;
                 break; 
            }
 
-            backupcurrentTime += times[i];
+            segmentStart += times[i];
         }
           
         // Past the sum of all times, or with no segments at all, nothing matches. Destroy(this)
@@ -48,7 +48,7 @@ public class meaple_controller : MonoBehaviour
         }
         else
         {
-            movePawn(idx, positions[idx], positions[idx + 1], currentTime - backupcurrentTime, times[idx]);
+            movePawn(idx, positions[idx], positions[idx + 1], currentTime - segmentStart, times[idx]);
         }
     }
 
@@ -64,12 +64,12 @@ public class meaple_controller : MonoBehaviour
         var name = pawn.Find("name").GetComponent<Text>();
         // Remaining whole seconds of this segment. Example: totTime 3725 and cTime 0 show
         // "01:02:05".
-        var io = System.Convert.ToInt32(totTime) - System.Convert.ToInt32(cTime);
+        var secondsLeft = System.Convert.ToInt32(totTime) - System.Convert.ToInt32(cTime);
         // With nothing left to count, both labels are blanked.
-        if (io != 0)
+        if (secondsLeft != 0)
         {
 
-            timer.text = string.Format("{0:00}:{1:00}:{2:00}", io / 3600, (io / 60) % 60, io % 60);
+            timer.text = string.Format("{0:00}:{1:00}:{2:00}", secondsLeft / 3600, (secondsLeft / 60) % 60, secondsLeft % 60);
             name.text = names[index];
         }
         else
@@ -117,8 +117,8 @@ public class meaple_controller : MonoBehaviour
         // The labels are named "timer" and "name" so that movePawn can find them as children of
         // the pawn image.
         Timer.name = "timer";
-        RectTransform rectLabelName = (RectTransform)Timer.transform;
-        rectLabelName.sizeDelta = new Vector2(50, 50);
+        RectTransform rectLabelTimer = (RectTransform)Timer.transform;
+        rectLabelTimer.sizeDelta = new Vector2(50, 50);
         Timer.font = tickerFont;
         Timer.fontSize = 12;
         Timer.alignment = TextAnchor.UpperCenter;
@@ -147,11 +147,11 @@ public class meaple_controller : MonoBehaviour
         // one label, which keeps positions one longer than times.
         positionsTemp.Add(new Vector3(cityObject_start.transform.localPosition.x, cityObject_start.transform.localPosition.y, 0));
         int io = 1;
-        foreach (var d in data_battle.movimentList.Moviment_Step)
+        foreach (var step in data_battle.movimentList.Moviment_Step)
         {
             // Steps whose city object is missing are skipped, as are cities placed at world (0,
             // 0).
-            var city_end = GameObject.Find("obj_" + d.object_id_end);
+            var city_end = GameObject.Find("obj_" + step.object_id_end);
             if (city_end != null)
             {
                 var cityObject_end = city_end.GetComponent<CityMap_Controller>();
@@ -164,7 +164,7 @@ public class meaple_controller : MonoBehaviour
 
                 }
 
-                timesT.Add(d.travel_total);
+                timesT.Add(step.travel_total);
                 positionsTemp.Add(new Vector3(cityObject_end.transform.localPosition.x, cityObject_end.transform.localPosition.y, 0));
                 labels.Add(cityObject_end.t_nome.text);
                 io++;
