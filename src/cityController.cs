@@ -134,21 +134,21 @@ public class cityController : MonoBehaviour
 
         foreach (Transform t in GameObject.Find("p_background_liststore").transform) Destroy(t.gameObject);
 
-        foreach (Store sito_temp in load_interface.InventoryConfigurations.store_configuration.stores)
+        foreach (Store level_stores in load_interface.InventoryConfigurations.store_configuration.stores)
         {
-            if (sito_temp.level == data.point)
+            if (level_stores.level == data.point)
             {
-                List<int> foo = new List<int>(Array.ConvertAll(sito_temp.store.Split(','), s => Convert.ToInt32(s)));
+                List<int> store_ids = new List<int>(Array.ConvertAll(level_stores.store.Split(','), s => Convert.ToInt32(s)));
 
-                foreach (int stor in foo)
+                foreach (int store_id in store_ids)
                 {
-                    foreach (StoresConfiguration inv_temp in load_interface.InventoryConfigurations.store_configuration.inventory_configurations.stores_configurations)
+                    foreach (StoresConfiguration store_config in load_interface.InventoryConfigurations.store_configuration.inventory_configurations.stores_configurations)
                     {
-                        if (inv_temp.store_id == stor)
+                        if (store_config.store_id == store_id)
                         {
-                            GameObject question = (GameObject)Instantiate(store_prefab);
+                            GameObject store_row = Instantiate(store_prefab);
 
-                            Store_Controller instanceController = question.GetComponent<Store_Controller>();
+                            Store_Controller instanceController = store_row.GetComponent<Store_Controller>();
 
                             if (instanceController == null)
                             {
@@ -157,7 +157,7 @@ public class cityController : MonoBehaviour
                             }
 
                            
-                            instanceController.Init(inv_temp);
+                            instanceController.Init(store_config);
                         }
 
                     }
@@ -264,14 +264,14 @@ public class cityController : MonoBehaviour
 
         foreach (Transform t in GameObject.Find("p_background_details").transform) Destroy(t.gameObject);
 
-        foreach (StoresConfiguration item in load_interface.InventoryConfigurations.store_configuration.inventory_configurations.stores_configurations)
+        foreach (StoresConfiguration store_config in load_interface.InventoryConfigurations.store_configuration.inventory_configurations.stores_configurations)
         {
-            if (item.store_id == store.store_id && item.item != null)
+            if (store_config.store_id == store.store_id && store_config.item != null)
             {
-                foreach (Item _item in item.item)
+                foreach (Item _item in store_config.item)
                 {
-                    GameObject question = (GameObject)Instantiate(store_item_prefab);
-                    Store_Item_Controller instanceController = question.GetComponent<Store_Item_Controller>();
+                    GameObject item_row = Instantiate(store_item_prefab);
+                    Store_Item_Controller instanceController = item_row.GetComponent<Store_Item_Controller>();
 
                     if (instanceController == null)
                     {
