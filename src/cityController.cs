@@ -356,12 +356,12 @@ public class cityController : MonoBehaviour
             if (instanceController.qta > 0)
             {
                 // oggetto salvato sul database
-                Move_Stock temp = new Move_Stock();
+                Move_Stock stock_move = new Move_Stock();
 
-                temp.city_id = data_original.object_id;
-                temp.store_id = data_original_store.store_id;
-                temp.object_id = instanceController.originalItem.object_id;
-                temp.player_id = load_interface.PlayerLogged.player_id;
+                stock_move.city_id = data_original.object_id;
+                stock_move.store_id = data_original_store.store_id;
+                stock_move.object_id = instanceController.originalItem.object_id;
+                stock_move.player_id = load_interface.PlayerLogged.player_id;
 
                 // aggiornamento grafico dell'inventario interno visibile al giocatore
                 instanceController.qta_now = instanceController.qta_now - instanceController.qta;
@@ -372,13 +372,13 @@ public class cityController : MonoBehaviour
                 if (data_original_store.store_id == 1054)
                 {
 
-                    temp.qta = instanceController.qta * (-1);
+                    stock_move.qta = instanceController.qta * (-1);
                     Balance = Balance + (instanceController.qta * instanceController.sell_value);
                 }
                 else
                 {
 
-                    temp.qta = instanceController.qta;
+                    stock_move.qta = instanceController.qta;
                     Balance = Balance + (instanceController.qta * instanceController.buy_value);
 
                     foreach (Item_Created item in load_interface.ListItem.ItemCreated)
@@ -391,10 +391,10 @@ public class cityController : MonoBehaviour
 
                 }
 
-                temp.buy_price = instanceController.buy_value;
-                temp.sell_price = instanceController.sell_value;
+                stock_move.buy_price = instanceController.buy_value;
+                stock_move.sell_price = instanceController.sell_value;
 
-                list.listStock.Add(temp);
+                list.listStock.Add(stock_move);
 
                 numeroOggetti = numeroOggetti + instanceController.qta;
 
@@ -431,8 +431,7 @@ public class cityController : MonoBehaviour
         {
             if (status != 0)
             {
-                Text b = Singleton<load_interface>.Instance.t_number_inventory;
-                b.text = numeroOggetti.ToString();
+                Singleton<load_interface>.Instance.t_number_inventory.text = numeroOggetti.ToString();
                 UI_inventory_panel.gameObject.SetActive(true);
 
                 // reloaded once the server has made the move
