@@ -125,12 +125,12 @@ public class cityController : MonoBehaviour
             i_propertyplayer_emblem.gameObject.SetActive(false);
         }
 
-        StartCoroutine(get_listItem((System.Action<int>)(status =>
+        StartCoroutine(get_listItem(status =>
         {
             if (status != 0)
             {
             }
-        })));
+        }));
 
         foreach (Transform t in GameObject.Find("p_background_liststore").transform) Destroy(t.gameObject);
 
@@ -427,7 +427,7 @@ public class cityController : MonoBehaviour
 
         MonoBehaviour.print("Nuovo Bilancio: " + bilancio);
 
-        StartCoroutine(Send_Stock_Move((System.Action<int>)(status =>
+        StartCoroutine(Send_Stock_Move(status =>
         {
             if (status != 0)
             {
@@ -435,12 +435,12 @@ public class cityController : MonoBehaviour
                 UI_inventory_panel.gameObject.SetActive(true);
 
                 // reloaded once the server has made the move
-                StartCoroutine(get_listItem((System.Action<int>)(status_item =>
+                StartCoroutine(get_listItem(status_item =>
                 {
                     if (status_item != 0)
                     {
                     }
-                })));
+                }));
             }
             else
             {
@@ -453,7 +453,7 @@ public class cityController : MonoBehaviour
                             item.inventory = item.inventory + move.qta;
                 Get_Stores_Inventory(data_original_store);
             }
-        })));
+        }));
 
         StopCoroutine("Send_Stock_Move");
 
