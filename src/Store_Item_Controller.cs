@@ -46,7 +46,7 @@ public class Store_Item_Controller : MonoBehaviour {
 
 		//create new Item or set data
 		PlayerMoney p_money = new PlayerMoney ();
-		int flag = 0;
+		int found = 0;
 		if(load_interface.ListItem.ItemCreated != null) {
 			// The loop does not stop at a match, so if duplicates exist the last one wins.
 			foreach (Item_Created _item in load_interface.ListItem.ItemCreated) {
@@ -57,14 +57,14 @@ public class Store_Item_Controller : MonoBehaviour {
 							buy_value = _item.price_buy;
 							sell_value = _item.price_sell;
 							qta_now = _item.inventory;
-							flag = 1;
+							found = 1;
 						}
 					}
 				}
 			}
 		}
 
-		if (flag == 0) {
+		if (found == 0) {
 			// trovolo i valori e nuovi
 			Item_Created _item = new Item_Created();
 			_item.city_id = city_id;
@@ -161,18 +161,18 @@ public class Store_Item_Controller : MonoBehaviour {
 	/// leaves qta unchanged.
 	/// </summary>
 	public void check_qta(){
-		InputField tmp_ipt = (InputField)i_qta.GetComponent<InputField>();
-		if (tmp_ipt.text.Length > 0) {
+		InputField input = i_qta.GetComponent<InputField>();
+		if (input.text.Length > 0) {
 			int tmp_qta = 0;
-			bool isNumeric = int.TryParse (tmp_ipt.text, out tmp_qta);
+			bool isNumeric = int.TryParse (input.text, out tmp_qta);
 			if(tmp_qta < 0){
 				tmp_qta = 0;
-				tmp_ipt.text = "0";
+				input.text = "0";
 			}
 			if (isNumeric) {
 				if (tmp_qta > qta_now) {
 					tmp_qta = qta_now;
-					tmp_ipt.text = qta_now.ToString ();
+					input.text = qta_now.ToString ();
 				}	
 				if (qta < tmp_qta) {
 					cityController.Instance ().Update_Money ((o_store_id != 1054 ? buy_value : sell_value) * (tmp_qta - qta));
