@@ -60,25 +60,25 @@ public class Inventory_Item_Controller : MonoBehaviour
 
     public void UseItem()
     {
-        var _s = new Move_Stock();
-        _s.city_id = 0;
-        _s.store_id = 0;
-        _s.object_id = originalItem.object_id;
-        _s.player_id = load_interface.PlayerLogged.player_id;
+        var stock_move = new Move_Stock();
+        stock_move.city_id = 0;
+        stock_move.store_id = 0;
+        stock_move.object_id = originalItem.object_id;
+        stock_move.player_id = load_interface.PlayerLogged.player_id;
         // With the toggle on, the whole stock is used; otherwise exactly one unit.
         if (t_check.isOn)
         {
-            _s.qta = originalItem.qta;
+            stock_move.qta = originalItem.qta;
         }
         else
         {
-            _s.qta = 1;
+            stock_move.qta = 1;
         }
 
-        _s.buy_price = 0;
-        _s.sell_price = 0;
+        stock_move.buy_price = 0;
+        stock_move.sell_price = 0;
         _list.listStock.Clear(); // an earlier use, sent or failed, is not sent again
-        _list.listStock.Add(_s);
+        _list.listStock.Add(stock_move);
 
         // The callback runs only when the server answered with success, so local money and the
         // inventory view change only after the server accepted the move.
