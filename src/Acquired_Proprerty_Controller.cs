@@ -57,18 +57,18 @@ public class Acquired_Proprerty_Controller : MonoBehaviour {
 
 	/// <summary>
 	/// Looks up the map objects by name on every click; the city marker must be named "obj_" plus
-	/// the city id, or obj is null and the lookup fails.
+	/// the city id, or city_marker is null and the lookup fails.
 	/// </summary>
 	private void show_city()
 	{
 		ScrollRect scrol = GameObject.Find("s_map").GetComponent<ScrollRect>();
 		
 		RectTransform content=GameObject.Find("map").GetComponent<RectTransform>();
-		GameObject obj =GameObject.Find("obj_"+this._originaldata.city_id);
-		RectTransform city1 = obj.GetComponent<RectTransform>();
+		GameObject city_marker =GameObject.Find("obj_"+this._originaldata.city_id);
+		RectTransform city_rect = city_marker.GetComponent<RectTransform>();
 		// Shifts the content by the difference between its own position and the city's position,
 		// both in the scroll view's local space, so the city moves to where the content's pivot
 		// was.
-		content.anchoredPosition = (Vector2)scrol.transform.InverseTransformPoint(content.transform.position) - (Vector2)scrol.transform.InverseTransformPoint(city1.transform.position);
+		content.anchoredPosition = (Vector2)scrol.transform.InverseTransformPoint(content.transform.position) - (Vector2)scrol.transform.InverseTransformPoint(city_rect.transform.position);
 	}
 }
