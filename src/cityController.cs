@@ -125,30 +125,30 @@ public class cityController : MonoBehaviour
             i_propertyplayer_emblem.gameObject.SetActive(false);
         }
 
-        StartCoroutine(get_listItem((System.Action<int>)(status =>
+        StartCoroutine(get_listItem(status =>
         {
             if (status != 0)
             {
             }
-        })));
+        }));
 
         foreach (Transform t in GameObject.Find("p_background_liststore").transform) Destroy(t.gameObject);
 
-        foreach (Store sito_temp in load_interface.InventoryConfigurations.store_configuration.stores)
+        foreach (Store level_stores in load_interface.InventoryConfigurations.store_configuration.stores)
         {
-            if (sito_temp.level == data.point)
+            if (level_stores.level == data.point)
             {
-                List<int> foo = new List<int>(Array.ConvertAll(sito_temp.store.Split(','), s => Convert.ToInt32(s)));
+                List<int> store_ids = new List<int>(Array.ConvertAll(level_stores.store.Split(','), s => Convert.ToInt32(s)));
 
-                foreach (int stor in foo)
+                foreach (int store_id in store_ids)
                 {
-                    foreach (StoresConfiguration inv_temp in load_interface.InventoryConfigurations.store_configuration.inventory_configurations.stores_configurations)
+                    foreach (StoresConfiguration store_config in load_interface.InventoryConfigurations.store_configuration.inventory_configurations.stores_configurations)
                     {
-                        if (inv_temp.store_id == stor)
+                        if (store_config.store_id == store_id)
                         {
-                            GameObject question = (GameObject)Instantiate(store_prefab);
+                            GameObject store_row = Instantiate(store_prefab);
 
-                            Store_Controller instanceController = question.GetComponent<Store_Controller>();
+                            Store_Controller instanceController = store_row.GetComponent<Store_Controller>();
 
                             if (instanceController == null)
                             {
@@ -157,7 +157,7 @@ public class cityController : MonoBehaviour
                             }
 
                            
-                            instanceController.Init(inv_temp);
+                            instanceController.Init(store_config);
                         }
 
                     }
@@ -264,14 +264,14 @@ public class cityController : MonoBehaviour
 
         foreach (Transform t in GameObject.Find("p_background_details").transform) Destroy(t.gameObject);
 
-        foreach (StoresConfiguration item in load_interface.InventoryConfigurations.store_configuration.inventory_configurations.stores_configurations)
+        foreach (StoresConfiguration store_config in load_interface.InventoryConfigurations.store_configuration.inventory_configurations.stores_configurations)
         {
-            if (item.store_id == store.store_id && item.item != null)
+            if (store_config.store_id == store.store_id && store_config.item != null)
             {
-                foreach (Item _item in item.item)
+                foreach (Item _item in store_config.item)
                 {
-                    GameObject question = (GameObject)Instantiate(store_item_prefab);
-                    Store_Item_Controller instanceController = question.GetComponent<Store_Item_Controller>();
+                    GameObject item_row = Instantiate(store_item_prefab);
+                    Store_Item_Controller instanceController = item_row.GetComponent<Store_Item_Controller>();
 
                     if (instanceController == null)
                     {
@@ -356,12 +356,12 @@ public class cityController : MonoBehaviour
             if (instanceController.qta > 0)
             {
                 // oggetto salvato sul database
-                Move_Stock temp = new Move_Stock();
+                Move_Stock stock_move = new Move_Stock();
 
-                temp.city_id = data_original.object_id;
-                temp.store_id = data_original_store.store_id;
-                temp.object_id = instanceController.originalItem.object_id;
-                temp.player_id = load_interface.PlayerLogged.player_id;
+                stock_move.city_id = data_original.object_id;
+                stock_move.store_id = data_original_store.store_id;
+                stock_move.object_id = instanceController.originalItem.object_id;
+                stock_move.player_id = load_interface.PlayerLogged.player_id;
 
                 // aggiornamento grafico dell'inventario interno visibile al giocatore
                 instanceController.qta_now = instanceController.qta_now - instanceController.qta;
@@ -372,13 +372,13 @@ public class cityController : MonoBehaviour
                 if (data_original_store.store_id == 1054)
                 {
 
-                    temp.qta = instanceController.qta * (-1);
+                    stock_move.qta = instanceController.qta * (-1);
                     Balance = Balance + (instanceController.qta * instanceController.sell_value);
                 }
                 else
                 {
 
-                    temp.qta = instanceController.qta;
+                    stock_move.qta = instanceController.qta;
                     Balance = Balance + (instanceController.qta * instanceController.buy_value);
 
                     foreach (Item_Created item in load_interface.ListItem.ItemCreated)
@@ -391,10 +391,10 @@ public class cityController : MonoBehaviour
 
                 }
 
-                temp.buy_price = instanceController.buy_value;
-                temp.sell_price = instanceController.sell_value;
+                stock_move.buy_price = instanceController.buy_value;
+                stock_move.sell_price = instanceController.sell_value;
 
-                list.listStock.Add(temp);
+                list.listStock.Add(stock_move);
 
                 numeroOggetti = numeroOggetti + instanceController.qta;
 
@@ -427,21 +427,20 @@ public class cityController : MonoBehaviour
 
         MonoBehaviour.print("Nuovo Bilancio: " + bilancio);
 
-        StartCoroutine(Send_Stock_Move((System.Action<int>)(status =>
+        StartCoroutine(Send_Stock_Move(status =>
         {
             if (status != 0)
             {
-                Text b = Singleton<load_interface>.Instance.t_number_inventory;
-                b.text = numeroOggetti.ToString();
+                Singleton<load_interface>.Instance.t_number_inventory.text = numeroOggetti.ToString();
                 UI_inventory_panel.gameObject.SetActive(true);
 
                 // reloaded once the server has made the move
-                StartCoroutine(get_listItem((System.Action<int>)(status_item =>
+                StartCoroutine(get_listItem(status_item =>
                 {
                     if (status_item != 0)
                     {
                     }
-                })));
+                }));
             }
             else
             {
@@ -454,7 +453,7 @@ public class cityController : MonoBehaviour
                             item.inventory = item.inventory + move.qta;
                 Get_Stores_Inventory(data_original_store);
             }
-        })));
+        }));
 
         StopCoroutine("Send_Stock_Move");
 
