@@ -19,7 +19,7 @@ public class Family_Controller : MonoBehaviour
     {
         _originaldata = data;
         // Naming by id, e.g. "family_7", makes each entry findable in the hierarchy.
-        base.gameObject.name = "family_" + data.family_id;
+        gameObject.name = "family_" + data.family_id;
 
         string path = "emblem_custom/" + data.family_image;
         // Resources.Load takes paths without extension, so a ".png" suffix from the server is
@@ -41,9 +41,9 @@ public class Family_Controller : MonoBehaviour
         // Requires an object named "p_emblem_family" in the scene; without it the SetParent call
         // throws.
         GameObject grp = GameObject.Find("p_emblem_family");
-        base.gameObject.transform.SetParent(grp.transform);
-        base.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-        base.gameObject.transform.position = new Vector3(base.gameObject.transform.position.x, base.gameObject.transform.position.y, 100f);
+        gameObject.transform.SetParent(grp.transform);
+        gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+        gameObject.transform.position = new Vector3(gameObject.transform.position.x, gameObject.transform.position.y, 100f);
        
         t_description.text = data.family_name;
 
