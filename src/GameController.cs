@@ -59,20 +59,20 @@ public class GameController : Singleton<GameController> {
         infoPanelController.Hide();
         mapData = objects;
 
-		// x counts from 1, so the first object binds to "obj_0001", the second to "obj_0002", and
+		// city_number counts from 1, so the first object binds to "obj_0001", the second to "obj_0002", and
 		// so on; there must be at least as many such objects as entries.
-		int x = 0;
+		int city_number = 0;
         InMapObject[] arrObj = mapData.ObjectInMap.ToArray();
 		foreach(InMapObject vo in arrObj)
 		{
-            x++;
+            city_number++;
             // CityStart calls back before its first yield, so the percentage is set synchronously,
             // e.g. 3 of 12 gives "25%".
-            StartCoroutine(CityStart(x, vo, (status_) =>
+            StartCoroutine(CityStart(city_number, vo, (status_) =>
             {
                 if (status_ != 0)
                 {
-                    t_loader_note.text = ((100 * x) / arrObj.Length).ToString() + "%";
+                    t_loader_note.text = ((100 * city_number) / arrObj.Length).ToString() + "%";
                 }
 
             }));
@@ -91,16 +91,16 @@ public class GameController : Singleton<GameController> {
     /// Looks up the city button by its zero-padded number and initialises it with the map object
     /// and localized population labels.
     /// </summary>
-    private IEnumerator CityStart(int x, InMapObject vo, System.Action<int> callback)
+    private IEnumerator CityStart(int city_number, InMapObject vo, System.Action<int> callback)
     {
         string population = DIC.Instance.LMan.getString("show_city_population");
         string noble = DIC.Instance.LMan.getString("population_noble");
 
         GameObject city;
 
-        // Padding "0000"+x and keeping four characters turns 7 into "0007"; above 9999 only the
+        // Padding "0000"+city_number and keeping four characters turns 7 into "0007"; above 9999 only the
         // last four digits remain.
-        city = GameObject.Find("obj_"+Right("0000"+x.ToString(),4));
+        city = GameObject.Find("obj_"+Right("0000"+city_number.ToString(),4));
         CityMap_Controller btnController = city.GetComponent<CityMap_Controller>();
         btnController.Init(vo, 1, population, noble);
         int status = 1;
