@@ -103,8 +103,7 @@ public class GameController : Singleton<GameController> {
         city = GameObject.Find("obj_"+Right("0000"+city_number.ToString(),4));
         CityMap_Controller btnController = city.GetComponent<CityMap_Controller>();
         btnController.Init(vo, 1, population, noble);
-        int status = 1;
-        callback(status);
+        callback(1);
         yield return null;
 
     }
@@ -321,7 +320,7 @@ public class GameController : Singleton<GameController> {
     public void ShowEvent(int x, int y, int type)
     {
         event_number = event_number +1;
-        Vector2 ev = new Vector2((float)x, (float)y);
+        Vector2 ev = new Vector2(x, y);
         GameObject prefab = Instantiate(eventPrefab);
         Event_Control event_c = prefab.GetComponent<Event_Control>();
         event_c.init(ev, type, event_number);
