@@ -7,12 +7,12 @@ public class MoneyConverter : MonoBehaviour {
 	{
 		PlayerMoney pm = new PlayerMoney();  
 		
-		int ng = 0 ;
+		int negative = 0 ;
 		
 		if(money < 0 )
 		{
 			money = money * -1 ;
-			ng = 1 ;
+			negative = 1 ;
 		}
 		
 		int gold 	= 0;
@@ -45,7 +45,7 @@ public class MoneyConverter : MonoBehaviour {
 		}
 		
 		
-		if(ng == 1 )
+		if(negative == 1 )
 		{
 			gold   = (gold *  -1);
 			silver = (silver *  -1);
