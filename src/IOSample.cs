@@ -42,9 +42,9 @@ public class IOSample : MonoBehaviour
 		comp.write();
 
 		string name = comp.get<string>("name");
-		Hashtable temp = comp.get<Hashtable>("optional");
+		Hashtable optional = comp.get<Hashtable>("optional");
 
-		int age =(int)temp["age"];
+		int age =(int)optional["age"];
 		// Logs the level read before the increment.
 		Debug.Log(name+", " + level + "," + age);
 		read();
@@ -62,8 +62,7 @@ public class IOSample : MonoBehaviour
 
 		Hashtable options = new Hashtable();
 		options.Add("age",10);
-		bool temp = false;
-		options.Add("gender",temp);
+		options.Add("gender",false);
 		comp.add("optional",options);
 
 		ArrayList list = new ArrayList();
