@@ -134,11 +134,11 @@ public class cityController : MonoBehaviour
 
         foreach (Transform t in GameObject.Find("p_background_liststore").transform) Destroy(t.gameObject);
 
-        foreach (Store level_stores in load_interface.InventoryConfigurations.store_configuration.stores)
+        foreach (Store level_store in load_interface.InventoryConfigurations.store_configuration.stores)
         {
-            if (level_stores.level == data.point)
+            if (level_store.level == data.point)
             {
-                List<int> store_ids = new List<int>(Array.ConvertAll(level_stores.store.Split(','), s => Convert.ToInt32(s)));
+                List<int> store_ids = new List<int>(Array.ConvertAll(level_store.store.Split(','), s => Convert.ToInt32(s)));
 
                 foreach (int store_id in store_ids)
                 {
