@@ -46,10 +46,10 @@ public class Tutorial : Singleton<Tutorial> {
 	/// the scene leaves its texts unset. The texts are reloaded every time a section is shown.
 	/// </summary>
 	public void show(RectTransform content){
-		(content as RectTransform).gameObject.SetActive(true);
+		content.gameObject.SetActive(true);
 		// When the same section is shown again, skipping this step keeps it visible.
 		if (old_content != null && old_content != content) {
-			(old_content as RectTransform).gameObject.SetActive(false);
+			old_content.gameObject.SetActive(false);
 		}
 		old_content = content;
 		scrollview.content = content;
