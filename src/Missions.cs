@@ -383,7 +383,7 @@ public class Missions : MonoBehaviour {
 	}
 
 	public string Right(string original, int numberCharacters){
-		return ((object)original).ToString().Substring(
+		return original.ToString().Substring(
 			(numberCharacters > original.Length)
 			? 0
 			: (original.Length - numberCharacters));
@@ -409,7 +409,7 @@ public class Missions : MonoBehaviour {
 			if(data.object_id == _cityinquest.city_id)
 			{
 
-				GameObject quest =  Instantiate(mission_prefab) as GameObject;
+				GameObject quest =  Instantiate(mission_prefab);
 				Mission_Controller mc = quest.GetComponent<Mission_Controller>();
 				
 				if(mc == null)
