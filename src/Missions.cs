@@ -202,25 +202,25 @@ public class Missions : MonoBehaviour {
 		CityInQuest missione = new CityInQuest();
 
 		//city select
-		int  seed = UnityEngine.Random.Range (0,listCityonMap.City.Count); 
+		int  cityIndex = UnityEngine.Random.Range (0,listCityonMap.City.Count); 
 
 		//start quest time
 		DateTime dateStart = new DateTime ();
 		dateStart = DateTime.Now;
 
-		GameObject c = GameObject.Find("obj_"+listCityonMap.City[seed].object_id);
+		GameObject c = GameObject.Find("obj_"+listCityonMap.City[cityIndex].object_id);
 		CityMap_Controller  cMC = c.GetComponent<CityMap_Controller>();
 
 		missione.mission_uid  = Guid.NewGuid().ToString();
 		missione.modequest = modequest ; 
-		missione.city_id = listCityonMap.City[seed].object_id ;
-		missione.city_image = listCityonMap.City[seed].city_image;
+		missione.city_id = listCityonMap.City[cityIndex].object_id ;
+		missione.city_image = listCityonMap.City[cityIndex].city_image;
 
 		int  _type  = UnityEngine.Random.Range (0,4);
 		missione.type_id =_type;
 
 		missione.date_start = dateStart;
-		missione.city_name = listCityonMap.City[seed].city_name;
+		missione.city_name = listCityonMap.City[cityIndex].city_name;
 		missione.quest_giver = load_interface.PlayerInGameData.PlayeringameInformations.family_name + " " + generate_name(1) ;
 		missione.reputation_family = UnityEngine.Random.Range (1,5);
 		missione.reputation_in_family = UnityEngine.Random.Range (1,10);;
@@ -236,7 +236,7 @@ public class Missions : MonoBehaviour {
 		missione.face = finalIndex.Substring(finalIndex.Length - 2, 2);
 
 		//per settare lo stile della città.
-		cMC.ShowQuest(_type ,missione.face , listCityonMap.City[seed].city_name);
+		cMC.ShowQuest(_type ,missione.face , listCityonMap.City[cityIndex].city_name);
 		
 		// difficolta. 
 		int time_difficulty = UnityEngine.Random.Range(3,10);
@@ -254,12 +254,12 @@ public class Missions : MonoBehaviour {
 			for( int i= 1 ; i<= 4; i++)
 			{
 				int qta = UnityEngine.Random.Range (10,100);
-				int qtaType = UnityEngine.Random.Range (0,8);
+				int typeIndex = UnityEngine.Random.Range (0,8);
 
 				MissionForceType item = new MissionForceType();
-				item.profession_id = profession[qtaType];
+				item.profession_id = profession[typeIndex];
 				item.qta = qta;
-				item.image = images[qtaType] ; 
+				item.image = images[typeIndex] ; 
 				missione.ForceType.Add(item);
 				
 			}
@@ -309,12 +309,12 @@ public class Missions : MonoBehaviour {
 
 				//quantità di cibo da consegnare
 				int qta = UnityEngine.Random.Range (3,8);
-				int qtaType = UnityEngine.Random.Range (0,14);
+				int typeIndex = UnityEngine.Random.Range (0,14);
 				
 				MissionResourceType item = new MissionResourceType();
-				item.object_id = resources[qtaType] ;
+				item.object_id = resources[typeIndex] ;
 				item.qta = qta;
-				item.image = image_store[qtaType] ; 
+				item.image = image_store[typeIndex] ; 
 				missione.ResourceType.Add(item);
 				
 
