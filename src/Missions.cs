@@ -61,8 +61,8 @@ public class Missions : MonoBehaviour {
 		
 		foreach (Transform t in map.transform) {
 
-			String str = t.name.Substring(0, 3);
-			if(str == "obj")
+			String prefix = t.name.Substring(0, 3);
+			if(prefix == "obj")
 			{
 				_cityMap = t.GetComponent<CityMap_Controller>();
 				if(_cityMap.original_data.point != 30)
@@ -615,8 +615,8 @@ public class Missions : MonoBehaviour {
 				
 				
 				//control 
-				string s = io.readString ();
-				if (s == null) {
+				string movimentString = io.readString ();
+				if (movimentString == null) {
 					
 					//clear the file
 					io.writeString(null);
@@ -628,7 +628,7 @@ public class Missions : MonoBehaviour {
 					
 					
 					//maybe the list exist.
-					_moviments = JsonConvert.DeserializeObject<MovimentList>(s);
+					_moviments = JsonConvert.DeserializeObject<MovimentList>(movimentString);
 				}
 				
 				
