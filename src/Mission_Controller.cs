@@ -204,10 +204,10 @@ public class Mission_Controller : MonoBehaviour
 
 		gameObject.name = "mission_" + _data.city_id;
 
-		GameObject _obj = GameObject.Find("p_missions_content");
-		// Requires an object named p_missions_content in the scene, otherwise _obj is null and
+		GameObject container = GameObject.Find("p_missions_content");
+		// Requires an object named p_missions_content in the scene, otherwise container is null and
 		// this throws.
-		gameObject.transform.SetParent( _obj.transform );
+		gameObject.transform.SetParent( container.transform );
 		// Only z is forced to 100; x and y are kept after reparenting.
 		gameObject.transform.position = new Vector3( gameObject.transform.position.x , gameObject.transform.position.y , 100 );
 		gameObject.transform.localScale = new Vector3( 1 , 1 , 1 );
@@ -280,13 +280,13 @@ public class Mission_Controller : MonoBehaviour
 		i_family.sprite = Resources.Load<Sprite>("emblem_custom/"+load_interface.PlayerInGameData.PlayeringameInformations.family_emblem);
 		i_emblem.sprite = Resources.Load<Sprite>("emblem/"+load_interface.PlayerInGameData.PlayeringameInformations.emblem_name.Replace(".png",string.Empty));
 
-		PlayerMoney my_mw = new PlayerMoney ();
+		PlayerMoney money = new PlayerMoney ();
 		// MoneyConverter splits the single reward amount into the three coin fields shown below.
-		my_mw = MoneyConverter.conversion (_data.reward_money);
+		money = MoneyConverter.conversion (_data.reward_money);
 
-		t_oro.text = my_mw.gold.ToString();
-		t_argento.text = my_mw.silver.ToString();
-		t_bronzo.text = my_mw.bronze.ToString();
+		t_oro.text = money.gold.ToString();
+		t_argento.text = money.silver.ToString();
+		t_bronzo.text = money.bronze.ToString();
 		t_family_point.text = _data.reputation_family.ToString();
 		t_personal_point.text = _data.reputation_in_family.ToString();
 
