@@ -433,14 +433,14 @@ public class Mission_Controller : MonoBehaviour
 		int state = 0;
 		// Throws if forcePlayer is still null, so this may only run from inside the force_player
 		// callback.
-		foreach( Npc_Force_Player _data in forcePlayer.Force_player){
+		foreach( Npc_Force_Player force in forcePlayer.Force_player){
 			// Holding exactly the required quantity passes. For example, 10 owned with 2 in use
 			// leaves 8, which passes a need of 8 but not 9.
-			if( _data.profession_id == profession_id && _data.qta - _data.qta_in_use >=qta){
+			if( force.profession_id == profession_id && force.qta - force.qta_in_use >=qta){
 				// Matching units are reserved in the shared forcePlayer list, so later rows for
 				// the same profession see fewer free units. Because the loop does not stop at the
 				// first match, every matching entry reserves qta.
-				_data.qta_in_use = _data.qta_in_use + qta;
+				force.qta_in_use = force.qta_in_use + qta;
 				state = 1;
 			}
 		}
@@ -451,9 +451,9 @@ public class Mission_Controller : MonoBehaviour
 		int state = 0;
 		// Only valid once inventory_player has filled listItem. Unlike troops, nothing is reserved
 		// here, so two rows for the same object each test the full stock.
-		foreach( Item_Stock _data in listItem.List_Item){
+		foreach( Item_Stock stock in listItem.List_Item){
 			// Owning exactly qta is enough.
-			if( _data.object_id == object_id && _data.qta >=qta){
+			if( stock.object_id == object_id && stock.qta >=qta){
 				state = 1;
 			}
 		}
