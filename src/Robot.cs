@@ -259,7 +259,7 @@ public class Robot : MonoBehaviour
 				// This compares against local time (DateTime.Now), so date_start must be stored in
 				// local time. checkBattle works in UTC instead.
 				if (now < singlemov.date_start.AddSeconds (secondstotal)) {
-					GameObject NewObj = (GameObject)Instantiate (moviment_prefab);
+					GameObject NewObj = Instantiate (moviment_prefab);
 					Moviment_controller controller = NewObj.GetComponent<Moviment_controller> ();
 					if (controller == null) {
 						Debug.LogError ("Error");
@@ -299,7 +299,7 @@ public class Robot : MonoBehaviour
 		mlist = Newtonsoft.Json.JsonConvert.DeserializeObject<MovimentList> (json);
 		SingleMoviment move1 = mlist._singlemoviment.Find (s => s.uid == uid);
 		if (move1 != null) {
-			GameObject NewObj = (GameObject)Instantiate (moviment_prefab);
+			GameObject NewObj = Instantiate (moviment_prefab);
 			Moviment_controller controller = NewObj.GetComponent<Moviment_controller> ();
 			if (controller == null) {
 				Debug.LogError ("Error");
@@ -371,7 +371,7 @@ public class Robot : MonoBehaviour
 				numberOfBattle = battleList.BattleShortList.Count;
 				// The pending-battle rows under p_list are destroyed and rebuilt on every poll, so
 				// no row is duplicated.
-				foreach (Transform t in GameObject.Find("p_list").gameObject.transform)
+				foreach (Transform t in GameObject.Find("p_list").transform)
 				{
 					GameObject.Destroy(t.gameObject);
 				}
@@ -383,7 +383,7 @@ public class Robot : MonoBehaviour
 					if (_battle.stato == 0) {
 						GameObject NewObj1;
 						Battle_Controller_General controller1;
-						GameObject cityplayer = (GameObject)GameObject.Find ("obj_" + _battle.city_id);
+						GameObject cityplayer = GameObject.Find ("obj_" + _battle.city_id);
 						CityMap_Controller controllercity = cityplayer.GetComponent<CityMap_Controller> ();
 						//Settiamo il call down
 
@@ -401,7 +401,7 @@ public class Robot : MonoBehaviour
 							}
 							controllercity.show_time_battle (diffsec);
 						}
-						NewObj1 = (GameObject)Instantiate (battle_list_prefab);
+						NewObj1 = Instantiate (battle_list_prefab);
 						controller1 = NewObj1.GetComponent<Battle_Controller_General> ();
 						if (controller1 == null) {
 							Debug.LogError ("Controller error");
@@ -681,7 +681,7 @@ public class Robot : MonoBehaviour
 				ui_tips.gameObject.SetActive(true);
 				t_text_tips.text=Singleton<DIC>.Instance.LMan.getString("show_mission_tips");
 				//Cerchiamo i dati della città random trovata
-				GameObject cityplayer = (GameObject)GameObject.Find ("obj_" + listCityinQuest.City [random].city_id);
+				GameObject cityplayer = GameObject.Find ("obj_" + listCityinQuest.City [random].city_id);
 				CityMap_Controller controllercity = cityplayer.GetComponent<CityMap_Controller> ();
 				t_moveon_tips.text=controllercity.original_data.description;
 				string _percorso = "object/" + controllercity.original_data.image;
@@ -705,7 +705,7 @@ public class Robot : MonoBehaviour
 	{
 		ScrollRect rect=s_map.GetComponent<ScrollRect> ();
 		RectTransform map_goal=map.GetComponent<RectTransform> ();
-		GameObject cityplayer = (GameObject)GameObject.Find ("obj_" + city_id);
+		GameObject cityplayer = GameObject.Find ("obj_" + city_id);
 		if (cityplayer != null) {
 			RectTransform city=cityplayer.GetComponent<RectTransform> ();
 
@@ -743,7 +743,7 @@ public class Robot : MonoBehaviour
 			ui_tips.gameObject.SetActive(true);
 			t_text_tips.text = Singleton<DIC>.Instance.LMan.getString ("show_mission_tips_war");
 			//Cerchiamo i dati della città random trovata
-			GameObject cityplayer = (GameObject)GameObject.Find ("obj_" + listCityonMap.City [random].object_id);
+			GameObject cityplayer = GameObject.Find ("obj_" + listCityonMap.City [random].object_id);
 			CityMap_Controller controllercity = cityplayer.GetComponent<CityMap_Controller> ();
 			t_moveon_tips.text = controllercity.original_data.description;
 			string _percorso = "object/" + controllercity.original_data.image;
