@@ -240,13 +240,13 @@ public class Robot : MonoBehaviour
 		MovimentList mlist;
 
 		DateTime now = DateTime.Now;
-		simple.IOComponent predisp;
-		predisp = simple.IORoot.findIO ("moviments.p4");
-		if (predisp == null) {
+		simple.IOComponent io;
+		io = simple.IORoot.findIO ("moviments.p4");
+		if (io == null) {
 			return;
 		}
 
-		var json = predisp.readString ();
+		var json = io.readString ();
 		if (json != null) {
 			mlist = Newtonsoft.Json.JsonConvert.DeserializeObject<MovimentList> (json);
 			// For example, steps of 30 s and 90 s starting at 10:00:00 keep the movement on screen
@@ -279,7 +279,7 @@ public class Robot : MonoBehaviour
 			mlist._singlemoviment.RemoveAll (x => x.state == 1);
 			//Assegno i nuovi movimenti
 			var jsonreserialized = Newtonsoft.Json.JsonConvert.SerializeObject (mlist);
-			predisp.writeString (jsonreserialized);
+			io.writeString (jsonreserialized);
 
 		} else {
 			return;
@@ -293,9 +293,9 @@ public class Robot : MonoBehaviour
 	public void show_single_moviment (string uid)
 	{
 		MovimentList mlist;
-		simple.IOComponent predisp;
-		predisp = simple.IORoot.findIO ("moviments.p4");
-		var json = predisp.readString ();
+		simple.IOComponent io;
+		io = simple.IORoot.findIO ("moviments.p4");
+		var json = io.readString ();
 		mlist = Newtonsoft.Json.JsonConvert.DeserializeObject<MovimentList> (json);
 		SingleMoviment move1 = mlist._singlemoviment.Find (s => s.uid == uid);
 		if (move1 != null) {
@@ -660,12 +660,12 @@ public class Robot : MonoBehaviour
 	private void check_tips_missions ()
 	{
 		if ((check_tips == 0)&&(!ui_tips.activeInHierarchy)) {
-			simple.IOComponent predisp;
-			predisp = simple.IORoot.findIO ("missionData.p4");
-			if (predisp == null) {
+			simple.IOComponent io;
+			io = simple.IORoot.findIO ("missionData.p4");
+			if (io == null) {
 				return;
 			}
-			var json = predisp.readString ();
+			var json = io.readString ();
 			if (json != null) {
 				DateTime now = DateTime.Now;
 				listCityinQuest = Newtonsoft.Json.JsonConvert.DeserializeObject<List_CityInQuest> (json);
