@@ -160,9 +160,9 @@ public class Robot : MonoBehaviour
 		int doned = 0;
 		Global globaldata = new Global ();
 		List_Messages messageList;
-		Get_ListMessages MessageList = new Get_ListMessages ();
-		MessageList.player_id = load_interface.PlayerLogged.player_id;
-		var serialized = Newtonsoft.Json.JsonConvert.SerializeObject (MessageList);
+		Get_ListMessages messageRequest = new Get_ListMessages ();
+		messageRequest.player_id = load_interface.PlayerLogged.player_id;
+		var serialized = Newtonsoft.Json.JsonConvert.SerializeObject (messageRequest);
 
 		HTTPRequest request = new HTTPRequest (new Uri (globaldata.http_path_v2 + "/Get_Messages"), HTTPMethods.Post);
 		request.FormUsage = HTTPFormUsage.UrlEncoded;
@@ -430,11 +430,11 @@ public class Robot : MonoBehaviour
 	{
 		int doned = 0;
 		Global globaldata = new Global ();
-		GetBattle_List battl = new GetBattle_List ();
+		GetBattle_List battleRequest = new GetBattle_List ();
 		// State 0 asks the server for pending battles.
-		battl.state = 0;//battaglie in pending
-		battl.player_id = load_interface.PlayerLogged.player_id;
-		var serialized = Newtonsoft.Json.JsonConvert.SerializeObject (battl);
+		battleRequest.state = 0;//battaglie in pending
+		battleRequest.player_id = load_interface.PlayerLogged.player_id;
+		var serialized = Newtonsoft.Json.JsonConvert.SerializeObject (battleRequest);
 
 		HTTPRequest request = new HTTPRequest (new Uri (globaldata.http_path_v2 + "/GetList_Battle"), HTTPMethods.Post);
 		request.FormUsage = HTTPFormUsage.UrlEncoded;
@@ -604,10 +604,10 @@ public class Robot : MonoBehaviour
 	{
 		Global globaldata = new Global ();
 		int status = 0;
-		GetInMapObject getobjin = new GetInMapObject ();
+		GetInMapObject mapRequest = new GetInMapObject ();
 		// Instance 12 is the map this request loads.
-		getobjin.istance_id = 12;
-		var serialized = Newtonsoft.Json.JsonConvert.SerializeObject (getobjin);
+		mapRequest.istance_id = 12;
+		var serialized = Newtonsoft.Json.JsonConvert.SerializeObject (mapRequest);
 		HTTPRequest request = new HTTPRequest (new Uri (globaldata.http_path_v2 + "/InMapElement_2"), HTTPMethods.Post);
 		request.FormUsage = HTTPFormUsage.UrlEncoded;
 		request.AddField ("request", serialized);
