@@ -297,15 +297,15 @@ public class Robot : MonoBehaviour
 		io = simple.IORoot.findIO ("moviments.p4");
 		var json = io.readString ();
 		mlist = Newtonsoft.Json.JsonConvert.DeserializeObject<MovimentList> (json);
-		SingleMoviment move1 = mlist._singlemoviment.Find (s => s.uid == uid);
-		if (move1 != null) {
+		SingleMoviment singlemov = mlist._singlemoviment.Find (s => s.uid == uid);
+		if (singlemov != null) {
 			GameObject NewObj = Instantiate (moviment_prefab);
 			Moviment_controller controller = NewObj.GetComponent<Moviment_controller> ();
 			if (controller == null) {
 				Debug.LogError ("Error");
 				return;
 			}
-			controller.Init (move1);
+			controller.Init (singlemov);
 		}
 	}
 
@@ -381,8 +381,8 @@ public class Robot : MonoBehaviour
 					// stato 0 battles get a countdown on their city and a list row. stato 1
 					// battles are collected for the results panel.
 					if (_battle.stato == 0) {
-						GameObject NewObj1;
-						Battle_Controller_General controller1;
+						GameObject NewObj;
+						Battle_Controller_General controller;
 						GameObject cityplayer = GameObject.Find ("obj_" + _battle.city_id);
 						CityMap_Controller controllercity = cityplayer.GetComponent<CityMap_Controller> ();
 						//Settiamo il call down
@@ -401,13 +401,13 @@ public class Robot : MonoBehaviour
 							}
 							controllercity.show_time_battle (diffsec);
 						}
-						NewObj1 = Instantiate (battle_list_prefab);
-						controller1 = NewObj1.GetComponent<Battle_Controller_General> ();
-						if (controller1 == null) {
+						NewObj = Instantiate (battle_list_prefab);
+						controller = NewObj.GetComponent<Battle_Controller_General> ();
+						if (controller == null) {
 							Debug.LogError ("Controller error");
 							return;
 						}
-						controller1.Init (_battle);
+						controller.Init (_battle);
 					}
 
 					if (_battle.stato == 1) {
