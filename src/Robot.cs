@@ -388,11 +388,11 @@ public class Robot : MonoBehaviour
 						//Settiamo il call down
 
 						if (controllercity.timerMax == 0) {
-							DateTime dt = DateTime.UtcNow;
-							DateTime dd = _battle.date_start.AddSeconds (_battle.duration);
+							DateTime now = DateTime.UtcNow;
+							DateTime battleEnd = _battle.date_start.AddSeconds (_battle.duration);
 							// The end time is date_start + duration, measured in UTC. A battle
 							// ending in 90 s passes 90; one that has already ended passes 0.
-							TimeSpan diff = dt.Subtract (dd);
+							TimeSpan diff = now.Subtract (battleEnd);
 							int diffsec = Convert.ToInt32 (diff.TotalSeconds);
 							if (diffsec < 0) {
 								diffsec *= -1;
@@ -495,8 +495,8 @@ public class Robot : MonoBehaviour
 	public void Result_Show ()
 	{
 		p_battle_result.SetActive (true);
-		GameObject crt = GameObject.Find ("obj_" + battleShortList.BattleShortList [idx].city_id.ToString ());
-		CityMap_Controller controller = crt.GetComponent<CityMap_Controller> ();
+		GameObject cityObject = GameObject.Find ("obj_" + battleShortList.BattleShortList [idx].city_id.ToString ());
+		CityMap_Controller controller = cityObject.GetComponent<CityMap_Controller> ();
 		//Setto la bandierina
 		i_family.sprite = Resources.Load<Sprite> ("emblem_custom/" + load_interface.PlayerInGameData.PlayeringameInformations.family_emblem);
 		i_player.sprite = Resources.Load<Sprite> ("emblem/" + load_interface.PlayerInGameData.PlayeringameInformations.emblem_name.Replace (".png", String.Empty));
