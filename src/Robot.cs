@@ -770,16 +770,16 @@ public class Robot : MonoBehaviour
 			if (t.name.Substring(0, 3) == "obj") {
 				CityMap_Controller city=t.GetComponent<CityMap_Controller>();
 				if (city.original_data.point != 30) {
-					CityOnMap np = new CityOnMap ();
-					np.object_id = city.original_data.object_id;
-					np.city_image = city.original_data.image.Replace (".png", String.Empty);
-					np.city_name = city.original_data.description;
-					np.size = city.original_data.point;
-					np.timetoretake=city.original_data.timetoretake;
-					np.propertyplayerfamily_id=city.original_data.propertyplayer_family_id;
-					RectTransform p = t.GetComponent<RectTransform> ();
-					np.position = p.position;
-					listCityonMap.City.Add (np);
+					CityOnMap cityOnMap = new CityOnMap ();
+					cityOnMap.object_id = city.original_data.object_id;
+					cityOnMap.city_image = city.original_data.image.Replace (".png", String.Empty);
+					cityOnMap.city_name = city.original_data.description;
+					cityOnMap.size = city.original_data.point;
+					cityOnMap.timetoretake=city.original_data.timetoretake;
+					cityOnMap.propertyplayerfamily_id=city.original_data.propertyplayer_family_id;
+					RectTransform rectTransform = t.GetComponent<RectTransform> ();
+					cityOnMap.position = rectTransform.position;
+					listCityonMap.City.Add (cityOnMap);
 				}
 			}
 		}
