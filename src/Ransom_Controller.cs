@@ -47,8 +47,8 @@ public class Ransom_Controller : MonoBehaviour {
 		t_reputation_family.text = data.reputation_family.ToString ();
 		t_reputation_player.text = data.reputation_personal.ToString ();
 
-		string city_name = "obj_" + data.city_id;
-		CityMap_Controller _city = GameObject.Find (city_name).GetComponent<CityMap_Controller> ();
+		string object_name = "obj_" + data.city_id;
+		CityMap_Controller _city = GameObject.Find (object_name).GetComponent<CityMap_Controller> ();
 		t_city_ransom.text = _city.original_data.description;
 	}
 	public void Confirm_Free(){
