@@ -204,10 +204,10 @@ public class Mission_Controller : MonoBehaviour
 
 		gameObject.name = "mission_" + _data.city_id;
 
-		GameObject _obj = GameObject.Find("p_missions_content");
-		// Requires an object named p_missions_content in the scene, otherwise _obj is null and
+		GameObject container = GameObject.Find("p_missions_content");
+		// Requires an object named p_missions_content in the scene, otherwise container is null and
 		// this throws.
-		gameObject.transform.SetParent( _obj.transform );
+		gameObject.transform.SetParent( container.transform );
 		// Only z is forced to 100; x and y are kept after reparenting.
 		gameObject.transform.position = new Vector3( gameObject.transform.position.x , gameObject.transform.position.y , 100 );
 		gameObject.transform.localScale = new Vector3( 1 , 1 , 1 );
@@ -280,13 +280,13 @@ public class Mission_Controller : MonoBehaviour
 		i_family.sprite = Resources.Load<Sprite>("emblem_custom/"+load_interface.PlayerInGameData.PlayeringameInformations.family_emblem);
 		i_emblem.sprite = Resources.Load<Sprite>("emblem/"+load_interface.PlayerInGameData.PlayeringameInformations.emblem_name.Replace(".png",string.Empty));
 
-		PlayerMoney my_mw = new PlayerMoney ();
+		PlayerMoney money = new PlayerMoney ();
 		// MoneyConverter splits the single reward amount into the three coin fields shown below.
-		my_mw = MoneyConverter.conversion (_data.reward_money);
+		money = MoneyConverter.conversion (_data.reward_money);
 
-		t_oro.text = my_mw.gold.ToString();
-		t_argento.text = my_mw.silver.ToString();
-		t_bronzo.text = my_mw.bronze.ToString();
+		t_oro.text = money.gold.ToString();
+		t_argento.text = money.silver.ToString();
+		t_bronzo.text = money.bronze.ToString();
 		t_family_point.text = _data.reputation_family.ToString();
 		t_personal_point.text = _data.reputation_in_family.ToString();
 
@@ -433,14 +433,14 @@ public class Mission_Controller : MonoBehaviour
 		int state = 0;
 		// Throws if forcePlayer is still null, so this may only run from inside the force_player
 		// callback.
-		foreach( Npc_Force_Player _data in forcePlayer.Force_player){
+		foreach( Npc_Force_Player force in forcePlayer.Force_player){
 			// Holding exactly the required quantity passes. For example, 10 owned with 2 in use
 			// leaves 8, which passes a need of 8 but not 9.
-			if( _data.profession_id == profession_id && _data.qta - _data.qta_in_use >=qta){
+			if( force.profession_id == profession_id && force.qta - force.qta_in_use >=qta){
 				// Matching units are reserved in the shared forcePlayer list, so later rows for
 				// the same profession see fewer free units. Because the loop does not stop at the
 				// first match, every matching entry reserves qta.
-				_data.qta_in_use = _data.qta_in_use + qta;
+				force.qta_in_use = force.qta_in_use + qta;
 				state = 1;
 			}
 		}
@@ -451,9 +451,9 @@ public class Mission_Controller : MonoBehaviour
 		int state = 0;
 		// Only valid once inventory_player has filled listItem. Unlike troops, nothing is reserved
 		// here, so two rows for the same object each test the full stock.
-		foreach( Item_Stock _data in listItem.List_Item){
+		foreach( Item_Stock stock in listItem.List_Item){
 			// Owning exactly qta is enough.
-			if( _data.object_id == object_id && _data.qta >=qta){
+			if( stock.object_id == object_id && stock.qta >=qta){
 				state = 1;
 			}
 		}

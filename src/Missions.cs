@@ -61,8 +61,8 @@ public class Missions : MonoBehaviour {
 		
 		foreach (Transform t in map.transform) {
 
-			String str = t.name.Substring(0, 3);
-			if(str == "obj")
+			String prefix = t.name.Substring(0, 3);
+			if(prefix == "obj")
 			{
 				_cityMap = t.GetComponent<CityMap_Controller>();
 				if(_cityMap.original_data.point != 30)
@@ -202,25 +202,25 @@ public class Missions : MonoBehaviour {
 		CityInQuest missione = new CityInQuest();
 
 		//city select
-		int  seed = UnityEngine.Random.Range (0,listCityonMap.City.Count); 
+		int  cityIndex = UnityEngine.Random.Range (0,listCityonMap.City.Count); 
 
 		//start quest time
 		DateTime dateStart = new DateTime ();
 		dateStart = DateTime.Now;
 
-		GameObject c = GameObject.Find("obj_"+listCityonMap.City[seed].object_id);
+		GameObject c = GameObject.Find("obj_"+listCityonMap.City[cityIndex].object_id);
 		CityMap_Controller  cMC = c.GetComponent<CityMap_Controller>();
 
 		missione.mission_uid  = Guid.NewGuid().ToString();
 		missione.modequest = modequest ; 
-		missione.city_id = listCityonMap.City[seed].object_id ;
-		missione.city_image = listCityonMap.City[seed].city_image;
+		missione.city_id = listCityonMap.City[cityIndex].object_id ;
+		missione.city_image = listCityonMap.City[cityIndex].city_image;
 
 		int  _type  = UnityEngine.Random.Range (0,4);
 		missione.type_id =_type;
 
 		missione.date_start = dateStart;
-		missione.city_name = listCityonMap.City[seed].city_name;
+		missione.city_name = listCityonMap.City[cityIndex].city_name;
 		missione.quest_giver = load_interface.PlayerInGameData.PlayeringameInformations.family_name + " " + generate_name(1) ;
 		missione.reputation_family = UnityEngine.Random.Range (1,5);
 		missione.reputation_in_family = UnityEngine.Random.Range (1,10);;
@@ -236,7 +236,7 @@ public class Missions : MonoBehaviour {
 		missione.face = finalIndex.Substring(finalIndex.Length - 2, 2);
 
 		//per settare lo stile della città.
-		cMC.ShowQuest(_type ,missione.face , listCityonMap.City[seed].city_name);
+		cMC.ShowQuest(_type ,missione.face , listCityonMap.City[cityIndex].city_name);
 		
 		// difficolta. 
 		int time_difficulty = UnityEngine.Random.Range(3,10);
@@ -254,12 +254,12 @@ public class Missions : MonoBehaviour {
 			for( int i= 1 ; i<= 4; i++)
 			{
 				int qta = UnityEngine.Random.Range (10,100);
-				int qtaType = UnityEngine.Random.Range (0,8);
+				int typeIndex = UnityEngine.Random.Range (0,8);
 
 				MissionForceType item = new MissionForceType();
-				item.profession_id = profession[qtaType];
+				item.profession_id = profession[typeIndex];
 				item.qta = qta;
-				item.image = images[qtaType] ; 
+				item.image = images[typeIndex] ; 
 				missione.ForceType.Add(item);
 				
 			}
@@ -309,12 +309,12 @@ public class Missions : MonoBehaviour {
 
 				//quantità di cibo da consegnare
 				int qta = UnityEngine.Random.Range (3,8);
-				int qtaType = UnityEngine.Random.Range (0,14);
+				int typeIndex = UnityEngine.Random.Range (0,14);
 				
 				MissionResourceType item = new MissionResourceType();
-				item.object_id = resources[qtaType] ;
+				item.object_id = resources[typeIndex] ;
 				item.qta = qta;
-				item.image = image_store[qtaType] ; 
+				item.image = image_store[typeIndex] ; 
 				missione.ResourceType.Add(item);
 				
 
@@ -383,7 +383,7 @@ public class Missions : MonoBehaviour {
 	}
 
 	public string Right(string original, int numberCharacters){
-		return ((object)original).ToString().Substring(
+		return original.ToString().Substring(
 			(numberCharacters > original.Length)
 			? 0
 			: (original.Length - numberCharacters));
@@ -409,7 +409,7 @@ public class Missions : MonoBehaviour {
 			if(data.object_id == _cityinquest.city_id)
 			{
 
-				GameObject quest =  Instantiate(mission_prefab) as GameObject;
+				GameObject quest =  Instantiate(mission_prefab);
 				Mission_Controller mc = quest.GetComponent<Mission_Controller>();
 				
 				if(mc == null)
@@ -615,8 +615,8 @@ public class Missions : MonoBehaviour {
 				
 				
 				//control 
-				string s = io.readString ();
-				if (s == null) {
+				string movimentString = io.readString ();
+				if (movimentString == null) {
 					
 					//clear the file
 					io.writeString(null);
@@ -628,7 +628,7 @@ public class Missions : MonoBehaviour {
 					
 					
 					//maybe the list exist.
-					_moviments = JsonConvert.DeserializeObject<MovimentList>(s);
+					_moviments = JsonConvert.DeserializeObject<MovimentList>(movimentString);
 				}
 				
 				

@@ -160,9 +160,9 @@ public class Robot : MonoBehaviour
 		int doned = 0;
 		Global globaldata = new Global ();
 		List_Messages messageList;
-		Get_ListMessages MessageList = new Get_ListMessages ();
-		MessageList.player_id = load_interface.PlayerLogged.player_id;
-		var serialized = Newtonsoft.Json.JsonConvert.SerializeObject (MessageList);
+		Get_ListMessages messageRequest = new Get_ListMessages ();
+		messageRequest.player_id = load_interface.PlayerLogged.player_id;
+		var serialized = Newtonsoft.Json.JsonConvert.SerializeObject (messageRequest);
 
 		HTTPRequest request = new HTTPRequest (new Uri (globaldata.http_path_v2 + "/Get_Messages"), HTTPMethods.Post);
 		request.FormUsage = HTTPFormUsage.UrlEncoded;
@@ -240,13 +240,13 @@ public class Robot : MonoBehaviour
 		MovimentList mlist;
 
 		DateTime now = DateTime.Now;
-		simple.IOComponent predisp;
-		predisp = simple.IORoot.findIO ("moviments.p4");
-		if (predisp == null) {
+		simple.IOComponent io;
+		io = simple.IORoot.findIO ("moviments.p4");
+		if (io == null) {
 			return;
 		}
 
-		var json = predisp.readString ();
+		var json = io.readString ();
 		if (json != null) {
 			mlist = Newtonsoft.Json.JsonConvert.DeserializeObject<MovimentList> (json);
 			// For example, steps of 30 s and 90 s starting at 10:00:00 keep the movement on screen
@@ -259,7 +259,7 @@ public class Robot : MonoBehaviour
 				// This compares against local time (DateTime.Now), so date_start must be stored in
 				// local time. checkBattle works in UTC instead.
 				if (now < singlemov.date_start.AddSeconds (secondstotal)) {
-					GameObject NewObj = (GameObject)Instantiate (moviment_prefab);
+					GameObject NewObj = Instantiate (moviment_prefab);
 					Moviment_controller controller = NewObj.GetComponent<Moviment_controller> ();
 					if (controller == null) {
 						Debug.LogError ("Error");
@@ -279,7 +279,7 @@ public class Robot : MonoBehaviour
 			mlist._singlemoviment.RemoveAll (x => x.state == 1);
 			//Assegno i nuovi movimenti
 			var jsonreserialized = Newtonsoft.Json.JsonConvert.SerializeObject (mlist);
-			predisp.writeString (jsonreserialized);
+			io.writeString (jsonreserialized);
 
 		} else {
 			return;
@@ -293,19 +293,19 @@ public class Robot : MonoBehaviour
 	public void show_single_moviment (string uid)
 	{
 		MovimentList mlist;
-		simple.IOComponent predisp;
-		predisp = simple.IORoot.findIO ("moviments.p4");
-		var json = predisp.readString ();
+		simple.IOComponent io;
+		io = simple.IORoot.findIO ("moviments.p4");
+		var json = io.readString ();
 		mlist = Newtonsoft.Json.JsonConvert.DeserializeObject<MovimentList> (json);
-		SingleMoviment move1 = mlist._singlemoviment.Find (s => s.uid == uid);
-		if (move1 != null) {
-			GameObject NewObj = (GameObject)Instantiate (moviment_prefab);
+		SingleMoviment singlemov = mlist._singlemoviment.Find (s => s.uid == uid);
+		if (singlemov != null) {
+			GameObject NewObj = Instantiate (moviment_prefab);
 			Moviment_controller controller = NewObj.GetComponent<Moviment_controller> ();
 			if (controller == null) {
 				Debug.LogError ("Error");
 				return;
 			}
-			controller.Init (move1);
+			controller.Init (singlemov);
 		}
 	}
 
@@ -371,7 +371,7 @@ public class Robot : MonoBehaviour
 				numberOfBattle = battleList.BattleShortList.Count;
 				// The pending-battle rows under p_list are destroyed and rebuilt on every poll, so
 				// no row is duplicated.
-				foreach (Transform t in GameObject.Find("p_list").gameObject.transform)
+				foreach (Transform t in GameObject.Find("p_list").transform)
 				{
 					GameObject.Destroy(t.gameObject);
 				}
@@ -381,18 +381,18 @@ public class Robot : MonoBehaviour
 					// stato 0 battles get a countdown on their city and a list row. stato 1
 					// battles are collected for the results panel.
 					if (_battle.stato == 0) {
-						GameObject NewObj1;
-						Battle_Controller_General controller1;
-						GameObject cityplayer = (GameObject)GameObject.Find ("obj_" + _battle.city_id);
+						GameObject NewObj;
+						Battle_Controller_General controller;
+						GameObject cityplayer = GameObject.Find ("obj_" + _battle.city_id);
 						CityMap_Controller controllercity = cityplayer.GetComponent<CityMap_Controller> ();
 						//Settiamo il call down
 
 						if (controllercity.timerMax == 0) {
-							DateTime dt = DateTime.UtcNow;
-							DateTime dd = _battle.date_start.AddSeconds (_battle.duration);
+							DateTime now = DateTime.UtcNow;
+							DateTime battleEnd = _battle.date_start.AddSeconds (_battle.duration);
 							// The end time is date_start + duration, measured in UTC. A battle
 							// ending in 90 s passes 90; one that has already ended passes 0.
-							TimeSpan diff = dt.Subtract (dd);
+							TimeSpan diff = now.Subtract (battleEnd);
 							int diffsec = Convert.ToInt32 (diff.TotalSeconds);
 							if (diffsec < 0) {
 								diffsec *= -1;
@@ -401,13 +401,13 @@ public class Robot : MonoBehaviour
 							}
 							controllercity.show_time_battle (diffsec);
 						}
-						NewObj1 = (GameObject)Instantiate (battle_list_prefab);
-						controller1 = NewObj1.GetComponent<Battle_Controller_General> ();
-						if (controller1 == null) {
+						NewObj = Instantiate (battle_list_prefab);
+						controller = NewObj.GetComponent<Battle_Controller_General> ();
+						if (controller == null) {
 							Debug.LogError ("Controller error");
 							return;
 						}
-						controller1.Init (_battle);
+						controller.Init (_battle);
 					}
 
 					if (_battle.stato == 1) {
@@ -430,11 +430,11 @@ public class Robot : MonoBehaviour
 	{
 		int doned = 0;
 		Global globaldata = new Global ();
-		GetBattle_List battl = new GetBattle_List ();
+		GetBattle_List battleRequest = new GetBattle_List ();
 		// State 0 asks the server for pending battles.
-		battl.state = 0;//battaglie in pending
-		battl.player_id = load_interface.PlayerLogged.player_id;
-		var serialized = Newtonsoft.Json.JsonConvert.SerializeObject (battl);
+		battleRequest.state = 0;//battaglie in pending
+		battleRequest.player_id = load_interface.PlayerLogged.player_id;
+		var serialized = Newtonsoft.Json.JsonConvert.SerializeObject (battleRequest);
 
 		HTTPRequest request = new HTTPRequest (new Uri (globaldata.http_path_v2 + "/GetList_Battle"), HTTPMethods.Post);
 		request.FormUsage = HTTPFormUsage.UrlEncoded;
@@ -495,8 +495,8 @@ public class Robot : MonoBehaviour
 	public void Result_Show ()
 	{
 		p_battle_result.SetActive (true);
-		GameObject crt = GameObject.Find ("obj_" + battleShortList.BattleShortList [idx].city_id.ToString ());
-		CityMap_Controller controller = crt.GetComponent<CityMap_Controller> ();
+		GameObject cityObject = GameObject.Find ("obj_" + battleShortList.BattleShortList [idx].city_id.ToString ());
+		CityMap_Controller controller = cityObject.GetComponent<CityMap_Controller> ();
 		//Setto la bandierina
 		i_family.sprite = Resources.Load<Sprite> ("emblem_custom/" + load_interface.PlayerInGameData.PlayeringameInformations.family_emblem);
 		i_player.sprite = Resources.Load<Sprite> ("emblem/" + load_interface.PlayerInGameData.PlayeringameInformations.emblem_name.Replace (".png", String.Empty));
@@ -604,10 +604,10 @@ public class Robot : MonoBehaviour
 	{
 		Global globaldata = new Global ();
 		int status = 0;
-		GetInMapObject getobjin = new GetInMapObject ();
+		GetInMapObject mapRequest = new GetInMapObject ();
 		// Instance 12 is the map this request loads.
-		getobjin.istance_id = 12;
-		var serialized = Newtonsoft.Json.JsonConvert.SerializeObject (getobjin);
+		mapRequest.istance_id = 12;
+		var serialized = Newtonsoft.Json.JsonConvert.SerializeObject (mapRequest);
 		HTTPRequest request = new HTTPRequest (new Uri (globaldata.http_path_v2 + "/InMapElement_2"), HTTPMethods.Post);
 		request.FormUsage = HTTPFormUsage.UrlEncoded;
 		request.AddField ("request", serialized);
@@ -660,12 +660,12 @@ public class Robot : MonoBehaviour
 	private void check_tips_missions ()
 	{
 		if ((check_tips == 0)&&(!ui_tips.activeInHierarchy)) {
-			simple.IOComponent predisp;
-			predisp = simple.IORoot.findIO ("missionData.p4");
-			if (predisp == null) {
+			simple.IOComponent io;
+			io = simple.IORoot.findIO ("missionData.p4");
+			if (io == null) {
 				return;
 			}
-			var json = predisp.readString ();
+			var json = io.readString ();
 			if (json != null) {
 				DateTime now = DateTime.Now;
 				listCityinQuest = Newtonsoft.Json.JsonConvert.DeserializeObject<List_CityInQuest> (json);
@@ -681,7 +681,7 @@ public class Robot : MonoBehaviour
 				ui_tips.gameObject.SetActive(true);
 				t_text_tips.text=Singleton<DIC>.Instance.LMan.getString("show_mission_tips");
 				//Cerchiamo i dati della città random trovata
-				GameObject cityplayer = (GameObject)GameObject.Find ("obj_" + listCityinQuest.City [random].city_id);
+				GameObject cityplayer = GameObject.Find ("obj_" + listCityinQuest.City [random].city_id);
 				CityMap_Controller controllercity = cityplayer.GetComponent<CityMap_Controller> ();
 				t_moveon_tips.text=controllercity.original_data.description;
 				string _percorso = "object/" + controllercity.original_data.image;
@@ -705,7 +705,7 @@ public class Robot : MonoBehaviour
 	{
 		ScrollRect rect=s_map.GetComponent<ScrollRect> ();
 		RectTransform map_goal=map.GetComponent<RectTransform> ();
-		GameObject cityplayer = (GameObject)GameObject.Find ("obj_" + city_id);
+		GameObject cityplayer = GameObject.Find ("obj_" + city_id);
 		if (cityplayer != null) {
 			RectTransform city=cityplayer.GetComponent<RectTransform> ();
 
@@ -743,7 +743,7 @@ public class Robot : MonoBehaviour
 			ui_tips.gameObject.SetActive(true);
 			t_text_tips.text = Singleton<DIC>.Instance.LMan.getString ("show_mission_tips_war");
 			//Cerchiamo i dati della città random trovata
-			GameObject cityplayer = (GameObject)GameObject.Find ("obj_" + listCityonMap.City [random].object_id);
+			GameObject cityplayer = GameObject.Find ("obj_" + listCityonMap.City [random].object_id);
 			CityMap_Controller controllercity = cityplayer.GetComponent<CityMap_Controller> ();
 			t_moveon_tips.text = controllercity.original_data.description;
 			string _percorso = "object/" + controllercity.original_data.image;
@@ -770,16 +770,16 @@ public class Robot : MonoBehaviour
 			if (t.name.Substring(0, 3) == "obj") {
 				CityMap_Controller city=t.GetComponent<CityMap_Controller>();
 				if (city.original_data.point != 30) {
-					CityOnMap np = new CityOnMap ();
-					np.object_id = city.original_data.object_id;
-					np.city_image = city.original_data.image.Replace (".png", String.Empty);
-					np.city_name = city.original_data.description;
-					np.size = city.original_data.point;
-					np.timetoretake=city.original_data.timetoretake;
-					np.propertyplayerfamily_id=city.original_data.propertyplayer_family_id;
-					RectTransform p = t.GetComponent<RectTransform> ();
-					np.position = p.position;
-					listCityonMap.City.Add (np);
+					CityOnMap cityOnMap = new CityOnMap ();
+					cityOnMap.object_id = city.original_data.object_id;
+					cityOnMap.city_image = city.original_data.image.Replace (".png", String.Empty);
+					cityOnMap.city_name = city.original_data.description;
+					cityOnMap.size = city.original_data.point;
+					cityOnMap.timetoretake=city.original_data.timetoretake;
+					cityOnMap.propertyplayerfamily_id=city.original_data.propertyplayer_family_id;
+					RectTransform rectTransform = t.GetComponent<RectTransform> ();
+					cityOnMap.position = rectTransform.position;
+					listCityonMap.City.Add (cityOnMap);
 				}
 			}
 		}
