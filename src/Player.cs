@@ -1356,37 +1356,37 @@ public class Player : Singleton<Player>
         Text armorytext = armory_child.GetComponent<Text>();
         armorytext.text = Singleton<DIC>.Instance.LMan.getString("t8_auction_house");
 
-        var childbg = b_farm.transform.Find("p_selected");
-        Image childbg_image = childbg.GetComponent<Image>();
-        childbg_image.gameObject.SetActive(false);
+        var farm_selected = b_farm.transform.Find("p_selected");
+        Image farm_selected_image = farm_selected.GetComponent<Image>();
+        farm_selected_image.gameObject.SetActive(false);
 
-        var childbg1 = b_forge.transform.Find("p_selected");
-        Image childbg1_image = childbg1.GetComponent<Image>();
-        childbg1_image.gameObject.SetActive(false);
+        var forge_selected = b_forge.transform.Find("p_selected");
+        Image forge_selected_image = forge_selected.GetComponent<Image>();
+        forge_selected_image.gameObject.SetActive(false);
 
-        var childbg2 = b_tailors.transform.Find("p_selected");
-        Image childbg2_image = childbg2.GetComponent<Image>();
-        childbg2_image.gameObject.SetActive(false);
+        var tailors_selected = b_tailors.transform.Find("p_selected");
+        Image tailors_selected_image = tailors_selected.GetComponent<Image>();
+        tailors_selected_image.gameObject.SetActive(false);
 
-        var childbg3 = b_carpentry.transform.Find("p_selected");
-        Image childbg3_image = childbg3.GetComponent<Image>();
-        childbg3_image.gameObject.SetActive(false);
+        var carpentry_selected = b_carpentry.transform.Find("p_selected");
+        Image carpentry_selected_image = carpentry_selected.GetComponent<Image>();
+        carpentry_selected_image.gameObject.SetActive(false);
 
-        var childbg4 = b_taverns.transform.Find("p_selected");
-        Image childbg4_image = childbg4.GetComponent<Image>();
-        childbg4_image.gameObject.SetActive(false);
+        var taverns_selected = b_taverns.transform.Find("p_selected");
+        Image taverns_selected_image = taverns_selected.GetComponent<Image>();
+        taverns_selected_image.gameObject.SetActive(false);
 
-        var childbg5 = b_ceramics.transform.Find("p_selected");
-        Image childbg5_image = childbg5.GetComponent<Image>();
-        childbg5_image.gameObject.SetActive(false);
+        var ceramics_selected = b_ceramics.transform.Find("p_selected");
+        Image ceramics_selected_image = ceramics_selected.GetComponent<Image>();
+        ceramics_selected_image.gameObject.SetActive(false);
 
-        var childbg6 = b_alchemist.transform.Find("p_selected");
-        Image childbg6_image = childbg6.GetComponent<Image>();
-        childbg6_image.gameObject.SetActive(false);
+        var alchemist_selected = b_alchemist.transform.Find("p_selected");
+        Image alchemist_selected_image = alchemist_selected.GetComponent<Image>();
+        alchemist_selected_image.gameObject.SetActive(false);
 
-        var childbg7 = b_armory.transform.Find("p_selected");
-        Image childbg7_image = childbg7.GetComponent<Image>();
-        childbg7_image.gameObject.SetActive(false);
+        var armory_selected = b_armory.transform.Find("p_selected");
+        Image armory_selected_image = armory_selected.GetComponent<Image>();
+        armory_selected_image.gameObject.SetActive(false);
 
         p_auction_house.SetActive(true);
         StartCoroutine(get_listAuction((status) =>
@@ -1549,58 +1549,58 @@ public class Player : Singleton<Player>
             {
                 original_type = type;
                 End_Update();
-                var childbg = b_farm.transform.Find("p_selected");
-                Image childbg_image = childbg.GetComponent<Image>();
-                childbg_image.gameObject.SetActive(false);
+                var farm_selected = b_farm.transform.Find("p_selected");
+                Image farm_selected_image = farm_selected.GetComponent<Image>();
+                farm_selected_image.gameObject.SetActive(false);
 
-                var childbg1 = b_forge.transform.Find("p_selected");
-                Image childbg1_image = childbg1.GetComponent<Image>();
-                childbg1_image.gameObject.SetActive(false);
+                var forge_selected = b_forge.transform.Find("p_selected");
+                Image forge_selected_image = forge_selected.GetComponent<Image>();
+                forge_selected_image.gameObject.SetActive(false);
 
-                var childbg2 = b_tailors.transform.Find("p_selected");
-                Image childbg2_image = childbg2.GetComponent<Image>();
-                childbg2_image.gameObject.SetActive(false);
+                var tailors_selected = b_tailors.transform.Find("p_selected");
+                Image tailors_selected_image = tailors_selected.GetComponent<Image>();
+                tailors_selected_image.gameObject.SetActive(false);
 
-                var childbg3 = b_carpentry.transform.Find("p_selected");
-                Image childbg3_image = childbg3.GetComponent<Image>();
-                childbg3_image.gameObject.SetActive(false);
+                var carpentry_selected = b_carpentry.transform.Find("p_selected");
+                Image carpentry_selected_image = carpentry_selected.GetComponent<Image>();
+                carpentry_selected_image.gameObject.SetActive(false);
 
-                var childbg4 = b_taverns.transform.Find("p_selected");
-                Image childbg4_image = childbg4.GetComponent<Image>();
-                childbg4_image.gameObject.SetActive(false);
+                var taverns_selected = b_taverns.transform.Find("p_selected");
+                Image taverns_selected_image = taverns_selected.GetComponent<Image>();
+                taverns_selected_image.gameObject.SetActive(false);
 
-                var childbg5 = b_ceramics.transform.Find("p_selected");
-                Image childbg5_image = childbg5.GetComponent<Image>();
-                childbg5_image.gameObject.SetActive(false);
+                var ceramics_selected = b_ceramics.transform.Find("p_selected");
+                Image ceramics_selected_image = ceramics_selected.GetComponent<Image>();
+                ceramics_selected_image.gameObject.SetActive(false);
 
                 if (type == 59)
                 {
-                    childbg_image.gameObject.SetActive(true);
+                    farm_selected_image.gameObject.SetActive(true);
                 }
 
                 if (type == 874)
                 {
-                    childbg1_image.gameObject.SetActive(true);
+                    forge_selected_image.gameObject.SetActive(true);
                 }
 
                 if (type == 875)
                 {
-                    childbg2_image.gameObject.SetActive(true);
+                    tailors_selected_image.gameObject.SetActive(true);
                 }
 
                 if (type == 876)
                 {
-                    childbg3_image.gameObject.SetActive(true);
+                    carpentry_selected_image.gameObject.SetActive(true);
                 }
 
                 if (type == 877)
                 {
-                    childbg4_image.gameObject.SetActive(true);
+                    taverns_selected_image.gameObject.SetActive(true);
                 }
 
                 if (type == 878)
                 {
-                    childbg5_image.gameObject.SetActive(true);
+                    ceramics_selected_image.gameObject.SetActive(true);
                 }
 
                 b_alchemist.transform.Find("p_selected").gameObject.SetActive(type == 1200);
