@@ -1099,9 +1099,9 @@ public class InfoPanelController : MonoBehaviour {
 				}
 			}));
 			Invoke("end_attack", 10);
-			GameObject nGameObject = Instantiate(attackPrefab);
-			Force_Attack_Controller nUnitTemplateToUI = nGameObject.GetComponent<Force_Attack_Controller>();
-			nUnitTemplateToUI.Init(cityPosition, object_id);
+			GameObject papalArmy = Instantiate(attackPrefab);
+			Force_Attack_Controller papalAttack = papalArmy.GetComponent<Force_Attack_Controller>();
+			papalAttack.Init(cityPosition, object_id);
 			close_sabotage();
 			this.gameObject.SetActive(false);
 			load_interface.PlayerLogged.sabotagecount = load_interface.PlayerLogged.sabotagecount -1;
@@ -1113,9 +1113,9 @@ public class InfoPanelController : MonoBehaviour {
 				}
 			}));
 			Invoke("end_attack", 10);
-			GameObject nGameObject1 = Instantiate(attackPrefab);
-			Force_Attack_Controller nUnitTemplateToUI1 = nGameObject1.GetComponent<Force_Attack_Controller>();
-			nUnitTemplateToUI1.Init(cityPosition, object_id);
+			GameObject imperialArmy = Instantiate(attackPrefab);
+			Force_Attack_Controller imperialAttack = imperialArmy.GetComponent<Force_Attack_Controller>();
+			imperialAttack.Init(cityPosition, object_id);
 			close_sabotage();
 			this.gameObject.SetActive(false);
 			load_interface.PlayerLogged.sabotagecount = load_interface.PlayerLogged.sabotagecount -1;
