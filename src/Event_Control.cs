@@ -13,8 +13,8 @@ public class Event_Control : MonoBehaviour
     {
         gameObject.name = "event_" + number;
         gameObject.transform.SetParent(GameController.Instance.map.transform);
-        Vector3 wct = MapUtils.Instance.GetMapPosition(new Vector3(pos.x, pos.y, 0f), 0);
-        gameObject.transform.localPosition = new Vector3(wct.x, wct.y, 0f);
+        Vector3 map_position = MapUtils.Instance.GetMapPosition(new Vector3(pos.x, pos.y, 0f), 0);
+        gameObject.transform.localPosition = new Vector3(map_position.x, map_position.y, 0f);
         i_event.sprite = Resources.Load<Sprite>("image/event_" + type);
         t_event.text = number.ToString();
     }
