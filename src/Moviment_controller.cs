@@ -95,43 +95,43 @@ public class Moviment_controller : MonoBehaviour {
         currentTime = Convert.ToInt32(seconds);
 
         // enable click on this image
-        Image _im_guest = gameObject.AddComponent<Image>();
-        _im_guest.raycastTarget = true;
-        _im_guest.rectTransform.sizeDelta = new Vector2(20, 40);
+        Image _im_icon = gameObject.AddComponent<Image>();
+        _im_icon.raycastTarget = true;
+        _im_icon.rectTransform.sizeDelta = new Vector2(20, 40);
         if (_row.type == "Mission") {
-            _im_guest.sprite = Resources.Load<Sprite>("image/cambio_cavalli");
+            _im_icon.sprite = Resources.Load<Sprite>("image/cambio_cavalli");
         }
         if (_row.type == "Battle") {
             // The upper bound of Range(int, int) is exclusive, so this picks one of the seven
             // cases 1 to 7.
             switch (UnityEngine.Random.Range(1,8)) {
                 case 1:
-                    _im_guest.sprite = Resources.Load<Sprite>("armedforces/lancie_on");
+                    _im_icon.sprite = Resources.Load<Sprite>("armedforces/lancie_on");
                     break;
                 case 2:
-                    _im_guest.sprite = Resources.Load<Sprite>("armedforces/archi_on");
+                    _im_icon.sprite = Resources.Load<Sprite>("armedforces/archi_on");
                     break;
                 case 3:
-                    _im_guest.sprite = Resources.Load<Sprite>("armedforces/bales_on");
+                    _im_icon.sprite = Resources.Load<Sprite>("armedforces/bales_on");
                     break;
                 case 4:
-                    _im_guest.sprite = Resources.Load<Sprite>("armedforces/cavle_on");
+                    _im_icon.sprite = Resources.Load<Sprite>("armedforces/cavle_on");
                     break;
                 case 5:
-                    _im_guest.sprite = Resources.Load<Sprite>("armedforces/cavpe_on");
+                    _im_icon.sprite = Resources.Load<Sprite>("armedforces/cavpe_on");
                     break;
                 case 6:
-                    _im_guest.sprite = Resources.Load<Sprite>("armedforces/fanle_on");
+                    _im_icon.sprite = Resources.Load<Sprite>("armedforces/fanle_on");
                     break;
                 case 7:
-                    _im_guest.sprite = Resources.Load<Sprite>("armedforces/fanpe_on");
+                    _im_icon.sprite = Resources.Load<Sprite>("armedforces/fanpe_on");
                     break;
             }
         }
-        _im_guest.preserveAspect = true;
+        _im_icon.preserveAspect = true;
         GameObject _text_object_hour = new GameObject();
         GameObject _text_object_name = new GameObject();
-        UnityEngine.Font ArialFont = Resources.Load<Font>("Fonts/Vegur-Regular");
+        UnityEngine.Font VegurFont = Resources.Load<Font>("Fonts/Vegur-Regular");
 
         
         _text_object_hour.AddComponent<Text>();
@@ -143,7 +143,7 @@ public class Moviment_controller : MonoBehaviour {
         RectTransform _t_hour_trasform = (RectTransform)_t_hour.transform;
         
         _t_hour_trasform.sizeDelta = new Vector2(50, 50);
-        _t_hour.font = ArialFont;
+        _t_hour.font = VegurFont;
         _t_hour.fontSize = 12;
         _t_hour.color = Color.black;
         _t_hour.alignment = TextAnchor.MiddleCenter;
@@ -157,7 +157,7 @@ public class Moviment_controller : MonoBehaviour {
 
         RectTransform _t_name_trasform = (RectTransform)_t_name.transform;
         _t_name_trasform.sizeDelta = new Vector2(200, 50);
-        _t_name.font = ArialFont;
+        _t_name.font = VegurFont;
         _t_name.fontSize = 12;
         _t_name.color = Color.black;
         _t_name.alignment = TextAnchor.MiddleCenter;
