@@ -127,17 +127,17 @@ public class meaple_controller : MonoBehaviour
         // Label positions are only provisional; movePawn moves them every frame.
         Timer.transform.position = new Vector3(0, -20, 0);
         labelName.AddComponent<UnityEngine.UI.Text>();
-        var lables = labelName.GetComponent<Text>();
-        lables.name = "name";
+        var Name = labelName.GetComponent<Text>();
+        Name.name = "name";
 
-        RectTransform rectLabelN = (RectTransform)lables.transform;
+        RectTransform rectLabelN = (RectTransform)Name.transform;
         rectLabelN.sizeDelta = new Vector2(200, 50);
-        lables.font = tickerFont;
-        lables.fontSize = 12;
-        lables.alignment = TextAnchor.UpperCenter;
-        lables.verticalOverflow = VerticalWrapMode.Overflow;
-        lables.transform.SetParent(i_cambiocavalli.transform);
-        lables.transform.position = new Vector3(0, -20, 0);
+        Name.font = tickerFont;
+        Name.fontSize = 12;
+        Name.alignment = TextAnchor.UpperCenter;
+        Name.verticalOverflow = VerticalWrapMode.Overflow;
+        Name.transform.SetParent(i_cambiocavalli.transform);
+        Name.transform.position = new Vector3(0, -20, 0);
 
         pawn = img.transform;
         List<float> timesT = new List<float>();
