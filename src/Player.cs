@@ -322,8 +322,8 @@ public class Player : Singleton<Player>
 
                 foreach (Messages datum in listMessages.list)
                 {
-                    GameObject asControllerPrefab = Instantiate(message_prefab) as GameObject;
-                    Message_Controller asController = asControllerPrefab.GetComponent<Message_Controller>();
+                    GameObject row = Instantiate(message_prefab);
+                    Message_Controller asController = row.GetComponent<Message_Controller>();
                     if (asController == null)
                     {
                         Debug.LogError("Controller error");
@@ -1214,8 +1214,8 @@ public class Player : Singleton<Player>
         {
             if (item.can_inventory == 1 && item.object_type_id == object_type_id && item.qta > 0)
             {
-                GameObject asControllerPrefab = Instantiate(inventory_item_prefab) as GameObject;
-                Inventory_Item_Controller asController = asControllerPrefab.GetComponent<Inventory_Item_Controller>();
+                GameObject row = Instantiate(inventory_item_prefab);
+                Inventory_Item_Controller asController = row.GetComponent<Inventory_Item_Controller>();
                 if (asController == null)
                 {
                     Debug.LogError("Controller error");
@@ -1618,8 +1618,8 @@ public class Player : Singleton<Player>
                     if (item.object_id == type)
                     {
 
-                        GameObject asControllerPrefab = Instantiate(auction_prefab) as GameObject;
-                        Auction_Item_Controller asController = asControllerPrefab.GetComponent<Auction_Item_Controller>();
+                        GameObject row = Instantiate(auction_prefab);
+                        Auction_Item_Controller asController = row.GetComponent<Auction_Item_Controller>();
                         if (asController == null)
                         {
                             Debug.LogError("Controller error");
@@ -1727,8 +1727,8 @@ public class Player : Singleton<Player>
 
                 foreach (Ransom datum in ransomList.ransom)
                 {
-                    GameObject asControllerPrefab = Instantiate(ransom_prefab) as GameObject;
-                    Ransom_Controller asController = asControllerPrefab.GetComponent<Ransom_Controller>();
+                    GameObject row = Instantiate(ransom_prefab);
+                    Ransom_Controller asController = row.GetComponent<Ransom_Controller>();
                     if (asController == null)
                     {
                         Debug.LogError("Controller error");
@@ -2043,8 +2043,8 @@ public class Player : Singleton<Player>
         foreach (Medal datum in _playerMedals.medal)
         {
 
-            GameObject asControllerPrefab = Instantiate(medals_prefab) as GameObject;
-            medals_controller asController = asControllerPrefab.GetComponent<medals_controller>();
+            GameObject row = Instantiate(medals_prefab);
+            medals_controller asController = row.GetComponent<medals_controller>();
             if (asController == null)
             {
                 Debug.LogError("Controller error");
